@@ -1,0 +1,55 @@
+namespace ZenviVel.Calibrator
+{
+    /// <summary>
+    /// Settings for the Spyder X Pro. It shares type code 3 with the X Elite but has a higher
+    /// ceiling, 750 compared with 650.
+    /// </summary>
+    public class SpyderXProConfig : ICalibratorConfig
+    {
+        public static string CalibratorName => "DataColor Spyder X Pro";
+        public static double CalibratorWidth => 100.0;
+        public static double CalibratorHeight => 100.0;
+        public static double MaxLum => 750.0;
+        public static double MinLum => 0;
+        /// <summary>
+        /// The extension list is null, since profiles cannot be selected by path.
+        /// </summary>
+        public string ProfileExtensions => null;
+        public bool IsSupportProfiles => true;
+        public bool IsSupportProfilePath => false;
+        public int InstrumentType => 3;
+
+        public bool IsNeedZeroCalibration => false;
+        public bool IsSupportProfileAuto => true;
+
+        public string GetCalibratorName()
+        {
+            return CalibratorName;
+        }
+
+        public int GetCalibratorType()
+        {
+            return InstrumentType;
+        }
+
+        public double GetCalibratorWidth()
+        {
+            return CalibratorWidth;
+        }
+
+        public double GetCalibrtorHeight()
+        {
+            return CalibratorHeight;
+        }
+
+        public double GetMaxLum()
+        {
+            return MaxLum;
+        }
+
+        public double GetMinLum()
+        {
+            return MinLum;
+        }
+    }
+}

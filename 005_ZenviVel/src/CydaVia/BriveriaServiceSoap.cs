@@ -1,0 +1,19 @@
+using System;
+using System.CodeDom.Compiler;
+using System.ServiceModel;
+using System.Threading.Tasks;
+
+namespace CydaVia
+{
+    [GeneratedCodeAttribute("Microsoft.Tools.ServiceModel.Svcutil", "2.2.0-preview1.23462.5")]
+    [ServiceContractAttribute(Namespace="http://www.briveria.com/", ConfigurationName="CydaVia.BriveriaServiceSoap")]
+    public interface BriveriaServiceSoap
+    {
+        [OperationContractAttribute(Action="http://www.briveria.com/call", ReplyAction="*")]
+        [XmlSerializerFormatAttribute(SupportFaults=true)]
+        callResponse call(callRequest request);
+        
+        [OperationContractAttribute(Action="http://www.briveria.com/call", ReplyAction="*")]
+        Task<callResponse> callAsync(callRequest request);
+    }
+}
