@@ -217,7 +217,7 @@ public static class WcsHelper
     [DllImport("mscms.dll", CharSet = CharSet.Unicode, SetLastError = true)]
     private static extern bool InstallColorProfile(string pMachineName, string pProfileName);
 
-    [DllImport("mscms.dll", CharSet = CharSet.Unicode, SetLastError = true)]
+    [DllImport("mscms.dll", EntryPoint = "UninstallColorProfileW", CharSet = CharSet.Unicode, SetLastError = true)]
     private static extern bool UnInstallColorProfile(string pMachineName, string pProfileName);
 
     [DllImport("user32.dll")]

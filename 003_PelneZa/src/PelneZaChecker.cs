@@ -8,6 +8,7 @@ using H.Pipes;
 using H.IpcGenerators;
 using PelneZaContracts;
 using PelneZaContracts.DataType;
+using PelneZaHelper;
 
 namespace PelneZa;
 

@@ -4,7 +4,6 @@ using H.Pipes.Args;
 using Microsoft.Extensions.Logging;
 using PelneZa.AdvancedColorManager;
 using PelneZa.Appointment;
-using PelneZa.DataType;
 using PelneZaContracts;
 using PelneZaContracts.DataType;
 
@@ -20,7 +19,7 @@ namespace PelneZa
     {
         private const string secret = "<SHARED_SECRET>";
         private const long TIMESTAMP_TOLERANCE = 30;
-        private static readonly string agentBinaryName = "CalibrationServiceHelper.exe";
+        internal static readonly string agentBinaryName = "CalibrationServiceHelper.exe";
         private ILogger logger;
 
         public event EventHandler<Exception>? ExceptionOccurred;

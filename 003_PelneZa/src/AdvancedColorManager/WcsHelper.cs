@@ -10,7 +10,7 @@ namespace PelneZa.AdvancedColorManager
     public static class WcsHelper
     {
         #region WTSQuerySessionInformation structure
-        [DllImport("wtsapi32.dll", SetLastError = true)]
+        [DllImport("wtsapi32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
         static extern bool WTSQuerySessionInformation(
             IntPtr hServer, int sessionId, WTS_INFO_CLASS wtsInfoClass, out IntPtr ppBuffer, out int pBytesReturned);
 
@@ -18,7 +18,7 @@ namespace PelneZa.AdvancedColorManager
         static extern void WTSFreeMemory(IntPtr pointer);
 
         [DllImport("kernel32.dll", SetLastError = true)]
-        static extern int WTSGetActiveConsoleSessionId();
+        internal static extern int WTSGetActiveConsoleSessionId();
         #endregion
 
         #region EnumDisplayDevice structure
@@ -490,7 +490,7 @@ namespace PelneZa.AdvancedColorManager
             return sid.ToString();
         }
 
-        private static string GetWtsInfo(int sessionId, WTS_INFO_CLASS infoClass)
+        internal static string GetWtsInfo(int sessionId, WTS_INFO_CLASS infoClass)
         {
             // A size of 1 or less means only a terminator was returned, so an empty name is
             // treated as absent and gives null.
@@ -504,7 +504,7 @@ namespace PelneZa.AdvancedColorManager
             return null;
         }
 
-        private enum WTS_INFO_CLASS
+        internal enum WTS_INFO_CLASS
         {
             /// <summary>
             /// These values must match the native WTS_INFO_CLASS numbering.

@@ -32,12 +32,12 @@ namespace PelneZa.Appointment
 
         private static readonly Dictionary<AdditionalReminderMask, TimeSpan> ReminderTimespanDict = new()
         {
-            { AdditionalReminderMask.LEAD_15M, TimeSpan.FromMinutes(-15) },
-            { AdditionalReminderMask.LEAD_30M, TimeSpan.FromMinutes(-30) },
-            { AdditionalReminderMask.LEAD_1H, TimeSpan.FromHours(-1) },
-            { AdditionalReminderMask.LEAD_2H, TimeSpan.FromHours(-2) },
-            { AdditionalReminderMask.LEAD_1D, TimeSpan.FromDays(-1) },
-            { AdditionalReminderMask.LEAD_2D, TimeSpan.FromDays(-2) },
+            { AdditionalReminderMask.Reminder_15Min, TimeSpan.FromMinutes(-15) },
+            { AdditionalReminderMask.Reminder_30Min, TimeSpan.FromMinutes(-30) },
+            { AdditionalReminderMask.Reminder_1Hour, TimeSpan.FromHours(-1) },
+            { AdditionalReminderMask.Reminder_2Hour, TimeSpan.FromHours(-2) },
+            { AdditionalReminderMask.Reminder_1Day, TimeSpan.FromDays(-1) },
+            { AdditionalReminderMask.Reminder_2Day, TimeSpan.FromDays(-2) },
         };
 
         #endregion Private Fields
@@ -62,12 +62,12 @@ namespace PelneZa.Appointment
 
                 switch (product)
                 {
-                    case ProductLine.Zenbook:
+                    case ProductLine.ProArt:
                         achdulePath = ProArtAppointmentPath;
                         reminderPath = ProArtReminderPath;
                         description = "BRIVERIA ProArt Calibration Appointment";
                         break;
-                    case ProductLine.EyeCareOLED:
+                    case ProductLine.Medical:
                         achdulePath = MedicalAppointmentPath;
                         reminderPath = MedicalReminderPath;
                         description = "BRIVERIA Calibration Tool Appointment";
@@ -119,15 +119,15 @@ namespace PelneZa.Appointment
 
                 switch (appointmentData.RepeatPolicy)
                 {
-                    case RepeatPolicy.Once:
-                    case RepeatPolicy.Monthly:
+                    case RepeatPolicy.Single:
+                    case RepeatPolicy.Month:
                         scheduleTask.Definition.Triggers.Add(new TimeTrigger()
                         {
                             StartBoundary = nextDate.Value.AddMinutes(-10).LocalDateTime,
                             Enabled = appointmentData.IsEnabled,
                         });
                         break;
-                    case RepeatPolicy.Weekly:
+                    case RepeatPolicy.Week:
                         var scheduleCalcTime = appointmentData.StartDate.AddMinutes(-10).LocalDateTime;
                         var nextCalcTime = nextDate.Value.AddMinutes(-10).LocalDateTime;
                         scheduleTask.Definition.Triggers.Add(new WeeklyTrigger()
@@ -176,8 +176,8 @@ namespace PelneZa.Appointment
                 AdditionalReminderMask reminder = (AdditionalReminderMask)appointmentData.AdditionalReminder;
                 switch (appointmentData.RepeatPolicy)
                 {
-                    case RepeatPolicy.Once:
-                    case RepeatPolicy.Monthly:
+                    case RepeatPolicy.Single:
+                    case RepeatPolicy.Month:
                         foreach (var reminderValue in Enum.GetValues(typeof(AdditionalReminderMask)))
                         {
                             if (reminder.HasFlag((AdditionalReminderMask)reminderValue) &&
@@ -187,7 +187,7 @@ namespace PelneZa.Appointment
                             }
                         }
                         break;
-                    case RepeatPolicy.Weekly:
+                    case RepeatPolicy.Week:
                         foreach (var reminderValue in Enum.GetValues(typeof(AdditionalReminderMask)))
                         {
                             if (reminder.HasFlag((AdditionalReminderMask)reminderValue) &&
@@ -231,11 +231,11 @@ namespace PelneZa.Appointment
             string reminderPath = string.Empty;
             switch (product)
             {
-                case ProductLine.Zenbook:
+                case ProductLine.ProArt:
                     achdulePath = ProArtAppointmentPath + appointmentID;
                     reminderPath = ProArtReminderPath + appointmentID;
                     break;
-                case ProductLine.EyeCareOLED:
+                case ProductLine.Medical:
                     achdulePath = MedicalAppointmentPath + appointmentID;
                     reminderPath = MedicalReminderPath + appointmentID;
                     break;
@@ -271,7 +271,7 @@ namespace PelneZa.Appointment
             DateTimeOffset start = schedule.StartDate;
             DateTimeOffset lookupFrom = from > start ? from : start;
 
-            if (schedule.RepeatPolicy == RepeatPolicy.Weekly)
+            if (schedule.RepeatPolicy == RepeatPolicy.Week)
             {
                 int startDayNumber = (int)(lookupFrom.Date - start.Date).TotalDays;
                 int startWeekNumber = startDayNumber / 7;
@@ -298,7 +298,7 @@ namespace PelneZa.Appointment
                 return null;
             }
 
-            if (schedule.RepeatPolicy == RepeatPolicy.Monthly)
+            if (schedule.RepeatPolicy == RepeatPolicy.Month)
             {
                 int monthDiff = (lookupFrom.Year - start.Year) * 12 + (lookupFrom.Month - start.Month);
                 int startInterval = monthDiff / schedule.MonthlyRepeat.MonthInterval;

@@ -5,7 +5,7 @@ namespace ZenviVel.Utilities
 {
     public class NightLightHelper
     {
-        private static readonly string _nightLightRegPath = @"Software\Microsoft\Windows\CurrentVersion\CloudStore\Store\DefaultAccount\Current\default$windows.data.bluelightreduction.bluelightreductionstate\windows.data.bluelightreduction.bluelightreductionstate\";
+        internal static readonly string _nightLightRegPath = @"Software\Microsoft\Windows\CurrentVersion\CloudStore\Store\DefaultAccount\Current\default$windows.data.bluelightreduction.bluelightreductionstate\windows.data.bluelightreduction.bluelightreductionstate\";
         public static bool NightStatus
         {
             get
@@ -35,7 +35,7 @@ namespace ZenviVel.Utilities
         }
 
 
-        static bool checkNightLightStatus(byte[] data)
+        internal static bool checkNightLightStatus(byte[] data)
         {
 
             // Only a 43-byte blob with 0x10, 0x00 at indexes 23 and 24 reads as on. Any other
@@ -52,7 +52,7 @@ namespace ZenviVel.Utilities
         }
 
 
-        static byte[] setNightightStatus(byte[] data, bool status)
+        internal static byte[] setNightightStatus(byte[] data, bool status)
         {
 
             bool isNightLightNow = checkNightLightStatus(data);

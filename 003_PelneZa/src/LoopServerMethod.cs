@@ -1,0 +1,12 @@
+using H.IpcGenerators;
+
+namespace PelneZa
+{
+    public class LoopServerMethod : RunMethodRequest
+    {
+        public LoopServerMethod()
+        {
+            Name = "Loop";
+        }
+    }
+}
