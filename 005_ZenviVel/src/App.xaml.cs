@@ -28,6 +28,8 @@ using System.Windows.Threading;
 
 namespace ZenviVel;
 
+using PelneZaHelper = ZenviVel.PelneZa.PelneZaHelper;
+
 /// <summary>
 /// App.xaml 的互動邏輯
 /// </summary>
@@ -65,13 +67,13 @@ public partial class App : Application
             .MinimumLevel.Debug()
             .Enrich.FromLogContext()
             .WriteTo.File(
-                formatter: new EncrpyFormatter(isCBC: true),
+                formatter: new EncrpyFormatter(isEncryption: true),
                 path: LogPath,
                 rollingInterval: RollingInterval.Day,
                 retainedFileCountLimit: 14,
                 shared: true)
             .WriteTo.Console(
-                formatter: new EncrpyFormatter(isCBC: true))
+                formatter: new EncrpyFormatter(isEncryption: true))
             .CreateLogger();
 
 
@@ -174,8 +176,8 @@ public partial class App : Application
         Active(e.Args);
 
         IProArtMessageCenter MessageCenter = Host.Services.GetRequiredService<IProArtMessageCenter>();
-        MessageCenter.Subscribe<ZenviVelPageMessage>(RequestProArtApp, isSubscribeAgent: true);
-        MessageCenter.Subscribe<EventHandlerControlMessage>(HandleEventTrigger, isSubscribeAgent: true);
+        MessageCenter.Subscribe<ZenviVelPageMessage>(RequestProArtApp, skipPreviousMessage: true);
+        MessageCenter.Subscribe<EventHandlerControlMessage>(HandleEventTrigger, skipPreviousMessage: true);
         // The service is reported offline at start, after the subscriptions are in place.
         MessageCenter.Publish(this, new PelneZaStatus() { IsServiceOnline = false });
 
@@ -375,9 +377,9 @@ public partial class App : Application
             Log.Information("{ModelName} at {X},{Y}",
                 info.GetModelName(), settings.Left, settings.Top);
 
-            // Monitors whose model maps to Deactivate are left out and never appear in the added
+            // Monitors whose model maps to NonSupport are left out and never appear in the added
             // or removed sets.
-            if (!DisplaySupportHelper.IsSupportZenviVel(info.GetModelName()).Equals(ProductLine.Deactivate))
+            if (!DisplaySupportHelper.IsSupportZenviVel(info.GetModelName()).Equals(ProductLine.NonSupport))
             {
                 currentList.Add(new DisplayModel(info, Log.Logger));
             }

@@ -7,7 +7,8 @@ namespace PelneZaContracts.DataType
         ProArt = 0,
         Medical = 1,
         ThirdParty = 2,
-        NonSupport = 3
+        NonSupport = 3,
+        ProArt_Studio = 4
     }
 
     /// <summary>

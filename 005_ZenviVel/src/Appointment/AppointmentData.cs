@@ -48,7 +48,7 @@ namespace ZenviVel.Appointment
         /// 1:weekly repeat
         /// 2:monthly repeat
         /// </summary>
-        public RepeatPolicy Repeat { get; set; } = RepeatPolicy.NoRepeat;
+        public RepeatPolicy Repeat { get; set; } = RepeatPolicy.Single;
         /// <summary>
         /// Defaults give every fourth Friday; WeekInterval must be at least 1 because the date
         /// loops step and divide by it.
@@ -135,11 +135,11 @@ namespace ZenviVel.Appointment
                     string taskPath = TaskSchedulePath;
                     // Tasks are looked up by ID under TaskSchedulePath, so the ID must match the
                     // name the task was registered with.
-                    Task? task = ts.GetTask(taskPath + ID);
+                    Microsoft.Win32.TaskScheduler.Task? task = ts.GetTask(taskPath + ID);
                     if (task != null)
                     {
                         // Monthly repeat.
-                        if (Repeat == RepeatPolicy.MonthlyRepeat)
+                        if (Repeat == RepeatPolicy.Month)
                         {
                             // The ten minutes added to the scheduler's run time is what gets
                             // reported; this copy is only used for the comparison.
@@ -192,7 +192,7 @@ namespace ZenviVel.Appointment
             // never skipped.
             baseDateTime = from > baseDate ? from : baseDate;
 
-            if (Repeat == RepeatPolicy.WeeklyRepeat)
+            if (Repeat == RepeatPolicy.Week)
             {
                 // Example: StartDate 1 Jan and from 20 Feb gives 50 days, 7 weeks, and with
                 // WeekInterval 4 a baseIndex1 of 1.
@@ -215,7 +215,7 @@ namespace ZenviVel.Appointment
                         return (DateTimeOffset)next;
                 }
             }
-            else if (Repeat == RepeatPolicy.MonthlyRepeat)
+            else if (Repeat == RepeatPolicy.Month)
             {
                 // Example: StartDate Mar 2023 and from Feb 2024 gives 11 months, and with
                 // MonthInterval 6 baseIndex2 is 1.
@@ -279,11 +279,11 @@ namespace ZenviVel.Appointment
             DateTimeOffset _date = StartDate.Value;
             switch (Repeat)
             {
-                case RepeatPolicy.NoRepeat:
+                case RepeatPolicy.Single:
                     {
                         return baseDate;
                     }
-                case RepeatPolicy.WeeklyRepeat:
+                case RepeatPolicy.Week:
                     {
                         int dayOffset = (int)WeeklyRepeat.DayOfWeek - (int)baseDate.DayOfWeek;
                         if (dayOffset < 0)
@@ -300,7 +300,7 @@ namespace ZenviVel.Appointment
                         }
                         return _date;
                     }
-                case RepeatPolicy.MonthlyRepeat:
+                case RepeatPolicy.Month:
                     {
                         int _repeatDate = 1;
                         int _DaysInTargetMonth = DateTime.DaysInMonth(baseDate.Year, baseDate.Month);
@@ -451,12 +451,12 @@ namespace ZenviVel.Appointment
             {
                 switch (Repeat)
                 {
-                    case RepeatPolicy.NoRepeat:
+                    case RepeatPolicy.Single:
                     default:
                         return Resource.string_no_repeat;
-                    case RepeatPolicy.WeeklyRepeat:
+                    case RepeatPolicy.Week:
                         return string.Format(Resource.string_repeat_weekly_brief, WeeklyRepeat.WeekInterval, WeeklyRepeat.DayOfWeek);
-                    case RepeatPolicy.MonthlyRepeat:
+                    case RepeatPolicy.Month:
                         return string.Format(Resource.string_repeat_monthly_brief, MonthlyRepeat.MonthInterval, MonthlyRepeat.Day);
                 }
             }

@@ -141,7 +141,7 @@ namespace ZenviVel.Appointment
                         if (appointment.SerialNumber.Equals(serialNumber))
                         {
                             // Ignore time is arrived and repeat is no repeat
-                            if (appointment.IsTimeArrived && appointment.Repeat == RepeatPolicy.NoRepeat)
+                            if (appointment.IsTimeArrived && appointment.Repeat == RepeatPolicy.Single)
                                 continue;
                             appoints.Add(appointment);
                         }
@@ -175,7 +175,7 @@ namespace ZenviVel.Appointment
                     if (appointment != null)
                     {
                         // Ignore time is arrived and repeat is no repeat
-                        if (appointment.IsTimeArrived && appointment.Repeat == RepeatPolicy.NoRepeat)
+                        if (appointment.IsTimeArrived && appointment.Repeat == RepeatPolicy.Single)
                             continue;
                         appoints.Add(appointment);
                     }
@@ -226,7 +226,7 @@ namespace ZenviVel.Appointment
             if (modifyFlag)
             {
                 // Set arrive to true on previous time range for non-repetitive.
-                if (appointment.Repeat == RepeatPolicy.NoRepeat && (!appointment.StartDate.HasValue || appointment.StartDate.Value.ToUniversalTime() < DateTimeOffset.Now.ToUniversalTime()))
+                if (appointment.Repeat == RepeatPolicy.Single && (!appointment.StartDate.HasValue || appointment.StartDate.Value.ToUniversalTime() < DateTimeOffset.Now.ToUniversalTime()))
                 {
                     appointment.IsTimeArrived = true;
                 }
@@ -311,7 +311,7 @@ namespace ZenviVel.Appointment
                     // This path differs from AppointmentData.TaskSchedulePath, so tasks registered
                     // under that path are not found here.
                     string taskPath = @"BRIVERIA\ZenviVel\Appointment\";
-                    Task? task = ts.GetTask(taskPath + appointment.ID);
+                    Microsoft.Win32.TaskScheduler.Task? task = ts.GetTask(taskPath + appointment.ID);
                     if (task != null)
                     {
                         task.Enabled = enabled;

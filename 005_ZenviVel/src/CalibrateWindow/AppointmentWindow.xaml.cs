@@ -2,7 +2,6 @@ using ZenviVel.Appointment;
 using ZenviVel.Calibrator;
 using ZenviVel.CalibrateWindow.Pages;
 using ZenviVel.CalibrationTarget;
-using ZenviVel.Controls;
 using ZenviVel.DataType;
 using ZenviVel.Language;
 using ZenviVel.MessageBroker;
@@ -16,7 +15,6 @@ using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 
 using DotNetMonitorInfoCLR;
-using ZenviVel.UserMode;
 
 namespace ZenviVel.CalibrateWindow
 {
@@ -30,7 +28,7 @@ namespace ZenviVel.CalibrateWindow
 		/// <summary>
 		/// 訊息中心
 		/// </summary>
-		public IValtaTroMessageCenter MessageCenter { get; private set; }
+		public IProArtMessageCenter MessageCenter { get; private set; }
 
 		/// <summary>
 		/// The counter counts minutes, because the warm-up timer ticks once a minute; starting from
@@ -77,7 +75,7 @@ namespace ZenviVel.CalibrateWindow
 		/// <param name="messgeCenter"></param>
 		/// <param name="logger"></param>
 		/// <param name="colorCenterMetaData"></param>
-		public AppointmentWindow(AppointmentData appointment, IDisplayModel displayModel, IValtaTroMessageCenter messgeCenter, ILogger logger, ColorCenterMetaData? colorCenterMetaData = null)
+		public AppointmentWindow(AppointmentData appointment, IDisplayModel displayModel, IProArtMessageCenter messgeCenter, ILogger logger, ColorCenterMetaData? colorCenterMetaData = null)
 		{
 			// InitializeComponent must run before anything that touches the named XAML elements.
 			InitializeComponent();

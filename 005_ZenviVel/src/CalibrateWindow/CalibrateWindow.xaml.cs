@@ -6,9 +6,7 @@ using ZenviVel.Extensions;
 using ZenviVel.Language;
 using ZenviVel.MessageBroker;
 using ZenviVel.Models;
-using ZenviVel.PropertyConfigHelper;
 using ZenviVel.ZenviVelCore;
-using ZenviVel.SetColorObject;
 using ZenviVel.Utilities;
 using System;
 using System.IO;
@@ -28,7 +26,7 @@ namespace ZenviVel.CalibrateWindow
         private IDisplayModel _currentDisplay;
 
         private CalibrateType _type;
-        public IValtaTroMessageCenter MessageCenter { get; private set; }
+        public IProArtMessageCenter MessageCenter { get; private set; }
         public int Result { get; private set; }
         public IDisplayModel CurrentDisplayModel => _currentDisplay;
         public bool RecoveryColorSetting { get; set; } = false;
@@ -36,7 +34,7 @@ namespace ZenviVel.CalibrateWindow
         private ICalibrationData _calibrationData = null;
         private ICorrelationData _correlationData = null;
 
-        public CalibrateWindow(IDisplayModel displayModel, ICalibrationData calibrationData, CalibrationControlManager controlManager, CalibrateType type, IValtaTroMessageCenter messgeCenter, Microsoft.Extensions.Logging.ILogger logger)
+        public CalibrateWindow(IDisplayModel displayModel, ICalibrationData calibrationData, CalibrationControlManager controlManager, CalibrateType type, IProArtMessageCenter messgeCenter, Microsoft.Extensions.Logging.ILogger logger)
         {
             InitializeComponent();
             // Sleep prevention is tied to this thread and is undone in Window_Closed. Both
@@ -61,7 +59,7 @@ namespace ZenviVel.CalibrateWindow
         /// uses SerialNumber.Equals, so a display whose serial is null would throw here. The swap
         /// runs on the dispatcher thread because _currentDisplay is read by UI code.
         /// </summary>
-        private void DisplayChangedUpdate(ValtaTroMessage<DisplayChangedMessage> message)
+        private void DisplayChangedUpdate(ProArtMessage<DisplayChangedMessage> message)
         {
             if (_currentDisplay == null) return;
             this.Dispatcher.Invoke(() =>
@@ -80,7 +78,7 @@ namespace ZenviVel.CalibrateWindow
         /// This constructor leaves calibration data null, so it only yields a page for
         /// CalibrateType.Correlation.
         /// </summary>
-        public CalibrateWindow(IDisplayModel displayModel, ICorrelationData corrleationData, CalibrationControlManager controlManager, CalibrateType type, IValtaTroMessageCenter messgeCenter, Microsoft.Extensions.Logging.ILogger logger)
+        public CalibrateWindow(IDisplayModel displayModel, ICorrelationData corrleationData, CalibrationControlManager controlManager, CalibrateType type, IProArtMessageCenter messgeCenter, Microsoft.Extensions.Logging.ILogger logger)
         {
             InitializeComponent();
             PowerManager.PreventForCurrentThread(true);
@@ -154,7 +152,7 @@ namespace ZenviVel.CalibrateWindow
 
                             // The uniformity pass runs first only for a user-selected uniformity
                             // target. None and the factory setting go straight to CalibratingPage.
-                            if (_calibrationData.UserModeTarget != null && _calibrationData.UserModeTarget.UniformityTarget != DataType.UniformityConfig.None && _calibrationData.UserModeTarget.UniformityTarget != DataType.UniformityConfig.Uniformity_Factory)
+                            if (_calibrationData.UserModeTarget != null && _calibrationData.UserModeTarget.UniformityTarget != DataType.UniformityConfig.Uniformity_Off && _calibrationData.UserModeTarget.UniformityTarget != DataType.UniformityConfig.Uniformity_Factory)
                             {
                                 ContentFrame.Navigate(new UniformityCalibrationPage(this, _calibrationData, _controlManager.CalibrationControl, displayFrequency, _logger));
                             }
@@ -217,7 +215,7 @@ namespace ZenviVel.CalibrateWindow
                 {
                     _logger.LogError((string)$"Calibration Failed. Error Code: {result}");
                     _controlManager.ReleaseResource();
-                    MessageDialog dialog = new MessageDialog(dangerousCloseParent: false) { Title = Resource.string_error, Message = (string)$"Calibration Failed. Error Code: {result}", ButtonType = MessageBoxButton.OK, PositiveText = Resource.string_ok, Owner = this };
+                    MessageDialog dialog = new MessageDialog(false) { Title = Resource.string_error, Message = (string)$"Calibration Failed. Error Code: {result}", ButtonType = MessageBoxButton.OK, PositiveText = Resource.string_ok, Owner = this };
                     dialog.ShowDialog();
                 }
                 Close();
@@ -231,7 +229,7 @@ namespace ZenviVel.CalibrateWindow
                 {
                     _controlManager.ReleaseResource();
                     _logger.LogError((string)$"Warmup Failed. Error Code: {result}");
-                    MessageDialog dialog = new MessageDialog(dangerousCloseParent: false) { Title = Resource.string_error, Message = (string)$"Warmup Failed. Error Code: {result}", ButtonType = MessageBoxButton.OK, PositiveText = Resource.string_ok, Owner = this };
+                    MessageDialog dialog = new MessageDialog(false) { Title = Resource.string_error, Message = (string)$"Warmup Failed. Error Code: {result}", ButtonType = MessageBoxButton.OK, PositiveText = Resource.string_ok, Owner = this };
                     dialog.ShowDialog();
                     DialogResult = false;
                 }
@@ -251,7 +249,7 @@ namespace ZenviVel.CalibrateWindow
                 {
                     _controlManager.ReleaseResource();
                     _logger.LogError((string)$"Uniformity Failed. Error Code: {result}");
-                    MessageDialog dialog = new MessageDialog(dangerousCloseParent: false) { Title = Resource.string_error, Message = (string)$"Uniformity calibration Failed. Error Code: {result}", ButtonType = MessageBoxButton.OK, PositiveText = Resource.string_ok, Owner = this };
+                    MessageDialog dialog = new MessageDialog(false) { Title = Resource.string_error, Message = (string)$"Uniformity calibration Failed. Error Code: {result}", ButtonType = MessageBoxButton.OK, PositiveText = Resource.string_ok, Owner = this };
                     dialog.ShowDialog();
                     DialogResult = false;
                     Close();
@@ -279,12 +277,12 @@ namespace ZenviVel.CalibrateWindow
                 {
                     _controlManager.ReleaseResource();
                     _logger.LogError((string)$"Correlation Failed. Error Code: {result}");
-                    MessageDialog dialog = new MessageDialog(dangerousCloseParent: false) { Title = Resource.string_error, Message = (string)$"Correlation Failed. Error Code: {result}", ButtonType = MessageBoxButton.OK, PositiveText = Resource.string_ok, Owner = this };
+                    MessageDialog dialog = new MessageDialog(false) { Title = Resource.string_error, Message = (string)$"Correlation Failed. Error Code: {result}", ButtonType = MessageBoxButton.OK, PositiveText = Resource.string_ok, Owner = this };
                     dialog.ShowDialog();
                 }
                 else
                 {
-                    MessageDialog dialog = new MessageDialog(dangerousCloseParent: false) { Title = Resource.string_notice, Message = Resource.string_correlation_success_message, ButtonType = MessageBoxButton.OK, Owner = Window.GetWindow(this) };
+                    MessageDialog dialog = new MessageDialog(false) { Title = Resource.string_notice, Message = Resource.string_correlation_success_message, ButtonType = MessageBoxButton.OK, Owner = Window.GetWindow(this) };
                     dialog.ShowDialog();
                 }
                 Close();
@@ -295,7 +293,7 @@ namespace ZenviVel.CalibrateWindow
                 // string, with the code as its argument. Resources are not released on this path.
                 if (result != 0)
                 {
-                    MessageDialog dialog = new MessageDialog(dangerousCloseParent: false) { Title = Resource.string_notice, Message = String.Format(Resource.string_measure_brightness_error, result), ButtonType = MessageBoxButton.OK, Owner = Window.GetWindow(this) };
+                    MessageDialog dialog = new MessageDialog(false) { Title = Resource.string_notice, Message = String.Format(Resource.string_measure_brightness_error, result), ButtonType = MessageBoxButton.OK, Owner = Window.GetWindow(this) };
                     dialog.ShowDialog();
                     DialogResult = false;
                 }
@@ -321,7 +319,7 @@ namespace ZenviVel.CalibrateWindow
                     default:
                         _logger.LogError((string)$"Calibration Failed. Error Code: {result}");
                         _controlManager.ReleaseResource();
-                        MessageDialog dialog = new MessageDialog(dangerousCloseParent: false) { Title = Resource.string_error, Message = (string)$"Calibration Failed. Error Code: {result}", ButtonType = MessageBoxButton.OK, PositiveText = Resource.string_ok };
+                        MessageDialog dialog = new MessageDialog(false) { Title = Resource.string_error, Message = (string)$"Calibration Failed. Error Code: {result}", ButtonType = MessageBoxButton.OK, PositiveText = Resource.string_ok };
                         dialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                         dialog.ShowDialog();
                         break;

@@ -1,7 +1,7 @@
 using ZenviVel.DataType;
 using ZenviVel.ZenviVelApp;
+using ZenviVel.ZenviVelApp.CalibrationSettings;
 using ZenviVel.ZenviVelApp.Converter;
-using ZenviVel.ZenviVelApp.PADDS.MessageData;
 using ZenviVel.ViewModel;
 using System;
 using System.Collections.Generic;
@@ -39,7 +39,7 @@ namespace ZenviVel.CalibrationSetting
         /// </summary>
         public int ColorTemperatureMinium { get => 5000; }
         public int ColorTemperatureMaxium { get => 12000; }
-        public List<string> ColorTemperatureTickLabels { get => CalibrationSettings.CalibrationSettingFactory.MedicalColorTemperatureTickLabel; }
+        public List<string> ColorTemperatureTickLabels { get => CalibrationSettingFactory.MedicalColorTemperatureTickLabel; }
         public double GammaMinium { get => 2.0; }
         public double GammaMaximum { get => 2.4; }
         /// <summary>
@@ -127,7 +127,7 @@ namespace ZenviVel.CalibrationSetting
 
         public int ColorTemperatureMinium { get => 5000; }
         public int ColorTemperatureMaxium { get => 12000; }
-        public List<string> ColorTemperatureTickLabels { get => CalibrationSettings.CalibrationSettingFactory.MedicalColorTemperatureTickLabel; }
+        public List<string> ColorTemperatureTickLabels { get => CalibrationSettingFactory.MedicalColorTemperatureTickLabel; }
         public double GammaMinium { get => 2.0; }
         public double GammaMaximum { get => 2.4; }
         public IList<ProArtComboBoxItem> EOTFList { get => mEOTFList; }
@@ -210,7 +210,7 @@ namespace ZenviVel.CalibrationSetting
         /// </summary>
         public int ColorTemperatureMinium { get => 4000; }
         public int ColorTemperatureMaxium { get => 10000; }
-        public List<string> ColorTemperatureTickLabels { get => CalibrationSettings.CalibrationSettingFactory.ProArtColorTemperatureTickLabel; }
+        public List<string> ColorTemperatureTickLabels { get => CalibrationSettingFactory.ProArtColorTemperatureTickLabel; }
         public double GammaMinium { get => 1.6; }
         public double GammaMaximum { get => 2.8; }
         public IList<ProArtComboBoxItem> EOTFList { get => mEOTFList; }
@@ -288,7 +288,7 @@ namespace ZenviVel.CalibrationSetting
 
         public int ColorTemperatureMinium { get => 4000; }
         public int ColorTemperatureMaxium { get => 10000; }
-        public List<string> ColorTemperatureTickLabels { get => CalibrationSettings.CalibrationSettingFactory.ProArtColorTemperatureTickLabel; }
+        public List<string> ColorTemperatureTickLabels { get => CalibrationSettingFactory.ProArtColorTemperatureTickLabel; }
         public double GammaMinium { get => 1.6; }
         public double GammaMaximum { get => 2.8; }
         public IList<ProArtComboBoxItem> EOTFList { get => mEOTFList; }
@@ -368,7 +368,7 @@ namespace ZenviVel.CalibrationSetting
 
         public int ColorTemperatureMinium { get => 4000; }
         public int ColorTemperatureMaxium { get => 10000; }
-        public List<string> ColorTemperatureTickLabels { get => CalibrationSettings.CalibrationSettingFactory.ProArtColorTemperatureTickLabel; }
+        public List<string> ColorTemperatureTickLabels { get => CalibrationSettingFactory.ProArtColorTemperatureTickLabel; }
         public double GammaMinium { get => 1.6; }
         public double GammaMaximum { get => 2.8; }
         public IList<ProArtComboBoxItem> EOTFList { get => mEOTFList; }
@@ -452,7 +452,7 @@ namespace ZenviVel.CalibrationSetting
 
         public int ColorTemperatureMinium { get => 4000; }
         public int ColorTemperatureMaxium { get => 10000; }
-        public List<string> ColorTemperatureTickLabels { get => CalibrationSettings.CalibrationSettingFactory.ProArtColorTemperatureTickLabel; }
+        public List<string> ColorTemperatureTickLabels { get => CalibrationSettingFactory.ProArtColorTemperatureTickLabel; }
         public double GammaMinium { get => 1.6; }
         public double GammaMaximum { get => 2.8; }
         public IList<ProArtComboBoxItem> EOTFList { get => mEOTFList; }
@@ -536,7 +536,7 @@ namespace ZenviVel.CalibrationSetting
 
         public int ColorTemperatureMinium { get => 4000; }
         public int ColorTemperatureMaxium { get => 10000; }
-        public List<string> ColorTemperatureTickLabels { get => CalibrationSettings.CalibrationSettingFactory.ProArtColorTemperatureTickLabel; }
+        public List<string> ColorTemperatureTickLabels { get => CalibrationSettingFactory.ProArtColorTemperatureTickLabel; }
         public double GammaMinium { get => 1.6; }
         public double GammaMaximum { get => 2.8; }
         public IList<ProArtComboBoxItem> EOTFList { get => mEOTFList; }
@@ -610,7 +610,7 @@ namespace ZenviVel.CalibrationSetting
 
         public int ColorTemperatureMinium { get => 4000; }
         public int ColorTemperatureMaxium { get => 10000; }
-        public List<string> ColorTemperatureTickLabels { get => CalibrationSettings.CalibrationSettingFactory.ProArtColorTemperatureTickLabel; }
+        public List<string> ColorTemperatureTickLabels { get => CalibrationSettingFactory.ProArtColorTemperatureTickLabel; }
         public double GammaMinium { get => 1.6; }
         public double GammaMaximum { get => 2.8; }
         public IList<ProArtComboBoxItem> EOTFList { get => mEOTFList; }

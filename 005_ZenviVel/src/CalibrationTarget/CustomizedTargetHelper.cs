@@ -1,9 +1,7 @@
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using PelneZa.PipeCommand;
 using ZenviVel.DataType;
-using ZenviVel.HardwareCalibration;
 using ZenviVel.Language;
 using ZenviVel.Utilities;
 using System.IO;

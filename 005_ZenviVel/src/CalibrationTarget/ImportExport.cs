@@ -8,7 +8,6 @@ using System.IO;
 using System.Text;
 using System.Windows;
 using static ZenviVel.CalibrationTarget.CustomizedTarget;
-using static ZenviVel.HardwareCalibration.ColorEngine;
 
 namespace ZenviVel.CalibrationTarget
 {

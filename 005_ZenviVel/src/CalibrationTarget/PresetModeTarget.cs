@@ -2,7 +2,6 @@ using ZenviVel.DataType;
 using Newtonsoft.Json;
 using ZenviVel.Language;
 using ZenviVel.Utilities;
-using ProArt.PDFGenerator.ViewModel;
 using System.Collections.Generic;
 using System.Text;
 using System.Windows;
@@ -190,7 +189,7 @@ namespace ZenviVel.CalibrationTarget
             target.TargetName = PresetModeName;
             // A BrightnessUI of exactly 100 means nits; any other value, including the -1 default,
             // means normalized brightness.
-            target.MaxBrightnessType = BrightnessUI == 100 ? BrightnessType.Nits : BrightnessType.Normalization;
+            target.MaxBrightnessType = BrightnessUI == 100 ? BrightnessType.Nits : BrightnessType.Limited;
             target.Mode = PresetModeIndex;
             return target;
         }

@@ -3,17 +3,6 @@ using System.Windows.Controls;
 
 namespace ZenviVel.CustomComponent;
 
-/// <summary>
-/// Visual state of a single calibration step. The theme style picks its appearance from this value.
-/// </summary>
-public enum StepState
-{
-    Done,
-    InProgress,
-    Fail,
-    Standby,
-};
-
 public class StepMark : Control
 {
     // Using a DependencyProperty as the backing store for StepState.  This enables animation, styling, binding, etc...

@@ -1,4 +1,3 @@
-using ZenviVel.Hardware;
 
 namespace ZenviVel.DataType
 {

@@ -32,7 +32,7 @@ namespace ZenviVel.Dialogs
 
         public AppointmentResultStatus Result { get; set; } = AppointmentResultStatus.Idle;
 
-        public LastReminderDialog(AppointmentData appointment, IDisplayModel? displayModel, IValtaTroMessageCenter messageCenter, ILogger? logger)
+        public LastReminderDialog(AppointmentData appointment, IDisplayModel? displayModel, IProArtMessageCenter messageCenter, ILogger? logger)
         {
             this.InitializeComponent();
             _currentAppointment = appointment;

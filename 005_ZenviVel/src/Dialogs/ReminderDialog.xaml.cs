@@ -289,7 +289,7 @@ namespace ZenviVel.Dialogs
         private MonitorInfo? GetPrimaryDisplay()
         {
             // Returns the first monitor reporting itself as primary, or null when none does.
-            MonitorInfo[] monitorinfos = MonitorInfo.GetAllMonitor();
+            List<MonitorInfo> monitorinfos = MonitorInfo.GetAllMonitor();
 
             foreach (MonitorInfo monitorinfo in monitorinfos)
             {

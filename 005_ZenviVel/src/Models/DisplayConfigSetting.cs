@@ -4,7 +4,6 @@ using ZenviVel.CalibrationTarget;
 using ZenviVel.DataType;
 using ZenviVel.Properties;
 using ZenviVel.ZenviVelCore;
-using ZenviVel.Tools;
 using ZenviVel.Utilities;
 using System;
 using System.Collections.Generic;

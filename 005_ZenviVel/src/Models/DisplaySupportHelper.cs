@@ -45,8 +45,8 @@ namespace ZenviVel.Models
 
 		public static ProductLine IsSupportZenviVel(string modelName)
 		{
-			// Unlisted models fall into Other, which is the third-party path for the rest of the
-			// app.
+			// Unlisted models fall into ThirdParty, which is the third-party path for the rest of
+			// the app.
 			switch (modelName.ToUpper())
 			{
 				case Constants.PRODUCT_MH3281A:
@@ -83,7 +83,7 @@ namespace ZenviVel.Models
 				case Constants.PRODUCT_PQ07UC:
 					return ProductLine.ProArt;
 				default:
-					return ProductLine.Other; // 第三方
+					return ProductLine.ThirdParty; // 第三方
 			}
 		}
 

@@ -1,3 +1,4 @@
+using ProArtClrLib;
 using ZenviVel.CalibrationTarget;
 using ZenviVel.DataType;
 using System.Collections.Generic;

@@ -7,6 +7,7 @@ using Microsoft.Extensions.Logging;
 using ZenviVel.MessageBroker;
 using PelneZaContracts.DataType;
 using System.Security.Principal;
+using PelneZaHelper;
 
 namespace ZenviVel.PelneZa
 {
@@ -217,16 +218,15 @@ namespace ZenviVel.PelneZa
 
         public async Task<bool> UpsertAppointment(string exePath, DateTimeOffset lastTriggerDate, AppointmentData appointment)
         {
-            // StartDate.Value throws if the appointment has no start date; the repeat enums are
-            // narrowed to byte, so their values must fit 0–255.
+            // StartDate.Value throws if the appointment has no start date.
             var data = new AppointmentScheduleData
             {
                 AppointmentID = appointment.ID,
                 ExePath = exePath,
                 IsEnabled = appointment.IsEnabled,
-                MonthlyRepeat = (byte)appointment.MonthlyRepeat,
-                WeeklyRepeat = (byte)appointment.WeeklyRepeat,
-                RepeatPolicy = (byte)appointment.Repeat,
+                MonthlyRepeat = appointment.MonthlyRepeat,
+                WeeklyRepeat = appointment.WeeklyRepeat,
+                RepeatPolicy = appointment.Repeat,
                 PostoneToNextWorkingDay = appointment.PostoneToNextWorkingDay,
                 StartDate = appointment.StartDate.Value,
             };

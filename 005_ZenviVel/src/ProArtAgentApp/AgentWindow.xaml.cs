@@ -1,5 +1,5 @@
-using Hardcodet.Wpf.TaskbarNotification;
-using Hardcodet.Wpf.TaskbarNotification.Interop;
+using H.NotifyIcon;
+using H.NotifyIcon.Core;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
@@ -8,7 +8,6 @@ using ZenviVel.Commands;
 using System.Collections.Generic;
 using System.Linq;
 using ZenviVel.Language;
-using ZenviVel.Log;
 using ZenviVel.MessageBroker;
 using ZenviVel.ProArtAgentApp.AIOTDevice;
 using ZenviVel.ProArtAgentApp;
@@ -26,7 +25,6 @@ using System.Windows.Threading;
 using ZenviVel.ProArtAgentApp.AIOTDevice.APIORM;
 using Newtonsoft.Json;
 using ZenviVel.Models;
-using ZenviVel.Handler;
 
 namespace ZenviVel.ProArtAgentApp
 {
@@ -107,6 +105,8 @@ namespace ZenviVel.ProArtAgentApp
                 _taskbarIcon.ContextMenu = _menu;
                 // Either mouse button opens the tray menu.
                 _taskbarIcon.MenuActivation = PopupActivationMode.LeftOrRightClick;
+                // An icon built in code (outside any visual tree) is only put in the tray once created.
+                _taskbarIcon.ForceCreate(false);
             }
 
             // The window only hosts the tray icon and the message subscriptions, so it is hidden
@@ -219,7 +219,7 @@ namespace ZenviVel.ProArtAgentApp
                         var supportType = DisplaySupportHelper.GetCalibrationSupportType(display.ModelName);
                         // Only the two BRIVERIA support types get a cloud device. Other monitors
                         // are never linked.
-                        if (supportType == DisplaySupportHelper.DDCSupportType.BRIVERIASupport ||
+                        if (supportType == DisplaySupportHelper.DDCSupportType.BRIVERIA_PASupportDDC ||
                             supportType == DisplaySupportHelper.DDCSupportType.BRIVERIA_PANonSupportDDC)
                         {
                             _iotDevices.Add(display.SerialNumber, new IotDevice(display.ModelName, display.SerialNumber, MessageCenter, this, _logger, false) { TaskBarInterface = this });

@@ -67,42 +67,9 @@ namespace ZenviVel.ProArtScheduler
 
         private void BackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // Completion runs the rest on the UI thread. The async lambda returns at the await, so
-            // Invoke does not wait for the scheduler update, the power action or Close.
+            // Completion runs the rest on the UI thread: the power action, then Close.
             Dispatcher.Invoke(async () =>
             {
-                // A daily appointment is re-registered for tomorrow on every run, even when the
-                // reminder was cancelled or failed, so the next day's trigger keeps existing.
-                if (_currentAppointment is not null && _currentAppointment.Repeat == RepeatPolicy.Daily)
-                {
-                    string path = RegistryHelper.InstalledPath;
-                    if (string.IsNullOrEmpty(path))
-                    {
-                        // 使用執行檔所在的目錄
-                        path = AppDomain.CurrentDomain.BaseDirectory;
-                    }
-                    // The new trigger time is now plus one day, not the stored start time, so the
-                    // time of day drifts with how late this run happened.
-                    var isSuccess = await TaskSchedulerHelper.Instance.AddModifyAppointment(path, _currentAppointment, DateTimeOffset.Now.AddDays(1));
-                    if (!isSuccess)
-                    {
-                        _logger.LogError("Upsert appointment failed.\n{Appointment}", JsonConvert.SerializeObject(_currentAppointment, Formatting.Indented));
-                        MessageDialog dialog = new MessageDialog(false)
-                        {
-                            Title = Resource.string_error,
-                            Message = "Can't update task scheduler. Please try again.",
-                            ButtonType = MessageBoxButton.OK,
-                            PositiveText = Resource.string_ok,
-                            Owner = this
-                        };
-                        dialog.ShowDialog();
-                    }
-                    else
-                    {
-                        _logger.LogInformation("Upsert appointment success.\n{Appointment}", JsonConvert.SerializeObject(_currentAppointment, Formatting.Indented));
-                    }
-                }
-
                 // Result is set only on the last-reminder path after an appointment with a start
                 // date is found. Plain reminders and the early returns leave it null, so no power
                 // action follows.

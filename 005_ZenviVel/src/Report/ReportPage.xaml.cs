@@ -78,8 +78,8 @@ namespace ZenviVel.Report
                     DrawDICOMCurve();
                     UpdateSummary();
                     break;
-                case EOTF.BT_1886:
-                case EOTF.HDR10:
+                case EOTF.PQ:
+                case EOTF.HLG:
                     DrawEOTFCurve();
 
                     DrawGrayscaleTracking();
@@ -363,10 +363,10 @@ namespace ZenviVel.Report
             // plain gamma case shows the target and the averaged measured gamma.
             switch (this.mCalibrationResult.ColorTarget.EOTF)
             {
-                case EOTF.BT_1886:
-                case EOTF.HDR10:
-                case EOTF.TVGamma:
-                case EOTF.MovieGamma:
+                case EOTF.PQ:
+                case EOTF.HLG:
+                case EOTF.sRGB:
+                case EOTF.DICOM:
                     TextBlock_TargetEOTF.Text = mCalibrationResult.ColorTarget.EOTF.ToString();
                     break;
                 default:

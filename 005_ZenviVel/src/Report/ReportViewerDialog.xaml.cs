@@ -9,6 +9,7 @@ using ZenviVel.Language;
 using ZenviVel.MessageBroker;
 using ZenviVel.Models;
 using ZenviVel.Utilities;
+using PelneZaHelper;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Management;
 using System.Runtime.InteropServices;
 using System.Text;
+using ZenviVel.Logger;
 
 namespace ZenviVel.UsbManager
 {

@@ -10,6 +10,8 @@ using DateType = PelneZaContracts.DataType;
 
 namespace ZenviVel.Utilities;
 
+using PelneZaHelper = ZenviVel.PelneZa.PelneZaHelper;
+
 public class TaskSchedulerHelper
 {
     private static readonly Lazy<TaskSchedulerHelper> lazy = new Lazy<TaskSchedulerHelper>(() => new TaskSchedulerHelper());
@@ -118,11 +120,7 @@ public class TaskSchedulerHelper
                     AddSingleReminder(appointment, triggerDate, t.Definition.Triggers);
                     break;
 
-                case DateType.RepeatPolicy.None:
-                    AddSingleReminder(appointment, appointment.StartDate.Value.LocalDateTime, t.Definition.Triggers);
-                    break;
-
-                case DateType.RepeatPolicy.Weekly:
+                case DateType.RepeatPolicy.Week:
                     AddWeeklyReminder(appointment, t.Definition.Triggers);
                     break;
 

@@ -1,4 +1,3 @@
-using Hardcodet.Wpf.TaskbarNotification.Interop;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
@@ -7,10 +6,8 @@ using ZenviVel.Appointment;
 using ZenviVel.CustomComponent;
 using ZenviVel.Dialogs;
 using ZenviVel.Extensions;
-using ZenviVel.Extentions;
 using ZenviVel.Language;
 using ZenviVel.LiveUpdate;
-using ZenviVel.Locator;
 using ZenviVel.Logger;
 using ZenviVel.MessageBroker;
 using ZenviVel.Models;
@@ -19,7 +16,6 @@ using ZenviVel.ZenviVelApp.Pages;
 using ZenviVel.PelneZa;
 using ZenviVel.UserCenter;
 using ZenviVel.Utilities;
-using SkiaSharp;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -41,6 +37,8 @@ using Rectangle = System.Windows.Shapes.Rectangle;
 
 namespace ZenviVel.ZenviVelApp
 {
+    using PelneZaHelper = ZenviVel.PelneZa.PelneZaHelper;
+
     /// <summary>
     /// MainWindow.xaml 的互動邏輯
     /// </summary>
@@ -230,7 +228,7 @@ namespace ZenviVel.ZenviVelApp
                 {
                     if (!string.IsNullOrEmpty(_loginUser.CustId))
                     {
-                        var isCNRegion = await CNRegionCheck.IsCNRegion();
+                        var isCNRegion = await GeoLocationChecker.CheckIsLocatedCN(_logger);
                         // A region mismatch is logged only. The stored region is still used for
                         // the ticket check.
                         if (AppConfigHelper.AccountRegion == AccountRegion.Global && isCNRegion || AppConfigHelper.AccountRegion == AccountRegion.CN && !isCNRegion)
@@ -693,7 +691,7 @@ namespace ZenviVel.ZenviVelApp
                 }
 
                 // Sensor correlation is only enabled for models that report an embedded sensor.
-                if (DisplaySupportHelper.GetEmbeddedSensorSupport(currentDisplay.ModelName) != SensorModel.NonSupport)
+                if (DisplaySupportHelper.GetEmbeddedSensorSupport(currentDisplay.ModelName) != DisplaySupportHelper.EmbeddedSensorPosition.NotSupport)
                 {
                     ColorCorrelationRadioButton.IsEnabled = true;
                 }

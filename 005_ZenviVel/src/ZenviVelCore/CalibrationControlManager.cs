@@ -2,7 +2,6 @@ using ZenviVel.Calibrator;
 using ZenviVel.CalibrationTarget;
 using ZenviVel.Models;
 using ZenviVel.MessageBroker;
-using ZenviVel.Service.Calibration;
 using ZenviVel.Utilities;
 using ZenviVel.DataType;
 using System;
@@ -54,7 +53,7 @@ namespace ZenviVel.ZenviVelCore
             }
         }
 
-        public IValtaTroMessageCenter MessageCenter { get; private set; }
+        public IProArtMessageCenter MessageCenter { get; private set; }
 
         private bool _isCalibration = false;
         public CalibrationPreConfigHelper PreConfigHelper { get; set; } = null;
@@ -159,7 +158,7 @@ namespace ZenviVel.ZenviVelCore
         private static string _mutexStackTrace = null;
         private static readonly object _trackingLock = new object();
 
-        public CalibrationControlManager(IValtaTroMessageCenter messageCenter)
+        public CalibrationControlManager(IProArtMessageCenter messageCenter)
         {
             MessageCenter = messageCenter;
             // Named mutex is shared across every process on the machine, so only one manager

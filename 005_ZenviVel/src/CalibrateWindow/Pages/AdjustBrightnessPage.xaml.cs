@@ -1,5 +1,4 @@
 using System;
-using System.CommandLine;
 using System.ComponentModel;
 using System.Threading;
 using System.Windows;

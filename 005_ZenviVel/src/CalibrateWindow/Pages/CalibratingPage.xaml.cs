@@ -82,7 +82,7 @@ public partial class CalibratingPage : Page
             SetSensorPatternPosition = setSensorPatternPosition
         };
         // Dims the rest of the screen during calibration so it does not affect the measurement.
-        _calibrationWindow.MessageCenter.Publish(this, new DialogFilterMessage(true, Resource.string_calibrating,dimScreen:true));
+        _calibrationWindow.MessageCenter.Publish(this, new DialogFilterMessage(true, Resource.string_calibrating, isShowLoading: true));
 
         if (calibrationData.CalibratorParameter.InstrumentType is EmbeddedConfig)
         {

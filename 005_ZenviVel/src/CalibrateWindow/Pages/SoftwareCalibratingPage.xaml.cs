@@ -8,6 +8,7 @@ using ZenviVel.Plugin;
 using ZenviVel.ZenviVelCore;
 using ZenviVel.Report;
 using ZenviVel.Utilities;
+using PelneZaHelper;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -119,11 +119,10 @@ namespace ZenviVel.ZenviVelApp.Pages
                     InstrumentType = config,
                     Profile = null
                 };
-                // Profiles are only queried from the sensor for models with no DDC support or with
-                // BRIVERIA_PANonSupportDDC; every other model gets a fixed list without
-                // connecting.
+                // Profiles are only queried from the sensor for the two PA support types; every
+                // other model gets a fixed list without connecting.
                 var SupportType = DisplaySupportHelper.GetCalibrationSupportType(appointmentFlowData.AppointmentData.ModelName);
-                if (SupportType == DisplaySupportHelper.DDCSupportType.None || SupportType == DisplaySupportHelper.DDCSupportType.BRIVERIA_PANonSupportDDC)
+                if (SupportType == DisplaySupportHelper.DDCSupportType.BRIVERIA_PASupportDDC || SupportType == DisplaySupportHelper.DDCSupportType.BRIVERIA_PANonSupportDDC)
                 {
                     // A failed connect falls through to the fixed "Auto" or "Default" entry, so
                     // the profile list is never left empty after a connect attempt on these
@@ -161,7 +160,7 @@ namespace ZenviVel.ZenviVelApp.Pages
                     }
                     else
                     {
-                        // External sensors on DDC-capable models are reported as failed, which
+                        // External sensors on the other models are reported as failed, which
                         // shows the failure notice, and the profile list stays empty when the
                         // sensor supports auto profiles.
                         result.IsUpdateSuccess = false;
@@ -191,7 +190,7 @@ namespace ZenviVel.ZenviVelApp.Pages
             }
             // The fallback choice is stored only for models with an embedded sensor; for other
             // models the earlier value in the appointment data is kept.
-            if (DisplaySupportHelper.GetEmbeddedSensorSupport(appointmentFlowData.AppointmentData.ModelName) != Calibrator.EmbeddedSensorFlag.None)
+            if (DisplaySupportHelper.GetEmbeddedSensorSupport(appointmentFlowData.AppointmentData.ModelName) != DisplaySupportHelper.EmbeddedSensorPosition.NotSupport)
             {
                 appointmentFlowData.AppointmentData.UseEmbeddedCalibratorBackup = ReplaceCalibratorCheckBox.IsChecked.GetValueOrDefault();
             }
@@ -223,12 +222,12 @@ namespace ZenviVel.ZenviVelApp.Pages
         private void UpdateCalibratorList()
         {
             CalibratorList.Clear();
-            if (DisplaySupportHelper.GetEmbeddedSensorSupport(appointmentFlowData.AppointmentData.ModelName) != Calibrator.EmbeddedSensorFlag.None)
+            if (DisplaySupportHelper.GetEmbeddedSensorSupport(appointmentFlowData.AppointmentData.ModelName) != DisplaySupportHelper.EmbeddedSensorPosition.NotSupport)
             {
                 ReplaceCalibratorCheckBox.Visibility = Visibility.Visible;
                 // Without a reported embedded sensor the fixed flag value 8 is used, so a model
                 // that supports an embedded sensor always lists one.
-                if (appointmentFlowData.SupportedEmbeddedSensor != (int)EmbeddedSensorFlag.None)
+                if (appointmentFlowData.SupportedEmbeddedSensor != 0)
                 {
                     CalibratorList.Add(new EmbeddedConfig(appointmentFlowData.SupportedEmbeddedSensor));
                 }
@@ -278,7 +277,7 @@ namespace ZenviVel.ZenviVelApp.Pages
             {
                 FindProfileButton.IsEnabled = false;
             }
-            if (DisplaySupportHelper.GetEmbeddedSensorSupport(appointmentFlowData.AppointmentData.ModelName) != Calibrator.EmbeddedSensorFlag.None)
+            if (DisplaySupportHelper.GetEmbeddedSensorSupport(appointmentFlowData.AppointmentData.ModelName) != DisplaySupportHelper.EmbeddedSensorPosition.NotSupport)
             {
                 // The fallback option is hidden when the embedded sensor itself is chosen, since
                 // it would be its own fallback.
@@ -398,7 +397,7 @@ namespace ZenviVel.ZenviVelApp.Pages
             }
             switch (target.EOTF)
             {
-                case EOTF.SMPTE2084EOTF:
+                case EOTF.PQ:
                 case EOTF.HLG:
                     return compValue * calibrationSetting.HDRBrightnessSettings.Max / 100;
                 case EOTF.DICOM:

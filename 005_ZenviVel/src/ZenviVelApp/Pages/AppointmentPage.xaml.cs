@@ -15,7 +15,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using ZenviVel.UtilitiesBroker;
 using Microsoft.Extensions.Logging;
 
 namespace ZenviVel.ZenviVelApp.Pages
@@ -144,7 +143,7 @@ namespace ZenviVel.ZenviVelApp.Pages
 
         private async void DeleteLocalAppointmentButton_Click(object sender, RoutedEventArgs e)
         {
-            MessageDialog dialog = new MessageDialog(showErrorLog: false, _messageCenter)
+            MessageDialog dialog = new MessageDialog(false, _messageCenter)
             {
                 Title = ZenviVel.Language.Resource.string_warning,
                 Message = ZenviVel.Language.Resource.string_confirm_delete_appointment,
@@ -267,7 +266,7 @@ namespace ZenviVel.ZenviVelApp.Pages
 
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
-            _messageCenter.Subscribe<AIOTEventMessage>(this.AIOTMessageHandler, isMainThread: true);
+            _messageCenter.Subscribe<AIOTEventMessage>(this.AIOTMessageHandler, skipPreviousMessage: true);
         }
 
         private void Page_Unloaded(object sender, RoutedEventArgs e)

@@ -1,8 +1,6 @@
-using ZenviVel.Logger.Serilog;
 using ZenviVel.Models;
 using ZenviVel.MessageBroker;
 using ZenviVel.ZenviVelCore;
-using ZenviVel.Configuration;
 
 using System;
 using System.Collections.Generic;
@@ -10,7 +8,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using ZenviVel.UtilitiesBroker;
 using Microsoft.Extensions.Logging;
 
 namespace ZenviVel.ZenviVelApp.Pages

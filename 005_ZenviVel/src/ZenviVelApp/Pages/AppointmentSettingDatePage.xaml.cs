@@ -199,10 +199,10 @@ namespace ZenviVel.ZenviVelApp.Pages
                 case RepeatPolicy.Single:
                     this.SingleRadioButton.IsChecked = true;
                     break;
-                case RepeatPolicy.Weekly:
+                case RepeatPolicy.Week:
                     this.WeeklyRadioButton.IsChecked = true;
                     break;
-                case RepeatPolicy.Monthly:
+                case RepeatPolicy.Month:
                     this.MonthlyRadioButton.IsChecked = true;
                     break;
             }
@@ -268,7 +268,7 @@ namespace ZenviVel.ZenviVelApp.Pages
             }
             else if (WeeklyRadioButton.IsChecked ?? false)
             {
-                appointmentFlowData.AppointmentData.Repeat = RepeatPolicy.Weekly;
+                appointmentFlowData.AppointmentData.Repeat = RepeatPolicy.Week;
                 appointmentFlowData.AppointmentData.WeeklyRepeat.WeekInterval = (int)WeekIntervalComboBox.SelectedItem;
                 appointmentFlowData.AppointmentData.WeeklyRepeat.DayOfWeek = (DayOfWeek)DayOfWeekComboBox.SelectedValue;
             }
@@ -278,7 +278,7 @@ namespace ZenviVel.ZenviVelApp.Pages
                 // written.
                 if (DayOfMonthComboBox.SelectedItem is Utilities.MonthDateHelper.MonthDayModel model)
                 {
-                    appointmentFlowData.AppointmentData.Repeat = RepeatPolicy.Monthly;
+                    appointmentFlowData.AppointmentData.Repeat = RepeatPolicy.Month;
                     appointmentFlowData.AppointmentData.MonthlyRepeat.MonthInterval = (int)MonthIntervalComboBox.SelectedItem;
                     appointmentFlowData.AppointmentData.MonthlyRepeat.Day = model.Day;
                     // The postpone option is saved only for monthly repeats.

@@ -195,8 +195,8 @@ namespace ZenviVel.ZenviVelApp.Pages
                         if (!AppConfigHelper.PrivacyPolicyAgreement)
                         {
                             _messageCenter.Publish(
-                                sender: this,
-                                message: new ZenviVelPageMessage
+                                source: this,
+                                payload: new ZenviVelPageMessage
                                 {
                                     SetPage = ZenviVelPageMessage.PageIndex.ColorCalibration
                                 });
@@ -219,8 +219,8 @@ namespace ZenviVel.ZenviVelApp.Pages
                         // A cancelled or declined privacy dialog also goes back to the colour
                         // calibration page.
                         _messageCenter.Publish(
-                                sender: this,
-                                message: new ZenviVelPageMessage
+                                source: this,
+                                payload: new ZenviVelPageMessage
                                 {
                                     SetPage = ZenviVelPageMessage.PageIndex.ColorCalibration
                                 });

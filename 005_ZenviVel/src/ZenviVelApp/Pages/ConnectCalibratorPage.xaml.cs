@@ -12,12 +12,9 @@ using ZenviVel.Utilities;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
-using static ZenviVel.Calibrator.Sensor.CalibrationSensorFactory;
-using ZenviVel.Help;
 using Application = System.Windows.Application;
 using System.ComponentModel;
 using Microsoft.Extensions.Logging;
-using WebDisplay;
 using System.Collections.ObjectModel;
 using ZenviVel.DataType;
 using System.Security.Cryptography;
@@ -264,7 +261,7 @@ namespace ZenviVel.ZenviVelApp.Pages
 
             var embeddedType = calibrationData.SupportedEmbeddedSensor;
 
-            if (embeddedType != SensorType.None)
+            if (embeddedType != 0)
             {
                 CalibraorList.Add(new EmbeddedConfig(embeddedType));
             }
@@ -518,10 +515,9 @@ namespace ZenviVel.ZenviVelApp.Pages
             }
             switch (target.EOTF)
             {
-                // Gamma 2.4 and 2.2 targets scale against the HDR brightness range, not the SDR
-                // range.
-                case EOTF.Gamma24:
-                case EOTF.Gamma22:
+                // PQ and HLG targets scale against the HDR brightness range, not the SDR range.
+                case EOTF.PQ:
+                case EOTF.HLG:
                     return BrightnessUI * settings.HDRBrightnessSettings.Max / 100d;
                 case EOTF.DICOM:
                     return BrightnessUI * settings.DICOMBrightnessSettings.Max / 100d;

@@ -1,9 +1,6 @@
 using ZenviVel.CalibrationTarget;
-using ZenviVel.CalibrationTarget.Pages;
-using ZenviVel.CalibrationTarget.Pages.Dialogs;
 using ZenviVel.MessageBroker;
 using ZenviVel.ZenviVelCore;
-using ZenviVel.Types;
 using ZenviVel.Utilities;
 using System.Windows;
 using System.Windows.Controls;

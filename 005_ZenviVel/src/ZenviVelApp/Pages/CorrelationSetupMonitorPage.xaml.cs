@@ -1,7 +1,5 @@
 using DotNetMonitorInfoCLR;
 using Microsoft.Extensions.Logging;
-using ZenviVel.ZenviVelApp.Messages;
-using ZenviVel.ZenviVelApp.SettingPrefs;
 using ZenviVel.ZenviVelCore;
 using ZenviVel.MessageBroker;
 using ZenviVel.CalibrationTarget;
@@ -10,8 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Navigation;
-using static ZenviVel.ZenviVelApp.Messages.MonitorMessage;
-using ZenviVel.ZenviVel;
 using ZenviVel.Models;
 using ZenviVel.Dialogs;
 using ZenviVel.Language;

@@ -1,7 +1,5 @@
 using Microsoft.Extensions.Logging;
 using ZenviVel.CalibrationTarget;
-using ZenviVel.ZenviVelApp.Messages;
-using ZenviVel.ZenviVelApp.SettingPrefs;
 using ZenviVel.ViewModel;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -15,7 +13,6 @@ using ZenviVel.Language;
 using ZenviVel.Models;
 using ZenviVel.MessageBroker;
 using ZenviVel.Dialogs;
-using static ZenviVel.ZenviVelApp.Messages.MonitorMessage;
 
 namespace ZenviVel.ZenviVelApp.Pages
 {
@@ -60,8 +57,8 @@ namespace ZenviVel.ZenviVelApp.Pages
         {
             this.CustomizedTargetList.Clear();
 
-            // AIO and Monitor support types list only CMS targets. Every other type lists only
-            // software-calibration targets, so each target shows under one kind of display.
+            // The two PA support types list only hardware-calibration targets. Every other type lists
+            // only software-calibration targets, so each target shows under one kind of display.
             DisplaySupportHelper.DDCSupportType ddcSupport = DisplaySupportHelper.GetCalibrationSupportType(_modelName);
 
             DisplayConfigSetting? displayConfigSetting = DisplayConfigSetting.GetMonitorSetting(_modelName, _serialNumber);
@@ -72,9 +69,9 @@ namespace ZenviVel.ZenviVelApp.Pages
             {
                 switch (ddcSupport)
                 {
-                    case DisplaySupportHelper.DDCSupportType.AIO:
-                    case DisplaySupportHelper.DDCSupportType.Monitor:
-                        if (target.TargetType != CalibrationTargetType.CMSCalibration)
+                    case DisplaySupportHelper.DDCSupportType.BRIVERIA_PASupportDDC:
+                    case DisplaySupportHelper.DDCSupportType.BRIVERIA_PANonSupportDDC:
+                        if (target.TargetType != CalibrationTargetType.HardwareCalibration)
                             continue;
                         break;
                     default:

@@ -267,14 +267,14 @@ namespace ZenviVel.ZenviVelApp.Pages
 
             // The overlay is only hidden on success; if the viewer throws, the error dialog is
             // shown and the overlay stays.
-            mainWindow.ShowCalibratingFilter(true);
+            mainWindow.ShowCalibratingFilter(true, string.Empty);
             try
             {
                 var historyReportViewer = new ReportViewerDialog(historyViewModel.History, logger);
                 historyReportViewer.Owner = Window.GetWindow(this);
                 historyReportViewer.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 historyReportViewer.ShowDialog();
-                mainWindow.ShowCalibratingFilter(false);
+                mainWindow.ShowCalibratingFilter(false, string.Empty);
             }
             catch (Exception ex)
             {
@@ -323,7 +323,7 @@ namespace ZenviVel.ZenviVelApp.Pages
                 NegativeText = ZenviVel.Language.Resource.string_cancel,
                 Owner = Window.GetWindow(this),
             };
-            mainWindow.ShowCalibratingFilter(true);
+            mainWindow.ShowCalibratingFilter(true, string.Empty);
             dialog.ShowDialog();
             if (dialog.DialogResult == true)
             {
@@ -369,7 +369,7 @@ namespace ZenviVel.ZenviVelApp.Pages
                 setting.SaveMonitorModel(logger);
                 this.Cursor = Cursors.Arrow;
             }
-            mainWindow.ShowCalibratingFilter(false);
+            mainWindow.ShowCalibratingFilter(false, string.Empty);
         }
 
         /// <summary>

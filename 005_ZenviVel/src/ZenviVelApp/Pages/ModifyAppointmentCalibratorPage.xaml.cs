@@ -137,7 +137,7 @@ namespace ZenviVel.ZenviVelApp.Pages
                 var controlType = DisplaySupportHelper.GetCalibrationSupportType(appointmentFlowData.AppointmentData.ModelName);
                 // Only these two support types query the sensor for its profile list; every other
                 // model gets a fixed result without connecting.
-                if (controlType == DisplaySupportHelper.DDCSupportType.Standard || controlType == DisplaySupportHelper.DDCSupportType.BRIVERIA_PANonSupportDDC)
+                if (controlType == DisplaySupportHelper.DDCSupportType.BRIVERIA_PASupportDDC || controlType == DisplaySupportHelper.DDCSupportType.BRIVERIA_PANonSupportDDC)
                 {
                     if (calibratorConfig.IsSupportProfiles && controlManager.CalibrationControl?.ConnectSensor(connectParameter) == true)
                     {
@@ -239,7 +239,7 @@ namespace ZenviVel.ZenviVelApp.Pages
 
             // The fallback checkbox only applies to models with an embedded sensor, and is hidden
             // when that sensor is itself the chosen calibrator.
-            if (DisplaySupportHelper.GetEmbeddedSensorSupport(appointmentFlowData.AppointmentData.ModelName) != EmbeddedSensorSupportType.None)
+            if (DisplaySupportHelper.GetEmbeddedSensorSupport(appointmentFlowData.AppointmentData.ModelName) != DisplaySupportHelper.EmbeddedSensorPosition.NotSupport)
             {
                 if (CalibratorListComboBox.SelectedItem is EmbeddedConfig)
                 {
@@ -273,7 +273,7 @@ namespace ZenviVel.ZenviVelApp.Pages
                 isInit = true;
 
                 CalibratorList.Clear();
-                if (DisplaySupportHelper.GetEmbeddedSensorSupport(appointmentFlowData.AppointmentData.ModelName) != EmbeddedSensorSupportType.None)
+                if (DisplaySupportHelper.GetEmbeddedSensorSupport(appointmentFlowData.AppointmentData.ModelName) != DisplaySupportHelper.EmbeddedSensorPosition.NotSupport)
                 {
                     ReplaceCalibratorCheckBox.Visibility = Visibility.Visible;
                     // The embedded sensor, when the model supports one, is always the first entry,

@@ -1,12 +1,9 @@
 using Microsoft.Extensions.Logging;
 using ZenviVel.Appointment;
 using ZenviVel.Calibrator;
-using ZenviVel.CalibrationParameter;
 using ZenviVel.CustomComponent;
-using ZenviVel.DataTrigger;
 using ZenviVel.Dialogs;
 using ZenviVel.Models;
-using ZenviVel.NotifyNowService;
 using ZenviVel.ZenviVelCore;
 using System.Windows;
 using System.Windows.Controls;

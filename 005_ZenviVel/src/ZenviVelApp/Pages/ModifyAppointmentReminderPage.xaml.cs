@@ -1,5 +1,4 @@
 using ZenviVel.CustomComponent;
-using ZenviVel.Debug;
 using ZenviVel.Models;
 using System.Windows;
 using System.Windows.Controls;

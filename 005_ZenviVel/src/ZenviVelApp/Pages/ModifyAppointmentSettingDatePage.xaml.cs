@@ -121,10 +121,10 @@ namespace ZenviVel.ZenviVelApp.Pages {
                 case RepeatPolicy.Single:
                     SingleRadioButton.IsChecked = true;
                     break;
-                case RepeatPolicy.Weekly:
+                case RepeatPolicy.Week:
                     WeeklyRadioButton.IsChecked = true;
                     break;
-                case RepeatPolicy.Monthly:
+                case RepeatPolicy.Month:
                     MonthlyRadioButton.IsChecked = true;
                     break;
                 default:
@@ -185,14 +185,14 @@ namespace ZenviVel.ZenviVelApp.Pages {
                     return;
                 }
             } else if (WeeklyRadioButton.IsChecked == true) {
-                appointmentFlowData.AppointmentData.Repeat = RepeatPolicy.Weekly;
+                appointmentFlowData.AppointmentData.Repeat = RepeatPolicy.Week;
                 appointmentFlowData.AppointmentData.WeeklyRepeat.WeekInterval = (int)WeekIntervalComboBox.SelectedItem;
                 appointmentFlowData.AppointmentData.WeeklyRepeat.DayOfWeek = (DayOfWeek)DayOfWeekComboBox.SelectedValue;
             } else if (MonthlyRadioButton.IsChecked == true) {
                 // If no day is selected, the monthly settings and Repeat are left unchanged, and
                 // the page still moves on.
                 if (DayOfMonthComboBox.SelectedItem is MonthDateHelper.MonthDayModel item) {
-                    appointmentFlowData.AppointmentData.Repeat = RepeatPolicy.Monthly;
+                    appointmentFlowData.AppointmentData.Repeat = RepeatPolicy.Month;
                     appointmentFlowData.AppointmentData.MonthlyRepeat.MonthInterval = (int)MonthIntervalComboBox.SelectedItem;
                     appointmentFlowData.AppointmentData.MonthlyRepeat.Day = item.Day;
                     appointmentFlowData.AppointmentData.PostoneToNextWorkingDay = PostoneCheckBox.IsChecked ?? false;

@@ -16,6 +16,8 @@ using System.Windows.Controls;
 
 namespace ZenviVel.ZenviVelApp.Pages
 {
+    using PelneZaHelper = ZenviVel.PelneZa.PelneZaHelper;
+
     /// <summary>
     /// PresetModeTargetPage.xaml 的交互逻辑
     /// </summary>

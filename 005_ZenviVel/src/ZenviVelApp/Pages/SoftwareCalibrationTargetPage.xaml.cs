@@ -20,8 +20,6 @@ using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Navigation;
 using ZenviVel.Models;
-using TaskStatus = ZenviVel.CalibrationStatus.TaskStatus;
-using StepType = ZenviVel.SoftwareCalibration.StepType;
 
 namespace ZenviVel.ZenviVelApp.Pages
 {

@@ -98,7 +98,7 @@ namespace ZenviVel.ZenviVelApp.Pages
                         Profile = null
                     };
 
-                    if (DisplaySupportHelper.GetCalibrationSupportType(calibrationData.ModelName) == DisplaySupportHelper.DDCSupportType.MULTIPLE ||
+                    if (DisplaySupportHelper.GetCalibrationSupportType(calibrationData.ModelName) == DisplaySupportHelper.DDCSupportType.BRIVERIA_PASupportDDC ||
                             DisplaySupportHelper.GetCalibrationSupportType(calibrationData.ModelName) == DisplaySupportHelper.DDCSupportType.BRIVERIA_PANonSupportDDC)
                     {
                         if (config.IsSupportProfileAuto)
@@ -233,7 +233,7 @@ namespace ZenviVel.ZenviVelApp.Pages
         {
             CalibraorList.Clear();
 
-            if (DisplaySupportHelper.GetEmbeddedSensorSupport(calibrationData.ModelName) != DisplaySupportHelper.EmbeddedSensorType.NONE)
+            if (DisplaySupportHelper.GetEmbeddedSensorSupport(calibrationData.ModelName) != DisplaySupportHelper.EmbeddedSensorPosition.NotSupport)
             {
                 CalibraorList.Add(new EmbeddedConfig(8));
             }

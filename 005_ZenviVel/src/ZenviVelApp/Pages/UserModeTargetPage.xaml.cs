@@ -22,6 +22,8 @@ using Microsoft.Extensions.Logging;
 
 namespace ZenviVel.ZenviVelApp.Pages
 {
+    using PelneZaHelper = ZenviVel.PelneZa.PelneZaHelper;
+
     /// <summary>
     /// UserModeTargetPage.xaml 的互動邏輯
     /// </summary>
@@ -880,7 +882,7 @@ namespace ZenviVel.ZenviVelApp.Pages
             // The filter message is published before navigating to the appointment flow.
             _messageCenter.Publish<DialogFilterMessage>(this, new DialogFilterMessage(true, "", true));
             // 導引到AppointmentProcedurePage
-            NavigationService.Navigate(new AppointmentProcedurePage(appoint: appointmentData, _messageCenter, _logger));
+            NavigationService.Navigate(new AppointmentProcedurePage(appointmentData: appointmentData, _messageCenter, _logger));
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using ZenviVel.CalibrateWindow;
 using ZenviVel.CalibrationTarget;
 using ZenviVel.CustomComponent;
-using ZenviVel.Helper;
 using ZenviVel.ZenviVelCore;
 using System;
 using System.Windows;

@@ -92,16 +92,16 @@ namespace ZenviVel.ProArtAgentApp.AIOTDevice.APIORM
                 switch (repeatType)
                 {
                     case 0:
-                        calibrateData.Repeat = RepeatPolicy.NoRepeat;
+                        calibrateData.Repeat = RepeatPolicy.Single;
                         break;
                     case 1:
-                        calibrateData.Repeat = RepeatPolicy.Weekly;
+                        calibrateData.Repeat = RepeatPolicy.Week;
                         // repeatPeriod is cast straight to DayOfWeek, so 0 is Sunday and 6 is
                         // Saturday.
                         calibrateData.WeeklyRepeat = new WeeklyRepeat() { DayOfWeek = (DayOfWeek)(repeatPeriod ?? 0), WeekInterval = repeatCycle ?? 1 };
                         break;
                     case 2:
-                        calibrateData.Repeat = RepeatPolicy.Monthly;
+                        calibrateData.Repeat = RepeatPolicy.Month;
                         // With no day given, the schedule falls on the 15th of each month.
                         calibrateData.MonthlyRepeat = new MonthlyRepeat() { Day = repeatPeriod ?? 15, MonthInterval = repeatCycle ?? 1 };
                         // Postponing to the next working day applies only to monthly repeats.
@@ -235,7 +235,7 @@ namespace ZenviVel.ProArtAgentApp.AIOTDevice.APIORM
                                     // e.g. 5 becomes 8. On DICOM-capable models, 8 is sent to 14
                                     // instead.
                                     int presetIndex = preset + 3;
-                                    if (presetIndex == 8 && DisplaySupportHelper.IsSupportDICOM(modelName))
+                                    if (presetIndex == 8 && DisplaySupportHelper.IsSupportDICOM_0(modelName))
                                     {
                                         presetIndex = 14;
                                     }

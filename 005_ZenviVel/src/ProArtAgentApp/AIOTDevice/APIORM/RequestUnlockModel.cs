@@ -1,5 +1,3 @@
-using ProArtAgentApp.Contract.APIModel.DataType;
-
 namespace ZenviVel.ProArtAgentApp.AIOTDevice.APIORM
 {
     /// <summary>

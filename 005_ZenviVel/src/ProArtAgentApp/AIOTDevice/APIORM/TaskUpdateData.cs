@@ -1,7 +1,4 @@
 using ZenviVel.DataType;
-using ZenviVel.ProArtAgentApp.Property;
-using ZenviVel.Utility;
-using ZenviVel.UI;
 using System.Collections.Generic;
 using System.Reflection.Emit;
 

@@ -1,0 +1,104 @@
+using Microsoft.Extensions.Logging;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+using ZenviVel.Utilities;
+
+namespace ZenviVel.UserCenter;
+
+/// <summary>
+/// Client of the account service. Each call posts JSON to the service of CurrentRegion and
+/// succeeds when the service answers with a success status.
+/// </summary>
+public class AccountHelper : IAccountHelper
+{
+    private static readonly string GlobalServiceUrl = "https://account.example/api/";
+    private static readonly string CNServiceUrl = "https://account-cn.example/api/";
+    private static readonly HttpClient _httpClient = new HttpClient();
+
+    private static readonly Lazy<AccountHelper> lazy = new Lazy<AccountHelper>(() => new AccountHelper());
+    public static AccountHelper Instance { get { return lazy.Value; } }
+
+    public AccountRegion CurrentRegion { get; set; } = AccountRegion.Global;
+
+    private AccountHelper() { }
+
+    public static string GetServiceUrl(AccountRegion region)
+    {
+        return region == AccountRegion.CN ? CNServiceUrl : GlobalServiceUrl;
+    }
+
+    /// <summary>
+    /// Signs in with email and password; returns the ticket, or an empty string on failure.
+    /// </summary>
+    public async Task<string> Login(string email, string password, ILogger logger)
+    {
+        var result = await PostAsync("login", new { email, password }, logger);
+        return (string)result?["ticket"] ?? string.Empty;
+    }
+
+    /// <summary>
+    /// Resolves the ticket to its customer and stores the customer ID, email and user name.
+    /// </summary>
+    public async Task<bool> GetCusId(string ticket, ILogger logger)
+    {
+        var result = await PostAsync("cus_id", new { ticket }, logger);
+        var cusId = (string)result?["cus_id"];
+        if (string.IsNullOrEmpty(cusId))
+            return false;
+
+        AppConfigHelper.CusID = cusId;
+        AppConfigHelper.Email = (string)result["email"];
+        AppConfigHelper.UserName = (string)result["user_name"];
+        return true;
+    }
+
+    public async Task<bool> CheckTicket(string ticket, ILogger logger)
+    {
+        return await PostAsync("check_ticket", new { ticket }, logger) != null;
+    }
+
+    public async Task<bool> EraseTicket(string ticket, ILogger logger)
+    {
+        return await PostAsync("erase_ticket", new { ticket }, logger) != null;
+    }
+
+    /// <summary>
+    /// Sends the signed-in customer's privacy agreement; once accepted it is stored locally too.
+    /// </summary>
+    public async Task<bool> SetPrivacyAgreement(bool status, ILogger logger)
+    {
+        if (await PostAsync("privacy_agreement", new { ticket = AppConfigHelper.Ticket, cus_id = AppConfigHelper.CusID, agreement = status }, logger) == null)
+            return false;
+
+        AppConfigHelper.PrivacyPolicyAgreement = status;
+        return true;
+    }
+
+    /// <summary>
+    /// Returns the answer as a JSON object (empty when the body is empty), or null when the request
+    /// fails.
+    /// </summary>
+    private async Task<JObject> PostAsync(string action, object request, ILogger logger)
+    {
+        try
+        {
+            var content = new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json");
+            using var response = await _httpClient.PostAsync(GetServiceUrl(CurrentRegion) + action, content);
+            if (!response.IsSuccessStatusCode)
+            {
+                logger.LogError("Account request {Action} failed : {StatusCode}", action, (int)response.StatusCode);
+                return null;
+            }
+            var body = await response.Content.ReadAsStringAsync();
+            return string.IsNullOrWhiteSpace(body) ? new JObject() : JObject.Parse(body);
+        }
+        catch (Exception ex)
+        {
+            logger.LogError(ex, "Account request {Action} failed", action);
+            return null;
+        }
+    }
+}
