@@ -195,14 +195,14 @@ namespace ZenviVel.Appointment
             if (Repeat == RepeatPolicy.Week)
             {
                 // Example: StartDate 1 Jan and from 20 Feb gives 50 days, 7 weeks, and with
-                // WeekInterval 4 a baseIndex1 of 1.
+                // WeekInterval 4 a baseIndex1 of 4, the last week on the interval's cadence.
                 int diffDays = (int)(baseDateTime.Date - baseDate.Date).TotalDays;
                 int weeks = diffDays / 7;
-                int baseIndex1 = weeks / WeeklyRepeat.WeekInterval;
+                int baseIndex1 = weeks / WeeklyRepeat.WeekInterval * WeeklyRepeat.WeekInterval;
 
-                // Up to eight weeks are scanned from the estimate; when the interval exceeds 8
-                // only one candidate is tried before the method falls through to null.
-                for (int i = baseIndex1; i < baseIndex1 + 8; i += WeeklyRepeat.WeekInterval)
+                // Up to eight intervals are scanned from the estimate, as the service does when it
+                // schedules the task.
+                for (int i = baseIndex1; i < baseIndex1 + 8 * WeeklyRepeat.WeekInterval; i += WeeklyRepeat.WeekInterval)
                 {
                     DateTime baseDayOfWeek = baseDate.Date.AddDays(i * 7);
                     // Moves to the target weekday in the same week as baseDayOfWeek; when that

@@ -114,6 +114,7 @@ namespace ZenviVel.CalibrateWindow
             _logger.LogInformation("Move Window To: {Left}, {Top}", Left, Top);
 
             WindowState = WindowState.Maximized;
+            MessageCenter.Subscribe<DisplayChangedMessage>(DisplayChangedUpdate);
 
             switch (_type)
             {
@@ -319,7 +320,7 @@ namespace ZenviVel.CalibrateWindow
                     default:
                         _logger.LogError((string)$"Calibration Failed. Error Code: {result}");
                         _controlManager.ReleaseResource();
-                        MessageDialog dialog = new MessageDialog(false) { Title = Resource.string_error, Message = (string)$"Calibration Failed. Error Code: {result}", ButtonType = MessageBoxButton.OK, PositiveText = Resource.string_ok };
+                        MessageDialog dialog = new MessageDialog(false) { Title = Resource.string_error, Message = (string)$"Calibration Failed. Error Code: {result}", ButtonType = MessageBoxButton.OK, PositiveText = Resource.string_ok, Owner = this };
                         dialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                         dialog.ShowDialog();
                         break;
@@ -345,6 +346,7 @@ namespace ZenviVel.CalibrateWindow
         private void Window_Closed(object sender, EventArgs e)
         {
             PowerManager.RestoreForCurrentThread();
+            MessageCenter.Unsubscribe<DisplayChangedMessage>(DisplayChangedUpdate);
             MessageCenter.Publish(this, new DialogFilterMessage(false));
         }
 

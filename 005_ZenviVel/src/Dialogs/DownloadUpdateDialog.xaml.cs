@@ -10,6 +10,7 @@ namespace ZenviVel.Dialogs
     using Microsoft.Extensions.Logging;
 
     using ZenviVel.Extensions;
+    using ZenviVel.LiveUpdate;
     using ZenviVel.Models;
     using ZenviVel.Utilities;
 
@@ -53,23 +54,34 @@ namespace ZenviVel.Dialogs
                 }
             }
 
-            try
+            // The download must match the published hash before it is unpacked, and the installer
+            // must carry the expected signature before it is started; otherwise the error is shown.
+            bool isVerified = string.Equals(FileHelper.GetSHA256(sourceZipFile, _logger), _updateViewModel.SHAHash, StringComparison.OrdinalIgnoreCase);
+            if (isVerified)
             {
-                System.IO.Compression.ZipFile.ExtractToDirectory(sourceZipFile, FileHelper.UpdateTempPath, overwriteFiles: true);
+                try
+                {
+                    System.IO.Compression.ZipFile.ExtractToDirectory(sourceZipFile, FileHelper.UpdateTempPath, overwriteFiles: true);
+                }
+                catch (Exception ex)
+                {
+                    _logger?.LogError(ex, "Extract update.zip failed");
+                    DialogResult = false;
+                    return;
+                }
+                isVerified = LiveUpdateHelper.IsAlreadySigned(FileHelper.UpdateTempPath + _installer, _logger);
             }
-            catch (Exception ex)
+
+            if (isVerified)
             {
-                _logger?.LogError(ex, "Extract update.zip failed");
-                DialogResult = false;
+                System.Diagnostics.Process p = new System.Diagnostics.Process();
+                p.StartInfo.FileName = FileHelper.UpdateTempPath + _installer;
+                p.StartInfo.WorkingDirectory = FileHelper.UpdateTempPath;
+                p.Start();
+                Application.Current.Shutdown();
                 return;
             }
-
-
-            System.Diagnostics.Process p = new System.Diagnostics.Process();
-            p.StartInfo.FileName = FileHelper.UpdateTempPath + _installer;
-            p.StartInfo.WorkingDirectory = FileHelper.UpdateTempPath;
-            p.Start();
-            Application.Current.Shutdown();
+            _logger?.LogError("Update package failed the hash or signature check");
 
             MessageDialog dialog = new MessageDialog
             {

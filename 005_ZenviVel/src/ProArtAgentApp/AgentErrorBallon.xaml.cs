@@ -28,8 +28,8 @@ namespace ZenviVel.ProArtAgentApp
         /// <summary>
         /// Title defaults to the literal "Title" until a caller sets it. Message defaults to empty.
         /// </summary>
-        private static readonly DependencyProperty TitleProperty = DependencyProperty.Register("TitleProperty", typeof(string), typeof(AgentErrorBallon), new PropertyMetadata("Title"));
-        private static readonly DependencyProperty MessageProperty = DependencyProperty.Register("MessageProperty", typeof(string), typeof(AgentErrorBallon), new PropertyMetadata(""));
+        private static readonly DependencyProperty TitleProperty = DependencyProperty.Register("Title", typeof(string), typeof(AgentErrorBallon), new PropertyMetadata("Title"));
+        private static readonly DependencyProperty MessageProperty = DependencyProperty.Register("Message", typeof(string), typeof(AgentErrorBallon), new PropertyMetadata(""));
 
         public string Title
         {

@@ -62,7 +62,6 @@ namespace ZenviVel.ProArtScheduler
 
             _backgroundWorker.DoWork += BackgroundWorker_DoWork;
             _backgroundWorker.RunWorkerCompleted += BackgroundWorker_RunWorkerCompleted;
-            _backgroundWorker.RunWorkerAsync();
         }
 
         private void BackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -109,7 +108,7 @@ namespace ZenviVel.ProArtScheduler
                 if (_isLastReminder)
                 {
                     // With no appointment or no start date, e.Result stays null, so completion
-                    // does only the daily re-registration and closes.
+                    // only closes.
                     if (_currentAppointment == null) return;
                     if (!_currentAppointment.StartDate.HasValue) return;
                     var triggerTime = DateTimeOffset.UtcNow;
@@ -361,9 +360,10 @@ namespace ZenviVel.ProArtScheduler
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            // The subscription exists only between Loaded and Unloaded. The window is hidden right
-            // after work starts, so updates depend on the window having loaded.
-            MessageCenter.Subscribe<DisplayChangedMessage>(DisplayChangedUpdate);
+            // The subscription exists only between Loaded and Unloaded. It replays the last display
+            // list at once, so the work, started only after it, finds the connected displays.
+            MessageCenter.Subscribe<DisplayChangedMessage>(DisplayChangedUpdate, false);
+            _backgroundWorker.RunWorkerAsync();
         }
 
         private void Window_Closed(object? sender, EventArgs e)

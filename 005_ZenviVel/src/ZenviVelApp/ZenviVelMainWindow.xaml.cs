@@ -290,7 +290,7 @@ namespace ZenviVel.ZenviVelApp
         {
             Dispatcher.Invoke(() =>
             {
-                ShowToaster(message.Message.Messsage, (uint)message.Message.DisplayTime.Milliseconds);
+                ShowToaster(message.Message.Messsage, (uint)message.Message.DisplayTime.TotalMilliseconds);
             });
         }
 
@@ -901,14 +901,14 @@ namespace ZenviVel.ZenviVelApp
         }
 
         /// <summary>
-        /// This method tries to select the display with the given serial. If none matches and
-        /// nothing is selected yet, the first display is selected. If none matches and a display is
-        /// already selected, or the list is empty, it lands on colour calibration and ignores the
-        /// requested page.
+        /// This method tries to select the display with the given serial; an empty serial (the tray
+        /// menu) means the display already selected. If none matches and nothing is selected yet,
+        /// the first display is selected. If none matches and a display is already selected, or
+        /// the list is empty, it lands on colour calibration and ignores the requested page.
         /// </summary>
         public void HandleRequestPage(string serialNumber, ZenviVelPageMessage.PageIndex pageIndex)
         {
-            bool found = false;
+            bool found = string.IsNullOrEmpty(serialNumber) && DisplayListComboBox.SelectedIndex >= 0;
             if (!string.IsNullOrEmpty(serialNumber))
             {
                 foreach (var display in _displayLists)

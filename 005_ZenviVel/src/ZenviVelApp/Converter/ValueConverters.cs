@@ -122,6 +122,22 @@ namespace ZenviVel.ZenviVelApp.Converter
 
 
     }
+    /// <summary>
+    /// Shows a calibrator list entry by its name; the configs expose the name only through
+    /// GetCalibratorName().
+    /// </summary>
+    public class CalibratorNameConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return (value as Calibrator.ICalibratorConfig)?.GetCalibratorName();
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
     public class InverseBoolConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)

@@ -11,7 +11,7 @@ namespace ZenviVel.ZenviVelApp.Pages
         private AppointmentFlowData appointmentFlowData;
         private Microsoft.Extensions.Logging.ILogger _logger;
         /// <summary>
-        /// Binds to AppointmentData itself, so the reminder choice is read from and written to the
+        /// Binds to AppointmentData itself, so the warm-up choice is read from and written to the
         /// shared appointment.
         /// </summary>
         public AppointmentWarmupPage(int currentStep, AppointmentFlowData appointmentFlowData, Microsoft.Extensions.Logging.ILogger logger)

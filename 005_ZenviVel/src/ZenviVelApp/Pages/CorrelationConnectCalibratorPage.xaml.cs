@@ -277,6 +277,8 @@ namespace ZenviVel.ZenviVelApp.Pages
                 if(!item.IsNeedZeroCalibration)
                     this.CalibraorList.Add(item);
             }
+            // Instruments without a config of their own are correlated from uploaded CSV data.
+            this.CalibraorList.Add(new OtherCalibratorConfig());
 
             // The last used calibrator is matched by name first; if none matches, the first entry
             // is selected.

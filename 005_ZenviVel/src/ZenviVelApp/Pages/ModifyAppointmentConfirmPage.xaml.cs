@@ -40,8 +40,8 @@ namespace ZenviVel.ZenviVelApp.Pages
         }
 
         /// <summary>
-        /// With no back history, returns to the calibration target page; this needs the host window
-        /// to be ZenviVelMainWindow, or the cast yields null and throws.
+        /// With no back history, closes the hosting ModifyAppointmentDialog without saving, the
+        /// counterpart of Complete.
         /// </summary>
         private void BackButton_Click(object sender, RoutedEventArgs e)
         {
@@ -50,7 +50,7 @@ namespace ZenviVel.ZenviVelApp.Pages
                 this.NavigationService.GoBack();
             }
             else
-                (Window.GetWindow(this) as ZenviVelMainWindow).GoToCalibrationTargetPage();
+                Window.GetWindow(this).DialogResult = false;
 
         }
     }

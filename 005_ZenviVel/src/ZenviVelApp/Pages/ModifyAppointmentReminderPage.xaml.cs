@@ -38,8 +38,7 @@ namespace ZenviVel.ZenviVelApp.Pages
         }
 
         /// <summary>
-        /// The fallback cast to ZenviVelMainWindow throws if another window hosts this
-        /// page and there is no back history.
+        /// With no back history, the hosting ModifyAppointmentDialog is closed without saving.
         /// </summary>
         private void BackButton_Click(object sender, RoutedEventArgs e)
         {
@@ -48,7 +47,7 @@ namespace ZenviVel.ZenviVelApp.Pages
                 this.NavigationService.GoBack();
             }
             else
-                (Window.GetWindow(this) as ZenviVelMainWindow).GoToCalibrationTargetPage();
+                Window.GetWindow(this).DialogResult = false;
         }
     }
 }

@@ -150,7 +150,7 @@ namespace ZenviVel.ZenviVelApp.Pages {
             if (NavigationService.CanGoBack) {
                 NavigationService.GoBack();
             } else {
-                (Window.GetWindow(this) as ZenviVelMainWindow).GoToCalibrationTargetPage();
+                Window.GetWindow(this).DialogResult = false;
             }
         }
 

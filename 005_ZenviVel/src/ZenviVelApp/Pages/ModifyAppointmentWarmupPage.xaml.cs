@@ -29,14 +29,14 @@ namespace ZenviVel.ZenviVelApp.Pages {
         }
 
         /// <summary>
-        /// When there is no back history, as when the page is reached directly, it falls back to
-        /// the main window's calibration target page.
+        /// When there is no back history, as when the page is reached directly, it closes the
+        /// hosting ModifyAppointmentDialog without saving.
         /// </summary>
         private void BackButton_Click(object sender, RoutedEventArgs e) {
             if (NavigationService.CanGoBack) {
                 NavigationService.GoBack();
             } else {
-                (Window.GetWindow(this) as ZenviVelMainWindow).GoToCalibrationTargetPage();
+                Window.GetWindow(this).DialogResult = false;
             }
         }
     }

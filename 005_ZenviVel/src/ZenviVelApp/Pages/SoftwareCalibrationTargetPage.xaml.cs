@@ -290,12 +290,9 @@ namespace ZenviVel.ZenviVelApp.Pages
         {
             ProArtSlider? selectBar = sender as ProArtSlider;
 
-            if (selectBar == null)
-                return;
-
             // Near the top end the slider snaps to the last or second-to-last tick. Example with
             // ticks ...,400,600: half is 500, so 520 snaps to 600 and 450 snaps to 400.
-            if(selectBar.ShowEndText)
+            if(selectBar?.ShowEndText == true)
             {
                 var maxValue = selectBar.Ticks[selectBar.Ticks.Count - 1];
                 var nextMaxValue = selectBar.Ticks[selectBar.Ticks.Count - 2];
