@@ -111,19 +111,12 @@ public static class Program
                 continue;
             }
 
-            var request = new AdvancedColorRequest
-            {
-                AdapterIdLowPart = paths[i].targetInfo.adapterId.LowPart,
-                AdapterIdHighPart = paths[i].targetInfo.adapterId.HighPart,
-                TargetId = paths[i].targetInfo.id,
-                EnableAdvancedColor = enable,
-            };
             var packet = new DISPLAYCONFIG_SET_ADVANCED_COLOR_STATE();
             packet.header.type = DISPLAYCONFIG_DEVICE_INFO_SET_ADVANCED_COLOR_STATE;
             packet.header.size = (uint)Marshal.SizeOf<DISPLAYCONFIG_SET_ADVANCED_COLOR_STATE>();
-            packet.header.adapterId = new WcsHelper.LUID { LowPart = request.AdapterIdLowPart, HighPart = request.AdapterIdHighPart };
-            packet.header.id = request.TargetId;
-            packet.enableAdvancedColor = request.EnableAdvancedColor ? 1u : 0u;
+            packet.header.adapterId = paths[i].targetInfo.adapterId;
+            packet.header.id = paths[i].targetInfo.id;
+            packet.enableAdvancedColor = enable ? 1u : 0u;
             return DisplayConfigSetDeviceInfo(ref packet) == 0;
         }
         return false;

@@ -8,18 +8,15 @@ namespace H.Pipes;
 
 public sealed class PipeClient<T> : IPipeConnection<T>, IAsyncDisposable
 {
+    private static readonly TimeSpan ReconnectionInterval = TimeSpan.FromMilliseconds(100);
     private readonly string pipeName;
-    private readonly string serverName;
-    private readonly TimeSpan reconnectionInterval;
     private readonly IFormatter formatter;
     private PipeConnection<T>? connection;
     private bool isDisconnecting;
 
-    public PipeClient(string pipeName, string serverName = ".", TimeSpan? reconnectionInterval = null, IFormatter? formatter = null)
+    public PipeClient(string pipeName, IFormatter? formatter = null)
     {
         this.pipeName = pipeName;
-        this.serverName = serverName;
-        this.reconnectionInterval = reconnectionInterval ?? TimeSpan.FromMilliseconds(100);
         this.formatter = formatter ?? new NewtonsoftJsonFormatter();
     }
 
@@ -47,7 +44,7 @@ public sealed class PipeClient<T> : IPipeConnection<T>, IAsyncDisposable
         IsConnecting = true;
         try
         {
-            var stream = new NamedPipeClientStream(serverName, pipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
+            var stream = new NamedPipeClientStream(".", pipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
             try
             {
                 await stream.ConnectAsync(cancellationToken);
@@ -76,7 +73,7 @@ public sealed class PipeClient<T> : IPipeConnection<T>, IAsyncDisposable
         Disconnected?.Invoke(this, e);
         while (AutoReconnect && !isDisconnecting && !IsConnected)
         {
-            await Task.Delay(reconnectionInterval);
+            await Task.Delay(ReconnectionInterval);
             try
             {
                 if (!isDisconnecting && !IsConnecting && !IsConnected)

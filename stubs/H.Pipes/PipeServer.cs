@@ -34,7 +34,7 @@ public sealed class PipeServer<T> : IAsyncDisposable
 
     /// <summary>
     /// Opens the first listening stream, then keeps accepting clients in the background until
-    /// StopAsync.
+    /// DisposeAsync.
     /// </summary>
     public Task StartAsync(CancellationToken cancellationToken = default)
     {
@@ -71,11 +71,12 @@ public sealed class PipeServer<T> : IAsyncDisposable
         return Task.CompletedTask;
     }
 
-    public Task StopAsync(CancellationToken cancellationToken = default)
+    /// <summary>
+    /// Stops accepting clients; connections already made stay open.
+    /// </summary>
+    public ValueTask DisposeAsync()
     {
         listening?.Cancel();
-        return Task.CompletedTask;
+        return ValueTask.CompletedTask;
     }
-
-    public async ValueTask DisposeAsync() => await StopAsync();
 }

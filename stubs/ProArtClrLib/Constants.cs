@@ -1,4 +1,4 @@
-// Stand-in for ProArtClrLib.Constants of the native ProArt library: the monitor model names.
+// Stand-in for ProArtClrLib.Constants of the native monitor library: the monitor model names.
 // They are upper case because DisplaySupportHelper upper-cases the reported name before it
 // compares, and const because they are switch case labels.
 namespace ProArtClrLib;

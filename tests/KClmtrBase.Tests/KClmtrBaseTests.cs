@@ -49,6 +49,7 @@ namespace KClmtrBase.Tests
 			using wMeasurement c = wMeasurement.fromXYZ(48.0, 42.0, 20.0);
 			foreach (wMeasurement m in new[]
 			{
+				wMeasurement.fromxyY(c.CIE1931_x, c.CIE1931_y, c.BigY),
 				wMeasurement.fromuvprimeY(c.CIE1974_u, c.CIE1974_v, c.BigY),
 				wMeasurement.fromTempduvY(c.ColorTemputure_K, c.ColorTemputure_duv, c.BigY),
 				wMeasurement.fromnmduvY(c.Wavelength_nm, c.Wavelength_duv, c.BigY),
@@ -87,13 +88,6 @@ namespace KClmtrBase.Tests
 			bp matrix = new bp { Row = 3, Column = 4 };
 			using gt g = new gt(&matrix);
 			Assert.Equal((3, 4), (g.Row, g.Column));
-		}
-
-		[Fact]
-		public void XyYRoundTripsThroughAMeasurement()
-		{
-			using wMeasurement m = wMeasurement.fromxyY(0.25, 0.55, 42.0);
-			Assert.Equal((0.25, 0.55, 42.0), (Math.Round(m.CIE1931_x, 12), Math.Round(m.CIE1931_y, 12), Math.Round(m.BigY, 12)));
 		}
 
 		[Fact]

@@ -46,7 +46,7 @@ namespace ZenviVel.Dialogs
             // with true.
             if (AppConfigHelper.PrivacyPolicyAgreement)
             {
-                bool result = await AccountHelper.Instance.SetPrivacyAgreement(false, this._logger);
+                bool result = await AccountHelper.Instance.PrivacyAgreentments(false, this._logger);
 
                 if (result)
                 {
@@ -137,7 +137,7 @@ namespace ZenviVel.Dialogs
                 }
                 else
                 {
-                    result = await AccountHelper.Instance.SetPrivacyAgreement(true, this._logger);
+                    result = await AccountHelper.Instance.PrivacyAgreentments(true, this._logger);
 
                     if (result)
                     {

@@ -25,9 +25,14 @@ public class AccountHelper : IAccountHelper
 
     private AccountHelper() { }
 
-    public static string GetServiceUrl(AccountRegion region)
+    /// <summary>
+    /// Posts the request as JSON to the action of the account service of the region; the product
+    /// registration and app event calls go to the same service.
+    /// </summary>
+    internal static Task<HttpResponseMessage> PostJsonAsync(AccountRegion region, string action, object request)
     {
-        return region == AccountRegion.CN ? CNServiceUrl : GlobalServiceUrl;
+        var content = new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json");
+        return _httpClient.PostAsync((region == AccountRegion.CN ? CNServiceUrl : GlobalServiceUrl) + action, content);
     }
 
     /// <summary>
@@ -42,7 +47,7 @@ public class AccountHelper : IAccountHelper
     /// <summary>
     /// Resolves the ticket to its customer and stores the customer ID, email and user name.
     /// </summary>
-    public async Task<bool> GetCusId(string ticket, ILogger logger)
+    public async Task<bool> GetUserId(string ticket, ILogger logger)
     {
         var result = await PostAsync("cus_id", new { ticket }, logger);
         var cusId = (string)result?["cus_id"];
@@ -68,7 +73,7 @@ public class AccountHelper : IAccountHelper
     /// <summary>
     /// Sends the signed-in customer's privacy agreement; once accepted it is stored locally too.
     /// </summary>
-    public async Task<bool> SetPrivacyAgreement(bool status, ILogger logger)
+    public async Task<bool> PrivacyAgreentments(bool status, ILogger logger)
     {
         if (await PostAsync("privacy_agreement", new { ticket = AppConfigHelper.Ticket, cus_id = AppConfigHelper.CusID, agreement = status }, logger) == null)
             return false;
@@ -85,8 +90,7 @@ public class AccountHelper : IAccountHelper
     {
         try
         {
-            var content = new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json");
-            using var response = await _httpClient.PostAsync(GetServiceUrl(CurrentRegion) + action, content);
+            using var response = await PostJsonAsync(CurrentRegion, action, request);
             if (!response.IsSuccessStatusCode)
             {
                 logger.LogError("Account request {Action} failed : {StatusCode}", action, (int)response.StatusCode);

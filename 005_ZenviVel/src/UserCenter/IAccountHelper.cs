@@ -7,9 +7,8 @@ namespace ZenviVel.UserCenter;
 /// </summary>
 public interface IAccountHelper
 {
-    AccountRegion CurrentRegion { get; set; }
-    Task<bool> GetCusId(string ticket, ILogger logger);
+    Task<bool> GetUserId(string ticket, ILogger logger);
     Task<bool> CheckTicket(string ticket, ILogger logger);
     Task<bool> EraseTicket(string ticket, ILogger logger);
-    Task<bool> SetPrivacyAgreement(bool status, ILogger logger);
+    Task<bool> PrivacyAgreentments(bool status, ILogger logger);
 }

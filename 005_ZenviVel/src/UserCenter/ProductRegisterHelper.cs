@@ -1,8 +1,6 @@
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
 using ZenviVel.Utilities;
 
@@ -13,8 +11,6 @@ namespace ZenviVel.UserCenter;
 /// </summary>
 public static class ProductRegisterHelper
 {
-    private static readonly HttpClient _httpClient = new HttpClient();
-
     /// <summary>
     /// Registers the serial number to the customer and returns the service's status code
     /// (1 success; see UserCenterPage.RegisterProductResult). A missing status reads as 0, data lost.
@@ -54,8 +50,7 @@ public static class ProductRegisterHelper
 
     private static async Task<string> PostAsync(string action, object request)
     {
-        var content = new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json");
-        using var response = await _httpClient.PostAsync(AccountHelper.GetServiceUrl(AppConfigHelper.AccountRegion) + action, content);
+        using var response = await AccountHelper.PostJsonAsync(AppConfigHelper.AccountRegion, action, request);
         response.EnsureSuccessStatusCode();
         return await response.Content.ReadAsStringAsync();
     }

@@ -1,8 +1,5 @@
-using Newtonsoft.Json;
 using Serilog;
-using System.Net.Http;
 using System.Reflection;
-using System.Text;
 using System.Threading.Tasks;
 using ZenviVel.Appointment;
 using ZenviVel.CalibrationTarget;
@@ -21,7 +18,6 @@ public class AppEventManager
     private static readonly Lazy<AppEventManager> lazy = new Lazy<AppEventManager>(() => new AppEventManager());
     public static AppEventManager Instance { get { return lazy.Value; } }
 
-    private static readonly HttpClient _httpClient = new HttpClient();
     private readonly string _appName = Assembly.GetExecutingAssembly().GetName().Name ?? string.Empty;
     private readonly string _appVersion = Assembly.GetExecutingAssembly().GetName().Version?.ToString(3) ?? string.Empty;
 
@@ -94,8 +90,7 @@ public class AppEventManager
     {
         try
         {
-            var content = new StringContent(JsonConvert.SerializeObject(appEvent), Encoding.UTF8, "application/json");
-            using var response = await _httpClient.PostAsync(AccountHelper.GetServiceUrl(AppConfigHelper.AccountRegion) + "app_event", content);
+            using var response = await AccountHelper.PostJsonAsync(AppConfigHelper.AccountRegion, "app_event", appEvent);
             if (!response.IsSuccessStatusCode)
                 Log.Logger.Warning("Send app event {Name} failed : {StatusCode}", appEvent.name, (int)response.StatusCode);
         }

@@ -43,46 +43,40 @@ namespace KClmtrBase.KClmtrWrapper
 	{
 		// Each conversion builds the native measurement read against the given spec, and the
 		// wrapper keeps its own copy of it.
-		public static unsafe wMeasurement fromXYZ(double X, double Y, double Z, wGamutSpec gs)
+		private static unsafe wMeasurement Wrap(Measurement m, wGamutSpec gs)
 		{
-			Measurement m = Module1.FromXYZ(X, Y, Z, gs.Native);
 			GC.KeepAlive(gs);
 			return new wMeasurement(&m);
+		}
+
+		public static unsafe wMeasurement fromXYZ(double X, double Y, double Z, wGamutSpec gs)
+		{
+			return Wrap(Module1.FromXYZ(X, Y, Z, gs.Native), gs);
 		}
 
 		public static unsafe wMeasurement fromxyY(double x, double y, double Y, wGamutSpec gs)
 		{
-			Measurement m = Module1.FromxyY(x, y, Y, gs.Native);
-			GC.KeepAlive(gs);
-			return new wMeasurement(&m);
+			return Wrap(Module1.FromxyY(x, y, Y, gs.Native), gs);
 		}
 
 		public static unsafe wMeasurement fromuvprimeY(double u, double v, double Y, wGamutSpec gs)
 		{
-			Measurement m = Module1.FromuvprimeY(u, v, Y, gs.Native);
-			GC.KeepAlive(gs);
-			return new wMeasurement(&m);
+			return Wrap(Module1.FromuvprimeY(u, v, Y, gs.Native), gs);
 		}
 
 		public static unsafe wMeasurement fromTempduvY(double _temp, double _tempduv, double Y, wGamutSpec gs)
 		{
-			Measurement m = Module1.FromTempduvY(_temp, _tempduv, Y, gs.Native);
-			GC.KeepAlive(gs);
-			return new wMeasurement(&m);
+			return Wrap(Module1.FromTempduvY(_temp, _tempduv, Y, gs.Native), gs);
 		}
 
 		public static unsafe wMeasurement fromnmduvY(double _nm, double _nmduv, double Y, wGamutSpec gs)
 		{
-			Measurement m = Module1.FromnmduvY(_nm, _nmduv, Y, gs.Native);
-			GC.KeepAlive(gs);
-			return new wMeasurement(&m);
+			return Wrap(Module1.FromnmduvY(_nm, _nmduv, Y, gs.Native), gs);
 		}
 
 		public static unsafe wMeasurement fromRGB(double red, double green, double blue, wGamutSpec gs)
 		{
-			Measurement m = Module1.FromRGB(red, green, blue, gs.Native);
-			GC.KeepAlive(gs);
-			return new wMeasurement(&m);
+			return Wrap(Module1.FromRGB(red, green, blue, gs.Native), gs);
 		}
 	}
 }

@@ -6,18 +6,20 @@ using System.Windows.Data;
 namespace ZenviVel.ZenviVelApp.Converter
 {
     /// <summary>
-    /// Preset mode index (an entry of AppointmentData.PresetModeTargets) to the preset's name on
+    /// Preset mode index (an entry of AppointmentData.PresetModeTargets) to a text of that preset on
     /// the model set in ModelName. An index the model doesn't have gives an empty text.
     /// </summary>
     [ValueConversion(typeof(int), typeof(string))]
-    public class PresetModeIndexConverter : IValueConverter
+    public abstract class PresetModeIndexTextConverter : IValueConverter
     {
         public string ModelName { get; set; } = string.Empty;
+
+        protected abstract string GetText(PresetModeTarget target);
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             if (value is int index && PresetModeHelper.GetPresetModeTarget(ModelName, index) is PresetModeTarget target)
-                return target.PresetModeName;
+                return GetText(target);
             return string.Empty;
         }
 
@@ -28,66 +30,34 @@ namespace ZenviVel.ZenviVelApp.Converter
     }
 
     /// <summary>
-    /// Preset mode index to the preset's tone curve as the appointment list shows it
-    /// (AppointmentEOTFText).
+    /// The preset's name.
     /// </summary>
-    [ValueConversion(typeof(int), typeof(string))]
-    public class PresetModeIndexEOTFConverter : IValueConverter
+    public class PresetModeIndexConverter : PresetModeIndexTextConverter
     {
-        public string ModelName { get; set; } = string.Empty;
-
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            if (value is int index && PresetModeHelper.GetPresetModeTarget(ModelName, index) is PresetModeTarget target)
-                return target.AppointmentEOTFText;
-            return string.Empty;
-        }
-
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            throw new NotSupportedException();
-        }
+        protected override string GetText(PresetModeTarget target) => target.PresetModeName;
     }
 
     /// <summary>
-    /// Preset mode index to the preset's brightness text (BrightnessText).
+    /// The preset's tone curve as the appointment list shows it (AppointmentEOTFText).
     /// </summary>
-    [ValueConversion(typeof(int), typeof(string))]
-    public class PresetModeIndexBrightnessConverter : IValueConverter
+    public class PresetModeIndexEOTFConverter : PresetModeIndexTextConverter
     {
-        public string ModelName { get; set; } = string.Empty;
-
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            if (value is int index && PresetModeHelper.GetPresetModeTarget(ModelName, index) is PresetModeTarget target)
-                return target.BrightnessText;
-            return string.Empty;
-        }
-
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            throw new NotSupportedException();
-        }
+        protected override string GetText(PresetModeTarget target) => target.AppointmentEOTFText;
     }
 
     /// <summary>
-    /// Preset mode index to the preset's white points (ColorTemperatureText).
+    /// The preset's brightness text (BrightnessText).
     /// </summary>
-    [ValueConversion(typeof(int), typeof(string))]
-    public class PresetModeIndexColorTemperatureConverter : IValueConverter
+    public class PresetModeIndexBrightnessConverter : PresetModeIndexTextConverter
     {
-        public string ModelName { get; set; } = string.Empty;
+        protected override string GetText(PresetModeTarget target) => target.BrightnessText;
+    }
 
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            if (value is int index && PresetModeHelper.GetPresetModeTarget(ModelName, index) is PresetModeTarget target)
-                return target.ColorTemperatureText;
-            return string.Empty;
-        }
-
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            throw new NotSupportedException();
-        }
+    /// <summary>
+    /// The preset's white points (ColorTemperatureText).
+    /// </summary>
+    public class PresetModeIndexColorTemperatureConverter : PresetModeIndexTextConverter
+    {
+        protected override string GetText(PresetModeTarget target) => target.ColorTemperatureText;
     }
 }

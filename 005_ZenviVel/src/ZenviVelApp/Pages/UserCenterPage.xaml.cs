@@ -66,10 +66,10 @@ namespace ZenviVel.ZenviVelApp.Pages
                     // as false here.
                     if (loginDialog.DialogResult.GetValueOrDefault())
                     {
-                        // The region has to be set before GetCusId so that the ticket from the
+                        // The region has to be set before GetUserId so that the ticket from the
                         // dialog is resolved against the matching account service.
                         AccountHelper.Instance.CurrentRegion = AppConfigHelper.AccountRegion;
-                        if (await AccountHelper.Instance.GetCusId(AppConfigHelper.Ticket, _logger))
+                        if (await AccountHelper.Instance.GetUserId(AppConfigHelper.Ticket, _logger))
                         {
                             // Refresh reloads the user from stored config. That config must hold
                             // the customer ID by now, because UpdateLoginStatus decides the
