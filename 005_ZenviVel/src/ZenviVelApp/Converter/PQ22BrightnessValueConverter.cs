@@ -1,4 +1,3 @@
-using System;
 using System.Windows.Data;
 
 namespace ZenviVel.ZenviVelApp.Converter
@@ -8,26 +7,7 @@ namespace ZenviVel.ZenviVelApp.Converter
     /// brightness.
     /// </summary>
     [ValueConversion(typeof(double), typeof(double))]
-    public class PQ22BrightnessValueConverter : IValueConverter
+    public class PQ22BrightnessValueConverter : LinearBrightnessValueConverter
     {
-        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
-        {
-            return (double)value;
-        }
-
-        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
-        {
-            double result = 0;
-
-            if (value is string)
-            {
-                if (!Double.TryParse(value as string, out result))  // Attempt conversion
-                    result = 0;  // On failure set to 0
-            }
-            else if (value is double)
-                result = (double)value;
-
-            return result;
-        }
     }
 }
