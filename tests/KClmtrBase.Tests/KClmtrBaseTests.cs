@@ -79,7 +79,6 @@ namespace KClmtrBase.Tests
 			Assert.Equal((0, 100, 101, (CorrectionMode)2), (hz.start, hz.end, hz.numbers(), correction.mode));
 			wFlickerSetting settings = new wFlickerSetting { samples = 1024, corrections = new[] { correction } };
 			settings.Dispose();
-			settings.Dispose();
 
 			Flicker raw = default;
 			using wFlicker flicker = new wFlicker(&raw);

@@ -287,7 +287,6 @@ namespace KClmtrBase.KClmtrWrapper
 				// first would leave the destructor working on released memory.
 				Module1.tw(ptr);
 				Module1.delete(ptr, 12U);
-				this.matrix = null;
 			}
 			GC.KeepAlive(this);
 		}
@@ -871,7 +870,6 @@ namespace KClmtrBase.KClmtrWrapper
 				// The whole block is released by a single call with argument 1U, and no separate
 				// delete follows here.
 				Module1.apm(ptr, 1U);
-				this.m = null;
 			}
 			GC.KeepAlive(this);
 		}
@@ -995,7 +993,6 @@ namespace KClmtrBase.KClmtrWrapper
 			{
 				Module1.sl(ptr);
 				Module1.delete(ptr, 36U);
-				this.settings = null;
 			}
 			GC.KeepAlive(this);
 		}
@@ -1153,7 +1150,6 @@ namespace KClmtrBase.KClmtrWrapper
 			private unsafe void Destroy()
 			{
 				Module1.delete(this.r, 8U);
-				this.r = null;
 				GC.KeepAlive(this);
 			}
 
@@ -1172,7 +1168,6 @@ namespace KClmtrBase.KClmtrWrapper
 			private unsafe void FreeNative()
 			{
 				Module1.delete(this.r, 8U);
-				this.r = null;
 				GC.KeepAlive(this);
 			}
 
@@ -1184,7 +1179,6 @@ namespace KClmtrBase.KClmtrWrapper
 					// The disposing path deletes the 8 bytes directly, the same way FreeNative
 					// does. There is no native destructor for Range.
 					Module1.delete(this.r, 8U);
-					this.r = null;
 					GC.KeepAlive(this);
 				}
 				else
@@ -1306,7 +1300,6 @@ namespace KClmtrBase.KClmtrWrapper
 					// 24-byte block is freed.
 					Module1.ub((bo*)((byte*)ptr + 12));
 					Module1.delete(ptr, 24U);
-					this.cArray = null;
 				}
 				GC.KeepAlive(this);
 			}
@@ -1447,7 +1440,6 @@ namespace KClmtrBase.KClmtrWrapper
 				// The order must stay destructor first, then delete.
 				Module1.aci(ptr);
 				Module1.delete(ptr, 136U);
-				this.f = null;
 			}
 			GC.KeepAlive(this);
 		}

@@ -66,9 +66,43 @@ namespace ZenviVel.ProArtScheduler
 
         private void BackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // Completion runs the rest on the UI thread: the power action, then Close.
+            // Completion runs the rest on the UI thread. The async lambda returns at the await, so
+            // Invoke does not wait for the scheduler update, the power action or Close.
             Dispatcher.Invoke(async () =>
             {
+                // A monthly appointment has a one-time trigger, so it is re-registered on every run,
+                // even when the reminder was cancelled or failed, and the next month's trigger
+                // keeps existing.
+                if (_currentAppointment is not null && _currentAppointment.Repeat == RepeatPolicy.Month)
+                {
+                    string path = RegistryHelper.InstalledPath;
+                    if (string.IsNullOrEmpty(path))
+                    {
+                        // 使用執行檔所在的目錄
+                        path = AppDomain.CurrentDomain.BaseDirectory;
+                    }
+                    // Now plus one day is the lower bound: the service's next-date rule takes the next
+                    // date after tomorrow, at the appointment's own time of day.
+                    var isSuccess = await TaskSchedulerHelper.Instance.AddModifyAppointment(path, _currentAppointment, DateTimeOffset.Now.AddDays(1));
+                    if (!isSuccess)
+                    {
+                        _logger.LogError("Upsert appointment failed.\n{Appointment}", JsonConvert.SerializeObject(_currentAppointment, Formatting.Indented));
+                        MessageDialog dialog = new MessageDialog(false)
+                        {
+                            Title = Resource.string_error,
+                            Message = "Can't update task scheduler. Please try again.",
+                            ButtonType = MessageBoxButton.OK,
+                            PositiveText = Resource.string_ok,
+                            Owner = this
+                        };
+                        dialog.ShowDialog();
+                    }
+                    else
+                    {
+                        _logger.LogInformation("Upsert appointment success.\n{Appointment}", JsonConvert.SerializeObject(_currentAppointment, Formatting.Indented));
+                    }
+                }
+
                 // Result is set only on the last-reminder path after an appointment with a start
                 // date is found. Plain reminders and the early returns leave it null, so no power
                 // action follows.
@@ -108,7 +142,7 @@ namespace ZenviVel.ProArtScheduler
                 if (_isLastReminder)
                 {
                     // With no appointment or no start date, e.Result stays null, so completion
-                    // only closes.
+                    // does only the monthly re-registration and closes.
                     if (_currentAppointment == null) return;
                     if (!_currentAppointment.StartDate.HasValue) return;
                     var triggerTime = DateTimeOffset.UtcNow;

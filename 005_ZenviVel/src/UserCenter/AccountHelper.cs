@@ -1,22 +1,21 @@
+using CydaVia;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using System.Net.Http;
-using System.Text;
+using System.ServiceModel;
 using System.Threading.Tasks;
 using ZenviVel.Utilities;
 
 namespace ZenviVel.UserCenter;
 
 /// <summary>
-/// Client of the account service. Each call posts JSON to the service of CurrentRegion and
-/// succeeds when the service answers with a success status.
+/// Client of the account service. Each call goes through the service's contract to the service of
+/// CurrentRegion and succeeds when the call does.
 /// </summary>
 public class AccountHelper : IAccountHelper
 {
-    private static readonly string GlobalServiceUrl = "https://account.example/api/";
-    private static readonly string CNServiceUrl = "https://account-cn.example/api/";
-    private static readonly HttpClient _httpClient = new HttpClient();
+    private static readonly string GlobalServiceUrl = "https://account.example/BriveriaService.asmx";
+    private static readonly string CNServiceUrl = "https://account-cn.example/BriveriaService.asmx";
 
     private static readonly Lazy<AccountHelper> lazy = new Lazy<AccountHelper>(() => new AccountHelper());
     public static AccountHelper Instance { get { return lazy.Value; } }
@@ -26,13 +25,25 @@ public class AccountHelper : IAccountHelper
     private AccountHelper() { }
 
     /// <summary>
-    /// Posts the request as JSON to the action of the account service of the region; the product
-    /// registration and app event calls go to the same service.
+    /// Calls the account service of the region with the request's JSON, naming its action, as input
+    /// and returns the call's result; the product registration and app event calls go to the same
+    /// service. A failed call throws.
     /// </summary>
-    internal static Task<HttpResponseMessage> PostJsonAsync(AccountRegion region, string action, object request)
+    internal static async Task<string> CallAsync(AccountRegion region, string action, object request)
     {
-        var content = new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json");
-        return _httpClient.PostAsync((region == AccountRegion.CN ? CNServiceUrl : GlobalServiceUrl) + action, content);
+        var input = JObject.FromObject(request);
+        input["action"] = action;
+        var factory = new ChannelFactory<BriveriaServiceSoap>(new BasicHttpBinding(BasicHttpSecurityMode.Transport),
+            new EndpointAddress(region == AccountRegion.CN ? CNServiceUrl : GlobalServiceUrl));
+        try
+        {
+            var response = await factory.CreateChannel().callAsync(new callRequest { input = input.ToString(Formatting.None) });
+            return response.callResult;
+        }
+        finally
+        {
+            factory.Abort();
+        }
     }
 
     /// <summary>
@@ -90,13 +101,7 @@ public class AccountHelper : IAccountHelper
     {
         try
         {
-            using var response = await PostJsonAsync(CurrentRegion, action, request);
-            if (!response.IsSuccessStatusCode)
-            {
-                logger.LogError("Account request {Action} failed : {StatusCode}", action, (int)response.StatusCode);
-                return null;
-            }
-            var body = await response.Content.ReadAsStringAsync();
+            var body = await CallAsync(CurrentRegion, action, request);
             return string.IsNullOrWhiteSpace(body) ? new JObject() : JObject.Parse(body);
         }
         catch (Exception ex)

@@ -7,7 +7,7 @@ using ZenviVel.Utilities;
 namespace ZenviVel.UserCenter;
 
 /// <summary>
-/// Product registration calls, posted as JSON to the account service of the stored account region.
+/// Product registration calls to the account service of the stored account region.
 /// </summary>
 public static class ProductRegisterHelper
 {
@@ -48,10 +48,8 @@ public static class ProductRegisterHelper
         return product;
     }
 
-    private static async Task<string> PostAsync(string action, object request)
+    private static Task<string> PostAsync(string action, object request)
     {
-        using var response = await AccountHelper.PostJsonAsync(AppConfigHelper.AccountRegion, action, request);
-        response.EnsureSuccessStatusCode();
-        return await response.Content.ReadAsStringAsync();
+        return AccountHelper.CallAsync(AppConfigHelper.AccountRegion, action, request);
     }
 }

@@ -10,8 +10,8 @@ using ZenviVel.UserCenter;
 namespace ZenviVel.Utilities;
 
 /// <summary>
-/// Builds app usage and error events and posts them to the account service of the stored account
-/// region. Sending does not wait: a failed post is only logged.
+/// Builds app usage and error events and sends them to the account service of the stored account
+/// region. Sending does not wait: a failed call is only logged.
 /// </summary>
 public class AppEventManager
 {
@@ -90,9 +90,7 @@ public class AppEventManager
     {
         try
         {
-            using var response = await AccountHelper.PostJsonAsync(AppConfigHelper.AccountRegion, "app_event", appEvent);
-            if (!response.IsSuccessStatusCode)
-                Log.Logger.Warning("Send app event {Name} failed : {StatusCode}", appEvent.name, (int)response.StatusCode);
+            await AccountHelper.CallAsync(AppConfigHelper.AccountRegion, "app_event", appEvent);
         }
         catch (Exception ex)
         {

@@ -33,7 +33,6 @@ namespace KClmtrBase.KClmtrWrapper
 			if (ptr != null)
 			{
 				Module1.delete(ptr, 128U);
-				this.gs = null;
 			}
 			GC.KeepAlive(this);
 		}
