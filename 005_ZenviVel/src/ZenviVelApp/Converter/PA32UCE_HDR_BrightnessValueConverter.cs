@@ -9,34 +9,28 @@ namespace ZenviVel.ZenviVelApp.Converter
     /// on the "Max" tick.
     /// </summary>
     [ValueConversion(typeof(double), typeof(double))]
-    public class PA32UCE_HDR_BrightnessValueConverter : IValueConverter
+    public class PA32UCE_HDR_BrightnessValueConverter : LinearBrightnessValueConverter
     {
-        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        private readonly double _lastTick;
+        private readonly double _maxTick;
+
+        public PA32UCE_HDR_BrightnessValueConverter() : this(600, 700) { }
+
+        protected PA32UCE_HDR_BrightnessValueConverter(double lastTick, double maxTick)
         {
-            double result = (double)value;
-
-            if (result > 600)
-                result = -1;
-
-            return result;
+            _lastTick = lastTick;
+            _maxTick = maxTick;
         }
 
-        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            double result = 0;
+            return (double)value > _lastTick ? -1.0 : (double)value;
+        }
 
-            if (value is string)
-            {
-                if (!Double.TryParse(value as string, out result))  // Attempt conversion
-                    result = 0;  // On failure set to 0
-            }
-            else if (value is double)
-                result = (double)value;
-
-            if (result < 0)
-                result = 700;
-
-            return result;
+        public override object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            double result = (double)base.ConvertBack(value, targetType, parameter, culture);
+            return result < 0 ? _maxTick : result;
         }
     }
 }
