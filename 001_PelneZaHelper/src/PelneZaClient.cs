@@ -103,37 +103,45 @@ namespace PelneZaHelper
                 EventHandler<H.Pipes.Args.ConnectionMessageEventArgs<string>>? handler = null;
                 handler = (sender, e) =>
                 {
-                    // A null message throws inside the event callback, not through the task. The
-                    // task is left uncompleted by this path.
-                    var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-
-                    // Any reply that is not a boolean result becomes false. This includes a
-                    // different ResultType, a missing ResultType, or a body that deserialises to
-                    // null.
-                    var defaultMessage = false;
-                    // This first pass reads only the envelope, to learn ResultType before choosing
-                    // the typed shape. Malformed JSON throws JsonException here, inside the
-                    // callback.
-                    var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-                    // The comparison is case-sensitive and exact. For example, "boolean" or
-                    // "System.Boolean" falls through to false.
-                    if (returnMethodResult?.ResultType == "Boolean")
+                    try
                     {
-                        // The same text is parsed a second time, now with the result typed as
-                        // bool.
-                        var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                        if (typedResult is not null)
-                        {
-                            defaultMessage = typedResult.Result;
-                        }
-                    }
+                        // A null message throws inside the event callback. The catch below
+                        // passes it on to the task.
+                        var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
 
-                    // Unsubscribing before completing the task makes each handler consume exactly
-                    // one message. Later messages reach whichever handler the next call attaches.
-                    Connection.MessageReceived -= handler;
-                    // This may resume the awaiting method synchronously, so the handler is already
-                    // detached by the time the caller continues.
-                    tcs.SetResult(defaultMessage);
+                        // Any reply that is not a boolean result becomes false. This includes a
+                        // different ResultType, a missing ResultType, or a body that deserialises to
+                        // null.
+                        var defaultMessage = false;
+                        // This first pass reads only the envelope, to learn ResultType before choosing
+                        // the typed shape. Malformed JSON throws JsonException here, inside the
+                        // callback.
+                        var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                        // The comparison is case-sensitive and exact. For example, "boolean" or
+                        // "System.Boolean" falls through to false.
+                        if (returnMethodResult?.ResultType == "Boolean")
+                        {
+                            // The same text is parsed a second time, now with the result typed as
+                            // bool.
+                            var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                            if (typedResult is not null)
+                            {
+                                defaultMessage = typedResult.Result;
+                            }
+                        }
+
+                        // Unsubscribing before completing the task makes each handler consume exactly
+                        // one message. Later messages reach whichever handler the next call attaches.
+                        Connection.MessageReceived -= handler;
+                        // This may resume the awaiting method synchronously, so the handler is already
+                        // detached by the time the caller continues.
+                        tcs.SetResult(defaultMessage);
+                    }
+                    catch (Exception ex)
+                    {
+                        Connection.MessageReceived -= handler;
+                        tcs.TrySetException(ex);
+                    }
 
                 };
                 // The handler is attached before the write, so a reply that arrives before the
@@ -206,21 +214,29 @@ namespace PelneZaHelper
                 EventHandler<H.Pipes.Args.ConnectionMessageEventArgs<string>>? handler = null;
                 handler = (sender, e) =>
                 {
-                    var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-
-                    var defaultMessage = false;
-                    var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-                    if (returnMethodResult?.ResultType == "Boolean")
+                    try
                     {
-                        var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                        if (typedResult is not null)
-                        {
-                            defaultMessage = typedResult.Result;
-                        }
-                    }
+                        var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
 
-                    Connection.MessageReceived -= handler;
-                    tcs.SetResult(defaultMessage);
+                        var defaultMessage = false;
+                        var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                        if (returnMethodResult?.ResultType == "Boolean")
+                        {
+                            var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                            if (typedResult is not null)
+                            {
+                                defaultMessage = typedResult.Result;
+                            }
+                        }
+
+                        Connection.MessageReceived -= handler;
+                        tcs.SetResult(defaultMessage);
+                    }
+                    catch (Exception ex)
+                    {
+                        Connection.MessageReceived -= handler;
+                        tcs.TrySetException(ex);
+                    }
 
                 };
                 // Subscribe before writing, as in Ping, so an early reply is still seen.
@@ -261,21 +277,29 @@ namespace PelneZaHelper
                 EventHandler<H.Pipes.Args.ConnectionMessageEventArgs<string>>? handler = null;
                 handler = (sender, e) =>
                 {
-                    var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-
-                    var defaultMessage = false;
-                    var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-                    if (returnMethodResult?.ResultType == "Boolean")
+                    try
                     {
-                        var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                        if (typedResult is not null)
-                        {
-                            defaultMessage = typedResult.Result;
-                        }
-                    }
+                        var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
 
-                    Connection.MessageReceived -= handler;
-                    tcs.SetResult(defaultMessage);
+                        var defaultMessage = false;
+                        var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                        if (returnMethodResult?.ResultType == "Boolean")
+                        {
+                            var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                            if (typedResult is not null)
+                            {
+                                defaultMessage = typedResult.Result;
+                            }
+                        }
+
+                        Connection.MessageReceived -= handler;
+                        tcs.SetResult(defaultMessage);
+                    }
+                    catch (Exception ex)
+                    {
+                        Connection.MessageReceived -= handler;
+                        tcs.TrySetException(ex);
+                    }
 
                 };
                 Connection.MessageReceived += handler;
@@ -315,21 +339,29 @@ namespace PelneZaHelper
                 EventHandler<H.Pipes.Args.ConnectionMessageEventArgs<string>>? handler = null;
                 handler = (sender, e) =>
                 {
-                    var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-
-                    var defaultMessage = false;
-                    var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-                    if (returnMethodResult?.ResultType == "Boolean")
+                    try
                     {
-                        var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                        if (typedResult is not null)
-                        {
-                            defaultMessage = typedResult.Result;
-                        }
-                    }
+                        var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
 
-                    Connection.MessageReceived -= handler;
-                    tcs.SetResult(defaultMessage);
+                        var defaultMessage = false;
+                        var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                        if (returnMethodResult?.ResultType == "Boolean")
+                        {
+                            var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                            if (typedResult is not null)
+                            {
+                                defaultMessage = typedResult.Result;
+                            }
+                        }
+
+                        Connection.MessageReceived -= handler;
+                        tcs.SetResult(defaultMessage);
+                    }
+                    catch (Exception ex)
+                    {
+                        Connection.MessageReceived -= handler;
+                        tcs.TrySetException(ex);
+                    }
 
                 };
                 // Attached before the write, as in the other request methods.
@@ -366,23 +398,31 @@ namespace PelneZaHelper
                 EventHandler<H.Pipes.Args.ConnectionMessageEventArgs<string>>? handler = null;
                 handler = (sender, e) =>
                 {
-                    var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-
-                    var defaultMessage = false;
-                    var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-                    if (returnMethodResult?.ResultType == "Boolean")
+                    try
                     {
-                        var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                        if (typedResult is not null)
-                        {
-                            defaultMessage = typedResult.Result;
-                        }
-                    }
+                        var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
 
-                    Connection.MessageReceived -= handler;
-                    // The read state arrives as the boolean Result. A non-boolean reply reads as
-                    // false, the same as a disabled state.
-                    tcs.SetResult(defaultMessage);
+                        var defaultMessage = false;
+                        var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                        if (returnMethodResult?.ResultType == "Boolean")
+                        {
+                            var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                            if (typedResult is not null)
+                            {
+                                defaultMessage = typedResult.Result;
+                            }
+                        }
+
+                        Connection.MessageReceived -= handler;
+                        // The read state arrives as the boolean Result. A non-boolean reply reads as
+                        // false, the same as a disabled state.
+                        tcs.SetResult(defaultMessage);
+                    }
+                    catch (Exception ex)
+                    {
+                        Connection.MessageReceived -= handler;
+                        tcs.TrySetException(ex);
+                    }
 
                 };
                 Connection.MessageReceived += handler;
@@ -417,21 +457,29 @@ namespace PelneZaHelper
                 EventHandler<H.Pipes.Args.ConnectionMessageEventArgs<string>>? handler = null;
                 handler = (sender, e) =>
                 {
-                    var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-
-                    var defaultMessage = false;
-                    var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-                    if (returnMethodResult?.ResultType == "Boolean")
+                    try
                     {
-                        var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                        if (typedResult is not null)
-                        {
-                            defaultMessage = typedResult.Result;
-                        }
-                    }
+                        var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
 
-                    Connection.MessageReceived -= handler;
-                    tcs.SetResult(defaultMessage);
+                        var defaultMessage = false;
+                        var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                        if (returnMethodResult?.ResultType == "Boolean")
+                        {
+                            var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                            if (typedResult is not null)
+                            {
+                                defaultMessage = typedResult.Result;
+                            }
+                        }
+
+                        Connection.MessageReceived -= handler;
+                        tcs.SetResult(defaultMessage);
+                    }
+                    catch (Exception ex)
+                    {
+                        Connection.MessageReceived -= handler;
+                        tcs.TrySetException(ex);
+                    }
 
                 };
                 Connection.MessageReceived += handler;
@@ -465,22 +513,30 @@ namespace PelneZaHelper
                 EventHandler<H.Pipes.Args.ConnectionMessageEventArgs<string>>? handler = null;
                 handler = (sender, e) =>
                 {
-                    var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-
-                    var defaultMessage = false;
-                    var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-                    if (returnMethodResult?.ResultType == "Boolean")
+                    try
                     {
-                        var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                        if (typedResult is not null)
-                        {
-                            defaultMessage = typedResult.Result;
-                        }
-                    }
+                        var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
 
-                    Connection.MessageReceived -= handler;
-                    // For this query, a non-boolean reply and an off state both yield false.
-                    tcs.SetResult(defaultMessage);
+                        var defaultMessage = false;
+                        var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                        if (returnMethodResult?.ResultType == "Boolean")
+                        {
+                            var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                            if (typedResult is not null)
+                            {
+                                defaultMessage = typedResult.Result;
+                            }
+                        }
+
+                        Connection.MessageReceived -= handler;
+                        // For this query, a non-boolean reply and an off state both yield false.
+                        tcs.SetResult(defaultMessage);
+                    }
+                    catch (Exception ex)
+                    {
+                        Connection.MessageReceived -= handler;
+                        tcs.TrySetException(ex);
+                    }
 
                 };
                 Connection.MessageReceived += handler;
@@ -515,21 +571,29 @@ namespace PelneZaHelper
                 EventHandler<H.Pipes.Args.ConnectionMessageEventArgs<string>>? handler = null;
                 handler = (sender, e) =>
                 {
-                    var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-
-                    var defaultMessage = false;
-                    var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-                    if (returnMethodResult?.ResultType == "Boolean")
+                    try
                     {
-                        var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                        if (typedResult is not null)
-                        {
-                            defaultMessage = typedResult.Result;
-                        }
-                    }
+                        var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
 
-                    Connection.MessageReceived -= handler;
-                    tcs.SetResult(defaultMessage);
+                        var defaultMessage = false;
+                        var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                        if (returnMethodResult?.ResultType == "Boolean")
+                        {
+                            var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                            if (typedResult is not null)
+                            {
+                                defaultMessage = typedResult.Result;
+                            }
+                        }
+
+                        Connection.MessageReceived -= handler;
+                        tcs.SetResult(defaultMessage);
+                    }
+                    catch (Exception ex)
+                    {
+                        Connection.MessageReceived -= handler;
+                        tcs.TrySetException(ex);
+                    }
 
                 };
                 Connection.MessageReceived += handler;
@@ -565,21 +629,29 @@ namespace PelneZaHelper
                 EventHandler<H.Pipes.Args.ConnectionMessageEventArgs<string>>? handler = null;
                 handler = (sender, e) =>
                 {
-                    var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-
-                    var defaultMessage = false;
-                    var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-                    if (returnMethodResult?.ResultType == "Boolean")
+                    try
                     {
-                        var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                        if (typedResult is not null)
-                        {
-                            defaultMessage = typedResult.Result;
-                        }
-                    }
+                        var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
 
-                    Connection.MessageReceived -= handler;
-                    tcs.SetResult(defaultMessage);
+                        var defaultMessage = false;
+                        var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                        if (returnMethodResult?.ResultType == "Boolean")
+                        {
+                            var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                            if (typedResult is not null)
+                            {
+                                defaultMessage = typedResult.Result;
+                            }
+                        }
+
+                        Connection.MessageReceived -= handler;
+                        tcs.SetResult(defaultMessage);
+                    }
+                    catch (Exception ex)
+                    {
+                        Connection.MessageReceived -= handler;
+                        tcs.TrySetException(ex);
+                    }
 
                 };
                 Connection.MessageReceived += handler;
@@ -617,21 +689,29 @@ namespace PelneZaHelper
                 EventHandler<H.Pipes.Args.ConnectionMessageEventArgs<string>>? handler = null;
                 handler = (sender, e) =>
                 {
-                    var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-
-                    var defaultMessage = false;
-                    var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-                    if (returnMethodResult?.ResultType == "Boolean")
+                    try
                     {
-                        var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                        if (typedResult is not null)
-                        {
-                            defaultMessage = typedResult.Result;
-                        }
-                    }
+                        var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
 
-                    Connection.MessageReceived -= handler;
-                    tcs.SetResult(defaultMessage);
+                        var defaultMessage = false;
+                        var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                        if (returnMethodResult?.ResultType == "Boolean")
+                        {
+                            var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                            if (typedResult is not null)
+                            {
+                                defaultMessage = typedResult.Result;
+                            }
+                        }
+
+                        Connection.MessageReceived -= handler;
+                        tcs.SetResult(defaultMessage);
+                    }
+                    catch (Exception ex)
+                    {
+                        Connection.MessageReceived -= handler;
+                        tcs.TrySetException(ex);
+                    }
 
                 };
                 Connection.MessageReceived += handler;
@@ -665,21 +745,29 @@ namespace PelneZaHelper
                 EventHandler<H.Pipes.Args.ConnectionMessageEventArgs<string>>? handler = null;
                 handler = (sender, e) =>
                 {
-                    var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-
-                    var defaultMessage = false;
-                    var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-                    if (returnMethodResult?.ResultType == "Boolean")
+                    try
                     {
-                        var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                        if (typedResult is not null)
-                        {
-                            defaultMessage = typedResult.Result;
-                        }
-                    }
+                        var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
 
-                    Connection.MessageReceived -= handler;
-                    tcs.SetResult(defaultMessage);
+                        var defaultMessage = false;
+                        var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                        if (returnMethodResult?.ResultType == "Boolean")
+                        {
+                            var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                            if (typedResult is not null)
+                            {
+                                defaultMessage = typedResult.Result;
+                            }
+                        }
+
+                        Connection.MessageReceived -= handler;
+                        tcs.SetResult(defaultMessage);
+                    }
+                    catch (Exception ex)
+                    {
+                        Connection.MessageReceived -= handler;
+                        tcs.TrySetException(ex);
+                    }
 
                 };
                 Connection.MessageReceived += handler;
@@ -714,21 +802,29 @@ namespace PelneZaHelper
                 EventHandler<H.Pipes.Args.ConnectionMessageEventArgs<string>>? handler = null;
                 handler = (sender, e) =>
                 {
-                    var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-
-                    var defaultMessage = false;
-                    var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-                    if (returnMethodResult?.ResultType == "Boolean")
+                    try
                     {
-                        var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                        if (typedResult is not null)
-                        {
-                            defaultMessage = typedResult.Result;
-                        }
-                    }
+                        var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
 
-                    Connection.MessageReceived -= handler;
-                    tcs.SetResult(defaultMessage);
+                        var defaultMessage = false;
+                        var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                        if (returnMethodResult?.ResultType == "Boolean")
+                        {
+                            var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                            if (typedResult is not null)
+                            {
+                                defaultMessage = typedResult.Result;
+                            }
+                        }
+
+                        Connection.MessageReceived -= handler;
+                        tcs.SetResult(defaultMessage);
+                    }
+                    catch (Exception ex)
+                    {
+                        Connection.MessageReceived -= handler;
+                        tcs.TrySetException(ex);
+                    }
 
                 };
                 Connection.MessageReceived += handler;
@@ -765,21 +861,29 @@ namespace PelneZaHelper
                 EventHandler<H.Pipes.Args.ConnectionMessageEventArgs<string>>? handler = null;
                 handler = (sender, e) =>
                 {
-                    var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-
-                    var defaultMessage = false;
-                    var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-                    if (returnMethodResult?.ResultType == "Boolean")
+                    try
                     {
-                        var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                        if (typedResult is not null)
-                        {
-                            defaultMessage = typedResult.Result;
-                        }
-                    }
+                        var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
 
-                    Connection.MessageReceived -= handler;
-                    tcs.SetResult(defaultMessage);
+                        var defaultMessage = false;
+                        var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                        if (returnMethodResult?.ResultType == "Boolean")
+                        {
+                            var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                            if (typedResult is not null)
+                            {
+                                defaultMessage = typedResult.Result;
+                            }
+                        }
+
+                        Connection.MessageReceived -= handler;
+                        tcs.SetResult(defaultMessage);
+                    }
+                    catch (Exception ex)
+                    {
+                        Connection.MessageReceived -= handler;
+                        tcs.TrySetException(ex);
+                    }
 
                 };
                 Connection.MessageReceived += handler;
@@ -815,21 +919,29 @@ namespace PelneZaHelper
                 EventHandler<H.Pipes.Args.ConnectionMessageEventArgs<string>>? handler = null;
                 handler = (sender, e) =>
                 {
-                    var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-
-                    var defaultMessage = false;
-                    var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-                    if (returnMethodResult?.ResultType == "Boolean")
+                    try
                     {
-                        var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                        if (typedResult is not null)
-                        {
-                            defaultMessage = typedResult.Result;
-                        }
-                    }
+                        var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
 
-                    Connection.MessageReceived -= handler;
-                    tcs.SetResult(defaultMessage);
+                        var defaultMessage = false;
+                        var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                        if (returnMethodResult?.ResultType == "Boolean")
+                        {
+                            var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                            if (typedResult is not null)
+                            {
+                                defaultMessage = typedResult.Result;
+                            }
+                        }
+
+                        Connection.MessageReceived -= handler;
+                        tcs.SetResult(defaultMessage);
+                    }
+                    catch (Exception ex)
+                    {
+                        Connection.MessageReceived -= handler;
+                        tcs.TrySetException(ex);
+                    }
 
                 };
                 Connection.MessageReceived += handler;
@@ -864,21 +976,29 @@ namespace PelneZaHelper
                 EventHandler<H.Pipes.Args.ConnectionMessageEventArgs<string>>? handler = null;
                 handler = (sender, e) =>
                 {
-                    var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-
-                    var defaultMessage = false;
-                    var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-                    if (returnMethodResult?.ResultType == "Boolean")
+                    try
                     {
-                        var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                        if (typedResult is not null)
-                        {
-                            defaultMessage = typedResult.Result;
-                        }
-                    }
+                        var message = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
 
-                    Connection.MessageReceived -= handler;
-                    tcs.SetResult(defaultMessage);
+                        var defaultMessage = false;
+                        var returnMethodResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                        if (returnMethodResult?.ResultType == "Boolean")
+                        {
+                            var typedResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                            if (typedResult is not null)
+                            {
+                                defaultMessage = typedResult.Result;
+                            }
+                        }
+
+                        Connection.MessageReceived -= handler;
+                        tcs.SetResult(defaultMessage);
+                    }
+                    catch (Exception ex)
+                    {
+                        Connection.MessageReceived -= handler;
+                        tcs.TrySetException(ex);
+                    }
 
                 };
                 Connection.MessageReceived += handler;

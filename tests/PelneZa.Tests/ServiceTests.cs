@@ -113,6 +113,27 @@ public class ServiceTests : IClassFixture<ServiceFixture>
     }
 }
 
+public class ClientTests
+{
+    [Fact]
+    public async Task UnreadableReply_FailsTheCallAndLeavesTheNextFree()
+    {
+        var name = "PelneZaClientTest" + Guid.NewGuid().ToString("N");
+        var server = new PipeServer<string>(name, new NewtonsoftJsonFormatter());
+        server.MessageReceived += async (_, e) => await e.Connection.WriteAsync("not json");
+        await server.StartAsync();
+        var pipe = new PipeClient<string>(name, formatter: new NewtonsoftJsonFormatter());
+        var client = new PelneZaClient();
+        client.Initialize(pipe);
+        await pipe.ConnectAsync();
+
+        await Assert.ThrowsAnyAsync<JsonException>(() => client.Ping().WaitAsync(TimeSpan.FromSeconds(10)));
+        await Assert.ThrowsAnyAsync<JsonException>(() => client.GetCalibrationManagementState().WaitAsync(TimeSpan.FromSeconds(10)));
+        await pipe.DisposeAsync();
+        await server.DisposeAsync();
+    }
+}
+
 public class AppointmentDateTests
 {
     private static readonly DateTimeOffset Start = new(2025, 5, 2, 19, 0, 0, TimeSpan.Zero); // a Friday
