@@ -171,6 +171,10 @@ public class AppointmentDateTests
         };
         Assert.Equal(new DateTimeOffset(2025, 6, 30, 19, 0, 0, TimeSpan.Zero), AppointmentServiceHelper.GetNextAppointmentDate(monthly, new DateTimeOffset(2025, 6, 1, 0, 0, 0, TimeSpan.Zero)));
 
+        // A day earlier than the start's own falls in the next month, also when looked up before the start.
+        monthly.MonthlyRepeat.Day = 1;
+        Assert.Equal(new DateTimeOffset(2025, 6, 1, 19, 0, 0, TimeSpan.Zero), AppointmentServiceHelper.GetNextAppointmentDate(monthly, Start.AddDays(-10)));
+
         monthly.MonthlyRepeat.Day = 31;
         monthly.PostoneToNextWorkingDay = true;
         // 31 May 2025 is a Saturday.

@@ -114,6 +114,13 @@ namespace PelneZa.Appointment
                 if (!nextDate.HasValue)
                 {
                     // no more event
+                    scheduleTask.RegisterChanges();
+                    var staleReminderTask = TaskService.Instance.GetTask(reminderTaskPath);
+                    if (staleReminderTask != null)
+                    {
+                        staleReminderTask.Definition.Triggers.Clear();
+                        staleReminderTask.RegisterChanges();
+                    }
                     return true;
                 }
 
@@ -183,7 +190,7 @@ namespace PelneZa.Appointment
                             if (reminder.HasFlag((AdditionalReminderMask)reminderValue) &&
                                 ReminderTimespanDict.TryGetValue((AdditionalReminderMask)reminderValue, out var timeSpan))
                             {
-                                reminderTask.Definition.Triggers.Add(new TimeTrigger(nextDate.Value.Add(timeSpan).LocalDateTime));
+                                reminderTask.Definition.Triggers.Add(new TimeTrigger(nextDate.Value.Add(timeSpan).LocalDateTime) { Enabled = appointmentData.IsEnabled });
                             }
                         }
                         break;
@@ -314,7 +321,7 @@ namespace PelneZa.Appointment
                     DateTimeOffset candidate = new DateTimeOffset(new DateTime(monthBase.Year, monthBase.Month, day), start.Offset)
                         .Add(start.TimeOfDay);
 
-                    if (candidate >= from)
+                    if (candidate >= lookupFrom)
                     {
                         if (schedule.PostoneToNextWorkingDay)
                         {

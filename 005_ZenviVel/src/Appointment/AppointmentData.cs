@@ -236,7 +236,7 @@ namespace ZenviVel.Appointment
                     // Rebuilt at midnight with StartDate's offset, then StartDate's time of day is
                     // added, so the time of day is kept.
                     DateTimeOffset next = new DateTimeOffset(nextMonth.Year, nextMonth.Month, day, 0, 0, 0, baseDate.Offset).Add(baseDate.TimeOfDay);
-                    if (next >= from)
+                    if (next >= baseDateTime)
                     {
                         if (PostoneToNextWorkingDay)
                         {
