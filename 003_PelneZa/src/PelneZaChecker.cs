@@ -99,31 +99,39 @@ public class PelneZaChecker : IPelneZaContract
         // Treats the first message after subscription as the reply to this request.
         void OnMessageReceived(object? sender, ConnectionMessageEventArgs<string> e)
         {
-            // A message with no payload throws inside the event callback, so this call's task is
-            // left incomplete.
-            var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-            // Stays false when the reply is not tagged as a Boolean or cannot be read as one. A
-            // negative answer and an unreadable answer therefore look the same to the caller.
-            var result = default(bool);
-            // First pass reads only the envelope so the result type can be checked before the
-            // payload is parsed as a bool.
-            var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-            // A plain string comparison with the type name. Replies tagged with any other name
-            // fall through to false.
-            if (resultRequest1?.ResultType == "Boolean")
+            try
             {
-                var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                if (resultRequest2 != null)
+                // A message with no payload throws, and the catch below passes that exception on
+                // to this call's task.
+                var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
+                // Stays false when the reply is not tagged as a Boolean or cannot be read as one. A
+                // negative answer and an unreadable answer therefore look the same to the caller.
+                var result = default(bool);
+                // First pass reads only the envelope so the result type can be checked before the
+                // payload is parsed as a bool.
+                var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                // A plain string comparison with the type name. Replies tagged with any other name
+                // fall through to false.
+                if (resultRequest1?.ResultType == "Boolean")
                 {
-                    result = resultRequest2.Result;
+                    var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                    if (resultRequest2 != null)
+                    {
+                        result = resultRequest2.Result;
+                    }
                 }
-            }
 
-            // Unsubscribes before completing the task, so the continuation started by SetResult
-            // cannot run while this handler is still attached. It also keeps later messages from
-            // reaching a task that is already done.
-            Connection.MessageReceived -= OnMessageReceived;
-            tcs.SetResult(result);
+                // Unsubscribes before completing the task, so the continuation started by SetResult
+                // cannot run while this handler is still attached. It also keeps later messages from
+                // reaching a task that is already done.
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.SetResult(result);
+            }
+            catch (Exception ex)
+            {
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.TrySetException(ex);
+            }
         }
     }
     /// <summary>
@@ -167,20 +175,28 @@ public class PelneZaChecker : IPelneZaContract
         }
         void OnMessageReceived(object? sender, ConnectionMessageEventArgs<string> e)
         {
-            var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-            var result = default(bool);
-            var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-            if (resultRequest1?.ResultType == "Boolean")
+            try
             {
-                var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                if (resultRequest2 != null)
+                var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
+                var result = default(bool);
+                var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                if (resultRequest1?.ResultType == "Boolean")
                 {
-                    result = resultRequest2.Result;
+                    var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                    if (resultRequest2 != null)
+                    {
+                        result = resultRequest2.Result;
+                    }
                 }
-            }
 
-            Connection.MessageReceived -= OnMessageReceived;
-            tcs.SetResult(result);
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.SetResult(result);
+            }
+            catch (Exception ex)
+            {
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.TrySetException(ex);
+            }
         }
     }
     /// <summary>
@@ -208,20 +224,28 @@ public class PelneZaChecker : IPelneZaContract
         }
         void OnMessageReceived(object? sender, ConnectionMessageEventArgs<string> e)
         {
-            var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-            var result = default(bool);
-            var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-            if (resultRequest1?.ResultType == "Boolean")
+            try
             {
-                var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                if (resultRequest2 != null)
+                var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
+                var result = default(bool);
+                var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                if (resultRequest1?.ResultType == "Boolean")
                 {
-                    result = resultRequest2.Result;
+                    var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                    if (resultRequest2 != null)
+                    {
+                        result = resultRequest2.Result;
+                    }
                 }
-            }
 
-            Connection.MessageReceived -= OnMessageReceived;
-            tcs.SetResult(result);
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.SetResult(result);
+            }
+            catch (Exception ex)
+            {
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.TrySetException(ex);
+            }
         }
     }
     /// <summary>
@@ -248,20 +272,28 @@ public class PelneZaChecker : IPelneZaContract
         }
         void OnMessageReceived(object? sender, ConnectionMessageEventArgs<string> e)
         {
-            var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-            var result = default(bool);
-            var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-            if (resultRequest1?.ResultType == "Boolean")
+            try
             {
-                var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                if (resultRequest2 != null)
+                var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
+                var result = default(bool);
+                var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                if (resultRequest1?.ResultType == "Boolean")
                 {
-                    result = resultRequest2.Result;
+                    var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                    if (resultRequest2 != null)
+                    {
+                        result = resultRequest2.Result;
+                    }
                 }
-            }
 
-            Connection.MessageReceived -= OnMessageReceived;
-            tcs.SetResult(result);
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.SetResult(result);
+            }
+            catch (Exception ex)
+            {
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.TrySetException(ex);
+            }
         }
     }
     /// <summary>
@@ -289,20 +321,28 @@ public class PelneZaChecker : IPelneZaContract
         }
         void OnMessageReceived(object? sender, ConnectionMessageEventArgs<string> e)
         {
-            var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-            var result = default(bool);
-            var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-            if (resultRequest1?.ResultType == "Boolean")
+            try
             {
-                var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                if (resultRequest2 != null)
+                var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
+                var result = default(bool);
+                var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                if (resultRequest1?.ResultType == "Boolean")
                 {
-                    result = resultRequest2.Result;
+                    var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                    if (resultRequest2 != null)
+                    {
+                        result = resultRequest2.Result;
+                    }
                 }
-            }
 
-            Connection.MessageReceived -= OnMessageReceived;
-            tcs.SetResult(result);
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.SetResult(result);
+            }
+            catch (Exception ex)
+            {
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.TrySetException(ex);
+            }
         }
     }
     /// <summary>
@@ -329,20 +369,28 @@ public class PelneZaChecker : IPelneZaContract
         }
         void OnMessageReceived(object? sender, ConnectionMessageEventArgs<string> e)
         {
-            var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-            var result = default(bool);
-            var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-            if (resultRequest1?.ResultType == "Boolean")
+            try
             {
-                var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                if (resultRequest2 != null)
+                var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
+                var result = default(bool);
+                var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                if (resultRequest1?.ResultType == "Boolean")
                 {
-                    result = resultRequest2.Result;
+                    var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                    if (resultRequest2 != null)
+                    {
+                        result = resultRequest2.Result;
+                    }
                 }
-            }
 
-            Connection.MessageReceived -= OnMessageReceived;
-            tcs.SetResult(result);
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.SetResult(result);
+            }
+            catch (Exception ex)
+            {
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.TrySetException(ex);
+            }
         }
     }
     /// <summary>
@@ -370,20 +418,28 @@ public class PelneZaChecker : IPelneZaContract
         }
         void OnMessageReceived(object? sender, ConnectionMessageEventArgs<string> e)
         {
-            var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-            var result = default(bool);
-            var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-            if (resultRequest1?.ResultType == "Boolean")
+            try
             {
-                var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                if (resultRequest2 != null)
+                var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
+                var result = default(bool);
+                var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                if (resultRequest1?.ResultType == "Boolean")
                 {
-                    result = resultRequest2.Result;
+                    var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                    if (resultRequest2 != null)
+                    {
+                        result = resultRequest2.Result;
+                    }
                 }
-            }
 
-            Connection.MessageReceived -= OnMessageReceived;
-            tcs.SetResult(result);
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.SetResult(result);
+            }
+            catch (Exception ex)
+            {
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.TrySetException(ex);
+            }
         }
     }
     /// <summary>
@@ -411,20 +467,28 @@ public class PelneZaChecker : IPelneZaContract
         }
         void OnMessageReceived(object? sender, ConnectionMessageEventArgs<string> e)
         {
-            var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-            var result = default(bool);
-            var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-            if (resultRequest1?.ResultType == "Boolean")
+            try
             {
-                var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                if (resultRequest2 != null)
+                var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
+                var result = default(bool);
+                var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                if (resultRequest1?.ResultType == "Boolean")
                 {
-                    result = resultRequest2.Result;
+                    var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                    if (resultRequest2 != null)
+                    {
+                        result = resultRequest2.Result;
+                    }
                 }
-            }
 
-            Connection.MessageReceived -= OnMessageReceived;
-            tcs.SetResult(result);
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.SetResult(result);
+            }
+            catch (Exception ex)
+            {
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.TrySetException(ex);
+            }
         }
     }
     /// <summary>
@@ -451,20 +515,28 @@ public class PelneZaChecker : IPelneZaContract
         }
         void OnMessageReceived(object? sender, ConnectionMessageEventArgs<string> e)
         {
-            var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-            var result = default(bool);
-            var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-            if (resultRequest1?.ResultType == "Boolean")
+            try
             {
-                var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                if (resultRequest2 != null)
+                var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
+                var result = default(bool);
+                var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                if (resultRequest1?.ResultType == "Boolean")
                 {
-                    result = resultRequest2.Result;
+                    var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                    if (resultRequest2 != null)
+                    {
+                        result = resultRequest2.Result;
+                    }
                 }
-            }
 
-            Connection.MessageReceived -= OnMessageReceived;
-            tcs.SetResult(result);
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.SetResult(result);
+            }
+            catch (Exception ex)
+            {
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.TrySetException(ex);
+            }
         }
     }
     /// <summary>
@@ -491,20 +563,28 @@ public class PelneZaChecker : IPelneZaContract
         }
         void OnMessageReceived(object? sender, ConnectionMessageEventArgs<string> e)
         {
-            var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-            var result = default(bool);
-            var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-            if (resultRequest1?.ResultType == "Boolean")
+            try
             {
-                var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                if (resultRequest2 != null)
+                var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
+                var result = default(bool);
+                var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                if (resultRequest1?.ResultType == "Boolean")
                 {
-                    result = resultRequest2.Result;
+                    var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                    if (resultRequest2 != null)
+                    {
+                        result = resultRequest2.Result;
+                    }
                 }
-            }
 
-            Connection.MessageReceived -= OnMessageReceived;
-            tcs.SetResult(result);
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.SetResult(result);
+            }
+            catch (Exception ex)
+            {
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.TrySetException(ex);
+            }
         }
     }
     /// <summary>
@@ -531,20 +611,28 @@ public class PelneZaChecker : IPelneZaContract
         }
         void OnMessageReceived(object? sender, ConnectionMessageEventArgs<string> e)
         {
-            var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-            var result = default(bool);
-            var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-            if (resultRequest1?.ResultType == "Boolean")
+            try
             {
-                var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                if (resultRequest2 != null)
+                var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
+                var result = default(bool);
+                var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                if (resultRequest1?.ResultType == "Boolean")
                 {
-                    result = resultRequest2.Result;
+                    var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                    if (resultRequest2 != null)
+                    {
+                        result = resultRequest2.Result;
+                    }
                 }
-            }
 
-            Connection.MessageReceived -= OnMessageReceived;
-            tcs.SetResult(result);
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.SetResult(result);
+            }
+            catch (Exception ex)
+            {
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.TrySetException(ex);
+            }
         }
     }
     /// <summary>
@@ -571,20 +659,28 @@ public class PelneZaChecker : IPelneZaContract
         }
         void OnMessageReceived(object? sender, ConnectionMessageEventArgs<string> e)
         {
-            var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-            var result = default(bool);
-            var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-            if (resultRequest1?.ResultType == "Boolean")
+            try
             {
-                var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                if (resultRequest2 != null)
+                var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
+                var result = default(bool);
+                var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                if (resultRequest1?.ResultType == "Boolean")
                 {
-                    result = resultRequest2.Result;
+                    var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                    if (resultRequest2 != null)
+                    {
+                        result = resultRequest2.Result;
+                    }
                 }
-            }
 
-            Connection.MessageReceived -= OnMessageReceived;
-            tcs.SetResult(result);
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.SetResult(result);
+            }
+            catch (Exception ex)
+            {
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.TrySetException(ex);
+            }
         }
     }
     /// <summary>
@@ -612,20 +708,28 @@ public class PelneZaChecker : IPelneZaContract
         }
         void OnMessageReceived(object? sender, ConnectionMessageEventArgs<string> e)
         {
-            var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-            var result = default(bool);
-            var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-            if (resultRequest1?.ResultType == "Boolean")
+            try
             {
-                var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                if (resultRequest2 != null)
+                var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
+                var result = default(bool);
+                var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                if (resultRequest1?.ResultType == "Boolean")
                 {
-                    result = resultRequest2.Result;
+                    var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                    if (resultRequest2 != null)
+                    {
+                        result = resultRequest2.Result;
+                    }
                 }
-            }
 
-            Connection.MessageReceived -= OnMessageReceived;
-            tcs.SetResult(result);
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.SetResult(result);
+            }
+            catch (Exception ex)
+            {
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.TrySetException(ex);
+            }
         }
     }
     /// <summary>
@@ -653,20 +757,28 @@ public class PelneZaChecker : IPelneZaContract
         }
         void OnMessageReceived(object? sender, ConnectionMessageEventArgs<string> e)
         {
-            var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-            var result = default(bool);
-            var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-            if (resultRequest1?.ResultType == "Boolean")
+            try
             {
-                var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                if (resultRequest2 != null)
+                var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
+                var result = default(bool);
+                var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                if (resultRequest1?.ResultType == "Boolean")
                 {
-                    result = resultRequest2.Result;
+                    var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                    if (resultRequest2 != null)
+                    {
+                        result = resultRequest2.Result;
+                    }
                 }
-            }
 
-            Connection.MessageReceived -= OnMessageReceived;
-            tcs.SetResult(result);
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.SetResult(result);
+            }
+            catch (Exception ex)
+            {
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.TrySetException(ex);
+            }
         }
     }
     /// <summary>
@@ -694,20 +806,28 @@ public class PelneZaChecker : IPelneZaContract
         }
         void OnMessageReceived(object? sender, ConnectionMessageEventArgs<string> e)
         {
-            var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-            var result = default(bool);
-            var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
-            if (resultRequest1?.ResultType == "Boolean")
+            try
             {
-                var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
-                if (resultRequest2 != null)
+                var message = e.Message ?? throw new ArgumentException($"{nameof(e.Message)} property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
+                var result = default(bool);
+                var resultRequest1 = JsonSerializer.Deserialize<ReturnMethodResultRequest>(message);
+                if (resultRequest1?.ResultType == "Boolean")
                 {
-                    result = resultRequest2.Result;
+                    var resultRequest2 = JsonSerializer.Deserialize<ReturnMethodResultRequest<bool>>(message);
+                    if (resultRequest2 != null)
+                    {
+                        result = resultRequest2.Result;
+                    }
                 }
-            }
 
-            Connection.MessageReceived -= OnMessageReceived;
-            tcs.SetResult(result);
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.SetResult(result);
+            }
+            catch (Exception ex)
+            {
+                Connection.MessageReceived -= OnMessageReceived;
+                tcs.TrySetException(ex);
+            }
         }
     }
     /// <summary>
