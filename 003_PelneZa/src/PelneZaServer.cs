@@ -39,7 +39,9 @@ namespace PelneZa
             while (true)
             {
                 int a = 0;
+                break;
             }
+            return Task.CompletedTask;
         }
 
         public Task<bool> VerifyService(string timestamp, string token)
