@@ -786,8 +786,8 @@ namespace KClmtrBase.KClmtrWrapper
 		[SpecialName]
 		public wMeasurement op_Assign(wMeasurement m)
 		{
-			// A temporary copy of m is built and then disposed before returning. The method
-			// returns this, and its own native block is left as it is.
+			// A temporary copy of m is built, its native block is swapped into this, and the
+			// temporary is then disposed together with the old block before returning this.
 			wMeasurement wMeasurement = new wMeasurement(m);
 			bool flag = false;
 			wMeasurement result;
@@ -805,7 +805,14 @@ namespace KClmtrBase.KClmtrWrapper
 				}
 				throw;
 			}
+			unsafe
+			{
+				Measurement* old = this.m;
+				this.m = wMeasurement.m;
+				wMeasurement.m = old;
+			}
 			wMeasurement.Dispose();
+			GC.KeepAlive(this);
 			return this;
 		}
 
