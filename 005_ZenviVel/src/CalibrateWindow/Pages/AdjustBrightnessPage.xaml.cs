@@ -85,11 +85,11 @@ public partial class AdjustBrightnessPage : Page
     #region measureWorker
     /// <summary>
     /// Runs once the loop has exited after cancellation and ends the step with success, whatever
-    /// the reading was.
+    /// the reading was, unless the loop threw.
     /// </summary>
     private void _measureWorker_RunWorkerCompleted(object? sender, RunWorkerCompletedEventArgs e)
     {
-        _calibrationWindow.CalibrationProcessEnd(0);
+        _calibrationWindow.CalibrationProcessEnd(e.Error != null ? e.Error.HResult : 0);
     }
 
 
@@ -116,6 +116,11 @@ public partial class AdjustBrightnessPage : Page
     {
 
         _logger.LogTrace("Initial measure enviroment complete");
+        if (e.Error != null)
+        {
+            _logger.LogError(e.Error, "Initial measure enviroment failed");
+            _errorCode = e.Error.HResult;
+        }
         // _errorCode is written on the worker thread; RunWorkerCompleted runs after DoWork
         // finishes, so the value seen here is final.
         if (_errorCode != 0)
@@ -380,10 +385,10 @@ public partial class AdjustBrightnessPage : Page
             _logger.LogInformation("AdjustBrightness Show aligment [{CenterX}, {CenterY}]", centerX, centerY);
             ColorPattern.HorizontalAlignment = HorizontalAlignment.Left;
             ColorPattern.VerticalAlignment = VerticalAlignment.Top;
-            // The margin is the given centre plus half the pattern size, so it offsets from the
-            // centre rather than centring on it. Example: centre (400, 300) with a 100x80 pattern
-            // gives a margin of (450, 340).
-            ColorPattern.Margin = new Thickness(centerX + ColorPattern.Width / 2.0, centerY + ColorPattern.Height / 2.0,
+            // The margin is the given centre, divided by the DPI scale like the other core values,
+            // minus half the pattern size, so the pattern is centred on it. Example: centre
+            // (400, 300) at 100% with a 100x80 pattern gives a margin of (350, 260).
+            ColorPattern.Margin = new Thickness(centerX / _scalingFactor - ColorPattern.Width / 2.0, centerY / _scalingFactor - ColorPattern.Height / 2.0,
                 0, 0);
 
             this.DoEvents();
