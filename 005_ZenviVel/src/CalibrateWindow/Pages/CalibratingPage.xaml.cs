@@ -116,6 +116,14 @@ public partial class CalibratingPage : Page
         // Start stays disabled after a run, so the worker cannot be started twice; RunWorkerAsync
         // would throw if it were still busy.
         StartButton.IsEnabled = false;
+        if (e.Error != null)
+        {
+            _logger.LogError(e.Error, "Calibration Error");
+            // An exception before the engine set a code still ends with an error, never with 0.
+            var errorCode = _errorCode != 0 ? _errorCode : _calibrationControl.LastError;
+            _calibrationWindow.CalibrationProcessEnd(errorCode != 0 ? errorCode : -100);
+            return;
+        }
         var calibrationResults = e.Result as List<CalibrationResult>;
 
         // A non-zero engine error ends the process at once without a report. With no error and no
@@ -366,9 +374,10 @@ public partial class CalibratingPage : Page
             _logger.LogInformation($"Show Instrument Align at [{centerX}, {centerY}]");
             ColorPattern.HorizontalAlignment = HorizontalAlignment.Left;
             ColorPattern.VerticalAlignment = VerticalAlignment.Top;
-            // Shifts the margin by half the patch size from the given center point.
-            ColorPattern.Margin = new Thickness(centerX + ColorPattern.Width / 2,
-                centerY + ColorPattern.Height / 2, 0, 0);
+            // The engine passes device pixels; the center is converted to WPF units and the
+            // margin is moved back by half the patch size, so the patch is centered on it.
+            ColorPattern.Margin = new Thickness(centerX / _scalingFactor - ColorPattern.Width / 2,
+                centerY / _scalingFactor - ColorPattern.Height / 2, 0, 0);
             this.DoEvents();
         });
         UISleep();
