@@ -113,9 +113,9 @@ namespace ZenviVel.CalibrateWindow.Pages
         {
             this.StartButton.IsEnabled = false;
 
-            // The result is null only when DoWork ended before assigning it, for example after an
-            // exception was thrown in StartCorrelation. Then -100 is reported.
-            if (e.Result == null)
+            // An exception thrown in StartCorrelation, or a result that DoWork never assigned, is
+            // reported as -100.
+            if (e.Error != null || e.Result == null)
             {
                 this._calibrationWindow.CalibrationProcessEnd(-100);
             }
@@ -260,9 +260,9 @@ namespace ZenviVel.CalibrateWindow.Pages
                 this.ColorPattern.HorizontalAlignment = HorizontalAlignment.Left;
                 this.ColorPattern.VerticalAlignment = VerticalAlignment.Top;
 
-                // The margin is the centre coordinate plus half the current pattern size, using
+                // The margin is the scaled centre coordinate minus half the current pattern size, using
                 // the size InitialPatternSize or the last setPatternPosition call left in place.
-                this.ColorPattern.Margin = new Thickness(centerX + this.ColorPattern.Width / 2, centerY + this.ColorPattern.Height / 2, 0, 0);
+                this.ColorPattern.Margin = new Thickness(centerX / _scalingFactor - this.ColorPattern.Width / 2, centerY / _scalingFactor - this.ColorPattern.Height / 2, 0, 0);
                 UISleep();
             });
             this.DoEvents();
