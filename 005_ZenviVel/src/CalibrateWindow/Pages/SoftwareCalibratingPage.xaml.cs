@@ -113,7 +113,7 @@ namespace ZenviVel.CalibrateWindow.Pages
             // Topmost is cleared so the modal report dialog is not kept behind the calibration
             // window.
             Window.GetWindow(this).Topmost = false;
-            if (e.Result is CalibrationResult result)
+            if (e.Error == null && e.Result is CalibrationResult result)
             {
                 List<CalibrationResult> calibrationResults = new List<CalibrationResult>();
                 calibrationResults.Add(result);
@@ -162,6 +162,11 @@ namespace ZenviVel.CalibrateWindow.Pages
         private async void _swCalWorker_RunWorkerCompleted(object? sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
             _logger.LogTrace("SoftwareCalibration complete");
+            if (e.Error != null)
+            {
+                _logger.LogError(e.Error, "SoftwareCalibration failed");
+                _errorCode = e.Error.HResult;
+            }
 
             // _errorCode is written in _swCalWorker_DoWork. This handler runs only after DoWork
             // has returned, so the value read here is final.
@@ -379,7 +384,7 @@ namespace ZenviVel.CalibrateWindow.Pages
 
                 ColorPattern.HorizontalAlignment = HorizontalAlignment.Left;
                 ColorPattern.VerticalAlignment = VerticalAlignment.Top;
-                ColorPattern.Margin = new Thickness(centerX + ColorPattern.Width / 2, centerY + ColorPattern.Height / 2, 0, 0);
+                ColorPattern.Margin = new Thickness(centerX / _scalingFactor - ColorPattern.Width / 2, centerY / _scalingFactor - ColorPattern.Height / 2, 0, 0);
                 this.DoEvents();
             });
             System.Threading.Thread.Sleep(100); // this delay is looks like need for signal transmitting.
