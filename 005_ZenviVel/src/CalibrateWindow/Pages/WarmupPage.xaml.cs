@@ -99,6 +99,11 @@ public partial class WarmupPage : Page
     private void _worker_RunWorkerCompleted(object? sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
     {
         _logger.LogTrace("Warmup Worker Complete");
+        if (e.Error != null)
+        {
+            _logger.LogError(e.Error, "Warmup Worker Failed");
+            _errorCode = e.Error.HResult;
+        }
         _calibrationWindow.CalibrationProcessEnd(_errorCode);
     }
 
@@ -294,10 +299,10 @@ public partial class WarmupPage : Page
             _logger.LogInformation($"Warmup Show aligment [{centerX}, {centerY}]");
             ColorPattern.HorizontalAlignment = HorizontalAlignment.Left;
             ColorPattern.VerticalAlignment = VerticalAlignment.Top;
-            // The margin is centerX plus half the current patch width, so it depends on Width
-            // already holding its device-independent value. The centre values themselves are not
-            // divided by _scalingFactor.
-            ColorPattern.Margin = new Thickness(centerX + ColorPattern.Width / 2, centerY + ColorPattern.Height / 2, 0, 0);
+            // The margin is centerX minus half the current patch width, so it depends on Width
+            // already holding its device-independent value. The centre values are divided by
+            // _scalingFactor, like the other device-pixel values from the engine.
+            ColorPattern.Margin = new Thickness(centerX / _scalingFactor - ColorPattern.Width / 2, centerY / _scalingFactor - ColorPattern.Height / 2, 0, 0);
         });
         UISleep();
 
