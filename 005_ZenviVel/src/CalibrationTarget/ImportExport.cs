@@ -92,7 +92,7 @@ namespace ZenviVel.CalibrationTarget
             else
             {
                 // Rec_709 is exported as sRGB, so after an import it comes back as sRGB; gamuts
-                // with no case here, such as Panel_Native, keep the sRGB default.
+                // with no case here keep the sRGB default.
                 switch (target.Gamut)
                 {
                     case DataType.Gamut.sRGB:
@@ -113,6 +113,9 @@ namespace ZenviVel.CalibrationTarget
                         break;
                     case DataType.Gamut.SMPTE_C:
                         Gamut = GamutType.SMPTE_C;
+                        break;
+                    case DataType.Gamut.Panel_Native:
+                        Gamut = GamutType.PanelNative;
                         break;
                 }//Gamut
             }//gamut
