@@ -20,12 +20,12 @@ namespace ZenviVel.CustomComponent
 				new FrameworkPropertyMetadata((double)0.1, OnCurrentPatternSizePropertyChanged, OnCoercePatternSizeProperty));
 
 		/// <summary>
-		/// This registration sets no change callback, so changing IsUniformity does not by itself
-		/// resize the rectangle.
+		/// This registration sets a change callback, so changing IsUniformity resizes the
+		/// rectangle.
 		/// </summary>
 		public static readonly DependencyProperty IsUniformityProperty =
 			DependencyProperty.Register("IsUniformity", typeof(bool), typeof(PatternControl),
-				new FrameworkPropertyMetadata((bool)false));
+				new FrameworkPropertyMetadata((bool)false, OnCurrentIsUniformityePropertyChanged));
 
 		public PatternControl()
 		{
@@ -86,6 +86,8 @@ namespace ZenviVel.CustomComponent
 				{
 					me.PatternRect.HorizontalAlignment = HorizontalAlignment.Stretch;
 					me.PatternRect.VerticalAlignment = VerticalAlignment.Stretch;
+					me.PatternRect.Width = double.NaN;
+					me.PatternRect.Height = double.NaN;
 				}
 				else
 				{
@@ -104,10 +106,11 @@ namespace ZenviVel.CustomComponent
 
 		/// <summary>
 		/// Recomputes the rectangle on every resize, since the sizes depend on ActualWidth and
-		/// ActualHeight; unlike the property callback this ignores IsUniformity.
+		/// ActualHeight; like the property callback this is skipped while IsUniformity is true.
 		/// </summary>
 		private void PatternControl_SizeChanged(object sender, SizeChangedEventArgs e)
 		{
+			if (this.IsUniformity) return;
 			var width = this.ActualWidth * Math.Sqrt(this.PatternSize);
 			var height = this.ActualHeight * Math.Sqrt(this.PatternSize);
 
