@@ -38,11 +38,18 @@ public class ProArtSlider : Slider
 
     public static readonly DependencyProperty EnableForceTickProperty =
         DependencyProperty.Register("EnableForceTick", typeof(bool), typeof(ProArtSlider),
-            new PropertyMetadata(false));
+            new PropertyMetadata(false, OnForceTickChanged));
 
     public static readonly DependencyProperty ForceTicksProperty =
         DependencyProperty.Register("ForceTicks", typeof(DoubleCollection), typeof(ProArtSlider),
-            new PropertyMetadata(new DoubleCollection()));
+            new PropertyMetadata(new DoubleCollection(), OnForceTickChanged));
+
+    private static void OnForceTickChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    {
+        var slider = (ProArtSlider)d;
+        slider.initTicks();
+        slider.updateValue();
+    }
 
     /// <summary>
     /// Holds the selected ForceTicks entry. It is only read back while EnableForceTick is set;
@@ -160,7 +167,7 @@ public class ProArtSlider : Slider
     /// </summary>
     private void initTicks()
     {
-        if (EnableForceTick)
+        if (EnableForceTick && ForceTicks.Count > 0)
         {
             Minimum = 1;
             Maximum = ForceTicks.Count;
