@@ -22,7 +22,7 @@ namespace ZenviVel.CustomComponent
 
         // html a link:
         // <a href="http://www.microsoft.com">Microsoft</a>
-        private static Regex htmlHyperLinkRegex = new Regex("<a href=\"(http[s]?://[^\\s-]+)\">(.*)</a>", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+        private static Regex htmlHyperLinkRegex = new Regex("<a href=\"(http[s]?://[^\\s\"]+)\">(.*?)</a>", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
         public static readonly DependencyProperty FormattedTextProperty = DependencyProperty.RegisterAttached(
             "FormattedText",
