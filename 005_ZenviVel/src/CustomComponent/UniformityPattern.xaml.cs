@@ -81,6 +81,7 @@ namespace ZenviVel.CustomComponent
 
             if (control is not null)
             {
+                control.CoerceValue(PatternIndexProperty);
                 control.RefreshPattern();
             }
         }
@@ -191,8 +192,8 @@ namespace ZenviVel.CustomComponent
                     return 1;
                 }
 
-                // The clamp uses the counts at the time of coercion; shrinking the grid later does
-                // not coerce PatternIndex again.
+                // The clamp uses the counts at the time of coercion; changing RowCount or
+                // ColumnCount coerces PatternIndex again.
                 if ((int)data > control.RowCount * control.ColumnCount)
                 {
                     return control.RowCount * control.ColumnCount;
