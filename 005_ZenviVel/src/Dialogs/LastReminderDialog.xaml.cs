@@ -152,6 +152,7 @@ namespace ZenviVel.Dialogs
         private void Button_Abort_Click(object sender, RoutedEventArgs e)
         {
             _logger?.LogInformation("User abort the appointment.");
+            _displayTimer.Stop();
             Result = AppointmentResultStatus.Cancelled;
             Close();
         }
