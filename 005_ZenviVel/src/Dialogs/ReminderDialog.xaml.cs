@@ -154,8 +154,9 @@ namespace ZenviVel.Dialogs
 
         private void MTimer_Tick(object? sender, EventArgs e)
         {
-            // Setting DialogResult closes a window shown with ShowDialog; the timer is not stopped
-            // here, only in the button handlers.
+            // Setting DialogResult closes a window shown with ShowDialog; the timer is stopped
+            // first so it does not fire again.
+            mTimer?.Stop();
             DialogResult = false;
         }
 
@@ -172,6 +173,7 @@ namespace ZenviVel.Dialogs
         /// </summary>
         private void Window_Closing(object? sender, CancelEventArgs e)
         {
+            mTimer?.Stop();
             // //在視窗關閉時強制關閉校色器教學視窗
             if (_sensorTutorial != null)
             {
