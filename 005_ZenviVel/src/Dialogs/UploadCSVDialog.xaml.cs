@@ -86,7 +86,7 @@ namespace ZenviVel.Dialogs
         /// </summary>
         private void enviromentWorker_RunWorkerCompleted(object? sender, RunWorkerCompletedEventArgs e)
         {
-            bool? result = e.Result as bool?;
+            bool? result = e.Error == null ? e.Result as bool? : null;
             LoadingFilter.Visibility = Visibility.Hidden;
             if (result == null || !(bool)result)
             {
@@ -128,7 +128,7 @@ namespace ZenviVel.Dialogs
         /// </summary>
         private void initialWorker_RunWorkerCompleted(object? sender, RunWorkerCompletedEventArgs e)
         {
-            if (e.Result == null)
+            if (e.Error != null || e.Result == null)
             {
                 DialogResult = false;
             }
@@ -179,7 +179,11 @@ namespace ZenviVel.Dialogs
             }
             // Step 0 gets its environment here because NextButton and BackButton only switch it
             // for steps they move to.
-            _controlManager.CalibrationControl.SettingCorrelationEnv(_correlationPatternDataList[0].IsUCOn, _correlationPatternDataList[0].IsLowLight);
+            if (!_controlManager.CalibrationControl.SettingCorrelationEnv(_correlationPatternDataList[0].IsUCOn, _correlationPatternDataList[0].IsLowLight))
+            {
+                e.Result = null;
+                return;
+            }
             e.Result = true;
         }
 
@@ -196,6 +200,8 @@ namespace ZenviVel.Dialogs
         /// </summary>
         private void NextButton_Click(object sender, RoutedEventArgs e)
         {
+            if (_enviromentWorker?.IsBusy == true)
+                return;
             _csvFileList[CurrentStep] = UserCSVText.Text; //保存目前的路徑
             UserCSVText.Text = Resource.string_upload_csv_hint; //清除路徑
             // On the last step, every stored CSV is parsed at once; if parsing fails the dialog
@@ -238,6 +244,8 @@ namespace ZenviVel.Dialogs
 
         private void BackButton_Click(object sender, RoutedEventArgs e)
         {
+            if (_enviromentWorker?.IsBusy == true)
+                return;
             if (CurrentStep != 0)
             {
                 NextButton.Content = Resource.string_next;
@@ -366,6 +374,8 @@ namespace ZenviVel.Dialogs
             if (!File.Exists(filePath))
                 return false;
 
+            try
+            {
             using (StreamReader reader = new StreamReader(filePath))
             {
                 string? line = reader.ReadLine();
@@ -405,6 +415,11 @@ namespace ZenviVel.Dialogs
                         return false;
 
                 }
+            }
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            {
+                return false;
             }
             return true;
 
