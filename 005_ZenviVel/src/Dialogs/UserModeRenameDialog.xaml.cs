@@ -32,8 +32,8 @@ namespace ZenviVel.Dialogs
         private int _textMaxLength = 15;
 
         /// <summary>
-        /// maxRenameLength is stored in the field directly, so the setter that updates the text box
-        /// and raises the change notice does not run here.
+        /// maxRenameLength is applied through the TextMaxLength setter, which updates the text box
+        /// and raises the change notice.
         /// </summary>
         public UserModeRenameDialog(int mode, DisplayConfigSetting setting, ICalibrationControl calibrationControl, int maxRenameLength)
         {
@@ -43,7 +43,7 @@ namespace ZenviVel.Dialogs
             _mode = mode;
             _setting = setting;
             _calibrationControl = calibrationControl;
-            _textMaxLength = maxRenameLength;
+            TextMaxLength = maxRenameLength;
 
             // Any mode other than 1 to 3 leaves the title empty.
             switch(_mode)
