@@ -45,7 +45,16 @@ namespace ZenviVel.Dialogs
             using (var _httpClient = new HttpClient())
             using (FileStream file = new FileStream(sourceZipFile, FileMode.Create, FileAccess.Write, FileShare.None))
             {
-                await _httpClient.DownloadAsync(_updateViewModel.DownloadLink, file, this, _logger, _cts.Token);
+                try
+                {
+                    await _httpClient.DownloadAsync(_updateViewModel.DownloadLink, file, this, _logger, _cts.Token);
+                }
+                catch (Exception ex)
+                {
+                    _logger?.LogError(ex, "Download update failed");
+                    DialogResult = false;
+                    return;
+                }
 
                 if (_cts.IsCancellationRequested)
                 {

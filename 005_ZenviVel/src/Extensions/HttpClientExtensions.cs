@@ -13,6 +13,7 @@ namespace ZenviVel.Extensions
         {
             using (HttpResponseMessage response = await client.GetAsync(requestUri, HttpCompletionOption.ResponseHeadersRead))
             {
+                response.EnsureSuccessStatusCode();
                 var contentLength = response.Content.Headers.ContentLength;
                 logger?.LogInformation($"Content-Length: {contentLength}");
                 using (Stream download = await response.Content.ReadAsStreamAsync(cancellationToken))
