@@ -34,13 +34,14 @@ namespace ZenviVel.Extensions
                     progress?.Report(totalBytesRead);
                 }
             }
-            catch (TaskCanceledException cancel)
+            catch (OperationCanceledException cancel)
             {
                 logger?.LogInformation(cancel, "CopyToAsync was canceled");
             }
             catch (Exception ex)
             {
                 logger?.LogError(ex, "CopyToAsync failed");
+                throw;
             }
         }
     }
