@@ -84,9 +84,8 @@ namespace ZenviVel.LiveUpdate
                                 continue;
                             }
 
-                            // Ordinal string comparison, not numeric: "999" ranks above "1000".
-                            // Codes only compare correctly at equal length.
-                            if (version.CompareTo(_currentVersion) > 0)
+                            // Codes are compared as numbers: "1000" ranks above "999".
+                            if (CompareVersionCode(version, _currentVersion) > 0)
                             {
                                 UpdateViewModel newUpdate;
                                 switch (updateLevel)
@@ -107,7 +106,7 @@ namespace ZenviVel.LiveUpdate
                                         };
                                         // Keeps the higher code per level; an equal code replaces
                                         // the stored entry.
-                                        if (CriticalUpdate != null && CriticalUpdate.VersionCode.CompareTo(newUpdate.VersionCode) > 0) { continue; }
+                                        if (CriticalUpdate != null && CompareVersionCode(CriticalUpdate.VersionCode, newUpdate.VersionCode) > 0) { continue; }
                                         else { CriticalUpdate = newUpdate; }
                                         break;
                                     case "1":
@@ -121,7 +120,7 @@ namespace ZenviVel.LiveUpdate
                                             DownloadLink = downloadLink,
                                             SHAHash = shaHash
                                         };
-                                        if (OptionalUpdate != null && OptionalUpdate.VersionCode.CompareTo(newUpdate.VersionCode) > 0) { continue; }
+                                        if (OptionalUpdate != null && CompareVersionCode(OptionalUpdate.VersionCode, newUpdate.VersionCode) > 0) { continue; }
                                         else { OptionalUpdate = newUpdate; }
                                         break;
                                     default:
@@ -140,6 +139,14 @@ namespace ZenviVel.LiveUpdate
             }
         }
 
+        private static int CompareVersionCode(string a, string b)
+        {
+            a = a.TrimStart('0');
+            b = b.TrimStart('0');
+            if (a.Length != b.Length) return a.Length.CompareTo(b.Length);
+            return string.CompareOrdinal(a, b);
+        }
+
         /// <summary>
         /// True only for a valid Authenticode signature whose signer subject contains the expected
         /// name; any exception gives false.
@@ -148,7 +155,7 @@ namespace ZenviVel.LiveUpdate
         {
             try
             {
-                var initialState = InitialSessionState.Create();
+                var initialState = InitialSessionState.CreateDefault();
                 var runSpace = RunspaceFactory.CreateRunspace(initialState);
                 runSpace.Open();
                 var pipeline = runSpace.CreatePipeline();
