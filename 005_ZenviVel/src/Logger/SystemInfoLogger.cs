@@ -10,14 +10,17 @@ namespace ZenviVel.Logger
     public static class SystemInfoLogger
     {
         /// <summary>
-        /// dxdiag is started without waiting, so its report may still be being written after this
-        /// returns, including when AchieveLog zips the folder.
+        /// Waits for dxdiag to exit, so its report is complete before this returns and before
+        /// AchieveLog zips the folder.
         /// </summary>
         public static void ExportAllSystemLog(ILogger logger = null)
         {
             try
             {
-                Process.Start("dxdiag", $"/t {Path.Combine(FileHelper.ExportLogPath, "dxdiagInfo.txt")}");
+                using (var dxdiag = Process.Start("dxdiag", $"/t {Path.Combine(FileHelper.ExportLogPath, "dxdiagInfo.txt")}"))
+                {
+                    dxdiag?.WaitForExit();
+                }
                 ExportUsbTreeInfo();
             }
             catch (Exception ex)
