@@ -99,6 +99,8 @@ namespace ZenviVel.Logger
                 }
 
                 childResult = CM_Get_Child(out nextDevNode, node, 0);
+                while (childResult == CR_SUCCESS && !IsUSBDevice(nextDevNode))
+                    childResult = CM_Get_Sibling(out nextDevNode, nextDevNode, 0);
                 if (childResult == CR_SUCCESS)
                 {
                     // A child that is not USB or HID is not entered, and its subtree is skipped.
@@ -110,6 +112,8 @@ namespace ZenviVel.Logger
                         continue;
                     }
                 }
+                if (node == devNode)
+                    break;
                 // After a climb this loop checks the parent's sibling, which keeps a finished
                 // parent from being printed again.
                 while (true)
@@ -146,8 +150,8 @@ namespace ZenviVel.Logger
         }
 
         /// <summary>
-        /// Returns null if the device ID cannot be read. First() throws if WMI has no matching
-        /// entity.
+        /// Returns null if the device ID cannot be read. WMI fields keep their defaults if WMI has
+        /// no matching entity.
         /// </summary>
         private static Win32PnPEntity? GetDeviceEntity(int devNode)
         {
@@ -179,9 +183,12 @@ namespace ZenviVel.Logger
             string query = "SELECT * FROM Win32_PnPEntity WHERE DeviceID LIKE '" + device.DeviceID.Replace("\\", "%").Replace("'", "\\'") + "'";
             var objSearcher = new ManagementObjectSearcher("root\\CIMV2", query);
             var objCollection = objSearcher.Get();
-            device.Caption = (string)objCollection.OfType<ManagementObject>().First()["Caption"];
-            device.Description = (string)objCollection.OfType<ManagementObject>().First()["Description"];
-            device.ConfigManagerErrorCode = (UInt32)objCollection.OfType<ManagementObject>().First()["ConfigManagerErrorCode"];
+            var entity = objCollection.OfType<ManagementObject>().FirstOrDefault();
+            if (entity == null)
+                return device;
+            device.Caption = (string)entity["Caption"];
+            device.Description = (string)entity["Description"];
+            device.ConfigManagerErrorCode = (UInt32)entity["ConfigManagerErrorCode"];
 
             return device;
         }
