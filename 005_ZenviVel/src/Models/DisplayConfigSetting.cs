@@ -100,7 +100,14 @@ namespace ZenviVel.Models
 				string json = FileHelper.SafeReadAllText(dataPath, "setting.json", logger);
 				if (json != null)
 				{
-					monitorSetting = JsonConvert.DeserializeObject<DisplayConfigSetting>(json);
+					try
+					{
+						monitorSetting = JsonConvert.DeserializeObject<DisplayConfigSetting>(json);
+					}
+					catch (JsonException ex)
+					{
+						logger?.LogError(ex, "Exception Occurred.");
+					}
 
 					if (monitorSetting != null)
 					{
