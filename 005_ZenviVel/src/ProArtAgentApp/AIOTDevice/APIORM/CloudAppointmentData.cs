@@ -271,7 +271,7 @@ namespace ZenviVel.ProArtAgentApp.AIOTDevice.APIORM
                         {
                             // Only a normal float above 0.2 counts as a nits minimum; 0,
                             // subnormal, NaN and exactly 0.2 are treated as Limited.
-                            if (float.IsNormal((float)brightnessMin) && (brightnessMin > 0.2))
+                            if (float.IsNormal((float)brightnessMin) && (brightnessMin > 0.2f))
                             {
                                 calibrateData.UserModeTarget.MinBrightnessType = BrightnessType.Nits;
                             }
