@@ -50,8 +50,10 @@ namespace ZenviVel.ProArtAgentApp.AIOTDevice.APIORM
             }
 
             string setting_mode_1 = monitorSetting.UserMode1;
-            // Unlike User Mode 2, User Mode 1 is not checked against the history list, so its
-            // stored name is shown as it is.
+            // A stored setting that no longer matches any history entry is shown as the factory
+            // default.
+            if (!settinglist.Contains(setting_mode_1))
+                setting_mode_1 = DefaultString;
             nOSDInfo.Add(new OsdModeData() { modeName = "User Mode 1", modeIndex = 1, currentSetting = setting_mode_1.Equals(string.Empty)? DefaultString : setting_mode_1, settingList = cloudSettingList });
 
             string setting_mode_2 = monitorSetting.UserMode2;
