@@ -271,7 +271,7 @@ namespace ZenviVel.ProArtAgentApp
                     case AIOTEventMessage.AIOTEvent.USBConnectted:
                         // The device whose RegisterId equals the event's serial number is marked
                         // USB-connected. Every other device reports itself offline.
-                        foreach (var device in _iotDevices.Values)
+                        foreach (var device in _iotDevices.Values.ToList())
                         {
                             if (device.RegisterId.Equals(message.Message.SerialNumber))
                                 await device.SetUsbConnectionAsync(true); 
@@ -354,7 +354,7 @@ namespace ZenviVel.ProArtAgentApp
         {
 
             // Devices stay in _iotDevices, so a later login can reconnect them.
-            foreach (var device in _iotDevices.Values)
+            foreach (var device in _iotDevices.Values.ToList())
             {
                 if (device.IsDeviceConnected)
                 {
