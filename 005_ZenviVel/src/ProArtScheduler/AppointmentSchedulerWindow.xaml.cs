@@ -106,7 +106,7 @@ namespace ZenviVel.ProArtScheduler
                 // Result is set only on the last-reminder path after an appointment with a start
                 // date is found. Plain reminders and the early returns leave it null, so no power
                 // action follows.
-                if (e.Result is AppointmentResultStatus appointmentResult)
+                if (e.Error == null && e.Result is AppointmentResultStatus appointmentResult)
                 {
                     // Any non-cancelled result, failure included, still sleeps or shuts down the
                     // PC. Only an explicit cancel in the last-reminder prompt keeps the machine
@@ -145,19 +145,20 @@ namespace ZenviVel.ProArtScheduler
                     // does only the monthly re-registration and closes.
                     if (_currentAppointment == null) return;
                     if (!_currentAppointment.StartDate.HasValue) return;
-                    var triggerTime = DateTimeOffset.UtcNow;
+                    var triggerTime = DateTimeOffset.UtcNow.ToOffset(_currentAppointment.StartDate.Value.Offset);
                     var expectTime = _currentAppointment.StartDate.Value;
-                    // A start time of 00:00 to 00:10 is moved to the next day. A trigger firing
+                    // A start time of 00:00 to 00:10 is moved to the next day when the trigger fires
+                    // before midnight. A trigger firing
                     // just before midnight then still maps to the intended slot. Example: a 23:59
                     // run for a 00:05 appointment on day 1 yields 00:05 on day 2.
-                    if (expectTime.Hour == 0 && expectTime.Minute <= 10)
+                    if (expectTime.Hour == 0 && expectTime.Minute <= 10 && triggerTime.Hour == 23)
                     {
                         //in 00:01 ~ 00:10 timer is usually not precise, we judge spot can be set to next day
                         triggerTime = new DateTimeOffset(triggerTime.Year, triggerTime.Month, triggerTime.Day, expectTime.Hour, expectTime.Minute, 0, expectTime.Offset).AddDays(1);
                     }
                     else
                     {
-                        // The trigger time keeps today's UTC date with the appointment's hour,
+                        // The trigger time keeps today's date in the appointment's offset with its hour,
                         // minute and offset. The task ID, the profile names and the reported
                         // timestamp all derive from it.
                         triggerTime = new DateTimeOffset(triggerTime.Year, triggerTime.Month, triggerTime.Day, expectTime.Hour, expectTime.Minute, 0, expectTime.Offset);
