@@ -10,7 +10,7 @@ namespace ZenviVel.UsbManager
     {
         public static Dictionary<USBIdentity, string> SupportList = new Dictionary<USBIdentity, string>()
         {
-            { new USBIdentity("0BDA","1100"), "Reltek"}
+            { new USBIdentity("1100","0BDA"), "Reltek"}
         };
     }
 }
