@@ -92,6 +92,8 @@ namespace ZenviVel.UsbManager
                 }
                 // Check if there Child Node
                 retval = CM_Get_Child(out childNode, curNode, 0);
+                while (retval == 0 && !IsUSBDevice(childNode))
+                    retval = CM_Get_Sibling(out childNode, childNode, 0);
                 if (retval == 0)
                 {
                     // Children that are not USB or HID are skipped as if they had no children, so
@@ -107,6 +109,11 @@ namespace ZenviVel.UsbManager
 
                 while (true)
                 {
+                    if (curNode == devNode)
+                    {
+                        bDone = true;
+                        break;
+                    }
                     // check if there Sibling Node
                     retval = CM_Get_Sibling(out childNode, curNode, 0);
                     if (retval == 0)
@@ -179,10 +186,14 @@ namespace ZenviVel.UsbManager
 
                     ManagementObjectCollection devices = searcher.Get();
 
-                    // First() throws when WMI returns no entity for the ID.
-                    device.Caption = (string)devices.OfType<ManagementObject>().First()["Caption"];
-                    device.Description = (string)devices.OfType<ManagementObject>().First()["Description"];
-                    device.ConfigManagerErrorCode = (uint)devices.OfType<ManagementObject>().First()["ConfigManagerErrorCode"];
+                    // When WMI returns no entity for the ID, only DeviceID is filled in.
+                    ManagementObject first = devices.OfType<ManagementObject>().FirstOrDefault();
+                    if (first != null)
+                    {
+                        device.Caption = (string)first["Caption"];
+                        device.Description = (string)first["Description"];
+                        device.ConfigManagerErrorCode = (uint)first["ConfigManagerErrorCode"];
+                    }
 
                     return device;
                 }
