@@ -575,17 +575,22 @@ public static class FileHelper
                 file.CopyTo(temppath, true);
             }
 
+            bool isAllCopied = true;
             if (copySubDirs)
             {
                 foreach (DirectoryInfo subdir in dirs)
                 {
                     string temppath = Path.Combine(destDirName, subdir.Name);
                     // The logger is not passed down, so failures in subfolders are not logged.
-                    DirectoryCopy(subdir.FullName, temppath, copySubDirs);
+                    // A failed subfolder does not stop the others from being copied.
+                    if (!DirectoryCopy(subdir.FullName, temppath, copySubDirs))
+                    {
+                        isAllCopied = false;
+                    }
                 }
             }
 
-            return true;
+            return isAllCopied;
         }
         catch (IOException ex)
         {
