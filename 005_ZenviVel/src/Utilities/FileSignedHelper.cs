@@ -14,7 +14,7 @@ public static class FileSignedHelper
     {
         try
         {
-            var initial = InitialSessionState.Create();
+            var initial = InitialSessionState.CreateDefault();
             var runspace = RunspaceFactory.CreateRunspace(initial);
             runspace.Open();
             var pipeline = runspace.CreatePipeline();
