@@ -23,7 +23,7 @@ namespace ZenviVel.Utilities
                     // ignored.
                     ushort chassis = chassisTypes[0];
 
-                    if (chassis == 4 || chassis == 9 || chassis == 10 || chassis == 21)
+                    if (chassis == 8 || chassis == 9 || chassis == 10 || chassis == 21)
                     {
 
                         return true;
