@@ -42,9 +42,9 @@ namespace ZenviVel.ZenviVelApp.Converter
 
 			if (value1 < 300)
 			{
-				// This divides by 10 while Convert divides by 15, so a round trip through both
-				// does not return the starting value.
-				result = 150 + ((value1 - 200) / 10);
+				// This multiplies by 15 where Convert divides by 15, so a round trip through both
+				// returns the starting value.
+				result = 150 + ((value1 - 200) * 15);
 			}
 			else
 			{
