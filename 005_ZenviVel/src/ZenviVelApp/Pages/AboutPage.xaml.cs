@@ -61,7 +61,7 @@ namespace ZenviVel.ZenviVelApp.Pages
         /// </summary>
         private void ExportLogWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            var exportResult = e.Result as string;
+            var exportResult = e.Error == null ? e.Result as string : null;
             if (!string.IsNullOrEmpty(exportResult))
             {
                 var messageDialog = new MessageDialog(false, messageCenter)
