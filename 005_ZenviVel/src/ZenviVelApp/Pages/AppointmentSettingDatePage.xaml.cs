@@ -163,15 +163,16 @@ namespace ZenviVel.ZenviVelApp.Pages
                 if (selectedDatePicker?.SelectedDate < DateTime.Today)
                     selectedDatePicker.SelectedDate = DateTime.Today;
 
-                // Uses today's date, not the picked date, so a later picked day at an early hour
-                // is still moved forward.
-                DateTime startTime = DateTime.Today.AddHours((int)HourComboBox.SelectedItem).AddMinutes((int)MinuteComboBox.SelectedItem);
-                if (startTime.CompareTo(DateTime.Now.AddHours(2)) < 0)
+                // Uses the picked date, so a later picked day at an early hour keeps its time.
+                DateTime startTime = selectedDatePicker.SelectedDate.Value.Date.AddHours((int)HourComboBox.SelectedItem).AddMinutes((int)MinuteComboBox.SelectedItem);
+                DateTime earliestTime = DateTime.Now.AddHours(2);
+                if (startTime.CompareTo(earliestTime) < 0)
                 {
-                    // Two hours past 22:00 falls on the next day, but only the hour and minute
-                    // change here, so the time can end up before now.
-                    HourComboBox.SelectedItem = DateTime.Now.AddHours(2).Hour;
-                    MinuteComboBox.SelectedItem = DateTime.Now.AddHours(2).Minute;
+                    // Two hours past 22:00 falls on the next day, so the date moves together
+                    // with the hour and minute.
+                    selectedDatePicker.SelectedDate = earliestTime.Date;
+                    HourComboBox.SelectedItem = earliestTime.Hour;
+                    MinuteComboBox.SelectedItem = earliestTime.Minute;
                 }
             }
         }
@@ -184,7 +185,7 @@ namespace ZenviVel.ZenviVelApp.Pages
                 // nine-minute limit that NextButton_Click checks for single runs.
                 appointmentFlowData.AppointmentData.StartDate = DateTimeOffset.Now.AddMinutes(10);
             }
-            this.StartDateDatePicker.SelectedDate = ((DateTimeOffset)appointmentFlowData.AppointmentData.StartDate).LocalDateTime;
+            this.StartDateDatePicker.SelectedDate = ((DateTimeOffset)appointmentFlowData.AppointmentData.StartDate).LocalDateTime.Date;
             this.HourComboBox.SelectedValue = appointmentFlowData.AppointmentData.StartDate.Value.LocalDateTime.Hour;
             this.MinuteComboBox.SelectedValue = appointmentFlowData.AppointmentData.StartDate.Value.LocalDateTime.Minute;
             this.WeekIntervalComboBox.SelectedValue = appointmentFlowData.AppointmentData.WeeklyRepeat.WeekInterval;
