@@ -42,10 +42,6 @@ namespace ZenviVel.ZenviVelApp.Pages
             this._messageCenter = messageCenter;
             this._logger = logger;
             this._massDepolyFlag = massDepoly;
-
-            // This handler is raised on a thread other than the UI thread, which is why
-            // UpdateUILayout marshals through the Dispatcher.
-            NetworkChange.NetworkAvailabilityChanged += NetworkChange_NetworkAvailabilityChanged;
         }
 
 
@@ -283,12 +279,17 @@ namespace ZenviVel.ZenviVelApp.Pages
         {
             this._messageCenter.Subscribe<DisplayChangedMessage>(this.UpdateDisplayChange, false);
             this._messageCenter.Subscribe<AIOTEventMessage>(this.AIOTEventHandler, true);
+
+            // This handler is raised on a thread other than the UI thread, which is why
+            // UpdateUILayout marshals through the Dispatcher.
+            NetworkChange.NetworkAvailabilityChanged += NetworkChange_NetworkAvailabilityChanged;
         }
 
         private void Page_Unloaded(object sender, RoutedEventArgs e)
         {
             this._messageCenter.Unsubscribe<DisplayChangedMessage>(this.UpdateDisplayChange);
             this._messageCenter.Unsubscribe<AIOTEventMessage>(this.AIOTEventHandler);
+            NetworkChange.NetworkAvailabilityChanged -= NetworkChange_NetworkAvailabilityChanged;
         }
     }
 }
