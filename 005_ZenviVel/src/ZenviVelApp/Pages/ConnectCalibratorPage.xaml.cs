@@ -114,7 +114,7 @@ namespace ZenviVel.ZenviVelApp.Pages
             }
             finally
             {
-                if (profiles == null)
+                if (profiles == null || profiles.Count == 0)
                     controlManager.MessageCenter.Publish<DialogFilterMessage>(this, new DialogFilterMessage(false));
             }
         }
@@ -378,7 +378,8 @@ namespace ZenviVel.ZenviVelApp.Pages
                 var profile = ProfileListComboBox.SelectedItem as CalibratorProfile;
                 if (profile == null)
                 {
-                    // The device stays connected here even though the step failed.
+                    // The device is disconnected again because the step failed.
+                    controlManager.CalibrationControl.DisconnectSensor();
                     return -2;
                 }
 
@@ -571,11 +572,15 @@ namespace ZenviVel.ZenviVelApp.Pages
                 FindProfileButton.IsEnabled = false;
             }
 
+            // Like the selection handler, this waits for a running load, because
+            // RunWorkerAsync throws if the worker is still busy.
+            while (updateProfileWorker.IsBusy)
+            {
+                System.Windows.Forms.Application.DoEvents();
+            }
+
             _calibratorProfileList.Clear();
 
-            // Unlike the selection handler, this does not wait for a busy worker first. It is
-            // reached from the failed-profile panel, which is visible only after a worker has
-            // completed.
             updateProfileWorker.RunWorkerAsync(selectCalibrator);
         }
 
