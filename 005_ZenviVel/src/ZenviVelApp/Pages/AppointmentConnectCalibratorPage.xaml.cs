@@ -290,12 +290,16 @@ namespace ZenviVel.ZenviVelApp.Pages
                     ReplaceCalibratorCheckBox.Visibility = Visibility.Visible;
                 }
             }
+            // A running load is waited for first, because RunWorkerAsync throws while the worker
+            // is still busy.
+            while (updateProfileWorker.IsBusy)
+            {
+                System.Windows.Forms.Application.DoEvents();
+            }
             ProfileListComboBox.SelectedIndex = 0;
             // Old profiles are cleared before the reload so that the entries of two calibrators
             // are never mixed.
             calibratorProfileList.Clear();
-            // RunWorkerAsync throws when the worker is still busy, so changing the selection again
-            // while profiles are loading raises an exception.
             updateProfileWorker.RunWorkerAsync(config);
         }
 
@@ -462,6 +466,10 @@ namespace ZenviVel.ZenviVelApp.Pages
             else
             {
                 FindProfileButton.IsEnabled = false;
+            }
+            while (updateProfileWorker.IsBusy)
+            {
+                System.Windows.Forms.Application.DoEvents();
             }
             ProfileListComboBox.SelectedIndex = 0;
             calibratorProfileList.Clear();

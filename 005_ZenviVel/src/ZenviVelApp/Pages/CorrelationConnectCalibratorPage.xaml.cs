@@ -113,9 +113,11 @@ namespace ZenviVel.ZenviVelApp.Pages
                         calibratorProfileList.Add(profile);
                     }
                     // An empty list (for example an embedded instrument with no Auto entry)
-                    // selects nothing, so the overlay stays up until another selection change.
+                    // selects nothing, so the overlay is closed here instead.
                     if (calibratorProfileList.Count > 0)
                         ProfileListComboBox.SelectedIndex = 0;
+                    else
+                        this.controlManager.MessageCenter.Publish(this, new DialogFilterMessage(false));
                 }
                 else
                 {
@@ -486,10 +488,14 @@ namespace ZenviVel.ZenviVelApp.Pages
             {
                 FindProfileButton.IsEnabled = false;
             }
+            // Like the selection handler, this waits for a running load, because
+            // RunWorkerAsync throws if the worker is still busy.
+            while (updateProfileWorker.IsBusy)
+            {
+                Forms.Application.DoEvents();
+            }
             ProfileListComboBox.SelectedIndex = 0;
             calibratorProfileList.Clear();
-            // Unlike the selection handler, this does not wait for a running load, and
-            // RunWorkerAsync throws if the worker is still busy.
             updateProfileWorker.RunWorkerAsync(config);
         }
 
