@@ -52,9 +52,9 @@ namespace ZenviVel.ZenviVelApp.Pages
         {
             NextButton.IsEnabled = true;
             Mouse.OverrideCursor = Cursors.Arrow;
-            // Result stays null if DoWork threw; in that case nothing is shown or logged and the
+            // Result is not read if DoWork threw; in that case nothing is shown or logged and the
             // page just becomes usable again.
-            if (e.Result != null)
+            if (e.Error == null && e.Result != null)
             {
                 if ((bool)e.Result)
                 {
