@@ -167,7 +167,10 @@ namespace ZenviVel.ZenviVelApp.Pages
             if (showDialog.DialogResult == true)
             {
                 this.Cursor = Cursors.Wait;
-                List<CustomizedTarget> newTargetList = new List<CustomizedTarget>();
+                DisplaySupportHelper.DDCSupportType ddcSupport = DisplaySupportHelper.GetCalibrationSupportType(_modelName);
+                CalibrationTargetType shownType = (ddcSupport == DisplaySupportHelper.DDCSupportType.BRIVERIA_PASupportDDC || ddcSupport == DisplaySupportHelper.DDCSupportType.BRIVERIA_PANonSupportDDC)
+                    ? CalibrationTargetType.HardwareCalibration : CalibrationTargetType.SwoftwareCalibration;
+                List<CustomizedTarget> newTargetList = CustomizedTargetHelper.LoadFromFile().Where(t => t.TargetType != shownType).ToList();
                 // Iterates over a copy because rows are removed from the live collection during
                 // the loop.
                 foreach (CustomizedTargetViewModel viewModel in this.CustomizedTargetList.ToArray())
@@ -179,9 +182,9 @@ namespace ZenviVel.ZenviVelApp.Pages
                     }
                     else
                     {
-                        // The file is rewritten with only the unchecked targets of this view.
-                        // Targets filtered out for a different calibration type are not in the
-                        // list and so are left out of the saved file.
+                        // The file is rewritten with the unchecked targets of this view.
+                        // Targets filtered out for a different calibration type are reloaded
+                        // from the file and kept in the saved file.
                         if (viewModel.Target != null)
                             newTargetList.Add(viewModel.Target);
                     }
