@@ -118,8 +118,8 @@ namespace ZenviVel.ZenviVelApp.Pages
                         break;
                 }
             }
-            // The manager is released only here, so it must stay alive until the worker has
-            // finished with it.
+            // When the worker ran, the manager is released here, so it must stay alive until the
+            // worker has finished with it.
             if(controlManager != null)
             {
                 controlManager.ReleaseResource();
@@ -265,8 +265,8 @@ namespace ZenviVel.ZenviVelApp.Pages
             if (historyViewModel == null)
                 return;
 
-            // The overlay is only hidden on success; if the viewer throws, the error dialog is
-            // shown and the overlay stays.
+            // The overlay is hidden on success; if the viewer throws, the error dialog is shown
+            // first and the overlay is hidden after it closes.
             mainWindow.ShowCalibratingFilter(true, string.Empty);
             try
             {
@@ -287,6 +287,7 @@ namespace ZenviVel.ZenviVelApp.Pages
                     Owner = Window.GetWindow(this),
                 };
                 dialog.ShowDialog();
+                mainWindow.ShowCalibratingFilter(false, string.Empty);
             }
         }
 
@@ -472,6 +473,10 @@ namespace ZenviVel.ZenviVelApp.Pages
                     Owner = Window.GetWindow(this),
                 };
                 dialog.ShowDialog();
+                controlManager.ReleaseResource();
+                controlManager = null;
+                messageCenter.Publish(this, new DialogFilterMessage(false, null, false));
+                ImportKHistoryButton.IsEnabled = true;
             }
         }
 
