@@ -39,6 +39,7 @@ namespace ZenviVel.ZenviVelApp.Pages
         private bool isInit = false;
         private BackgroundWorker initWorker;
         private BackgroundWorker updateProfileWorker;
+        private bool isProfileReloadPending = false;
         private Microsoft.Extensions.Logging.ILogger logger;
 
         /// <summary>
@@ -71,6 +72,17 @@ namespace ZenviVel.ZenviVelApp.Pages
         /// </summary>
         private void UpdateProfileWorker_RunWorkerCompleted(object? sender, RunWorkerCompletedEventArgs e)
         {
+            if (isProfileReloadPending)
+            {
+                isProfileReloadPending = false;
+                // A discarded load that returned profiles was the first load after init, so the
+                // queued reload for the newer selection picks index 0 like any later load.
+                if (e.Error == null && e.Result is AppointmentConnectCalibratorPage.UpdateProfileResult)
+                    isInit = false;
+                _calibratorProfileList.Clear();
+                updateProfileWorker.RunWorkerAsync(CalibratorListComboBox.SelectedItem as ICalibratorConfig);
+                return;
+            }
             try
             {
                 // If DoWork received no calibrator config, Result stays null and the list is left
@@ -185,7 +197,7 @@ namespace ZenviVel.ZenviVelApp.Pages
             ModifyAppointmentDialog? dialog = Window.GetWindow(this) as ModifyAppointmentDialog;
             // DoWork always sets true, so this only skips syncing when DoWork threw and Result is
             // not readable.
-            if (e.Result as bool? == true)
+            if (e.Error == null && e.Result as bool? == true)
             {
                 SyncAppoinemntData();
             }
@@ -255,11 +267,12 @@ namespace ZenviVel.ZenviVelApp.Pages
             // the new selection.
             ProfileListComboBox.SelectedIndex = 0;
             _calibratorProfileList.Clear();
-            // This wait blocks the UI thread until a running reload ends, because RunWorkerAsync
-            // throws while the worker is busy.
-            while (updateProfileWorker.IsBusy)
+            // While a reload is running, another one is queued to start when it ends, because
+            // RunWorkerAsync throws while the worker is busy.
+            if (updateProfileWorker.IsBusy)
             {
-                Thread.Sleep(100);
+                isProfileReloadPending = true;
+                return;
             }
             updateProfileWorker.RunWorkerAsync(CalibratorListComboBox.SelectedItem as ICalibratorConfig);
         }
@@ -361,8 +374,8 @@ namespace ZenviVel.ZenviVelApp.Pages
         }
 
         /// <summary>
-        /// Unlike selection change, this does not wait for the worker, so a click while a reload
-        /// runs makes RunWorkerAsync throw.
+        /// Like selection change, a click while a reload runs queues another reload for when it
+        /// ends.
         /// </summary>
         private void RefreshButton_Click(object sender, RoutedEventArgs e)
         {
@@ -378,6 +391,11 @@ namespace ZenviVel.ZenviVelApp.Pages
 
             ProfileListComboBox.SelectedIndex = 0;
             _calibratorProfileList.Clear();
+            if (updateProfileWorker.IsBusy)
+            {
+                isProfileReloadPending = true;
+                return;
+            }
             updateProfileWorker.RunWorkerAsync(CalibratorListComboBox.SelectedItem as ICalibratorConfig);
         }
     }
