@@ -87,17 +87,18 @@ namespace ZenviVel.ZenviVelApp.Pages {
                 if (StartDateDatePicker.SelectedDate < DateTime.Today) {
                     StartDateDatePicker.SelectedDate = DateTime.Today;
                 }
-                // The candidate time is built on today, not on the picked date, so a future date
-                // with an early hour is still moved when today's version of that time is less than
-                // two hours away.
-                var currentSetting = DateTime.Today
+                // The candidate time is built on the picked date, so it is moved only when that
+                // date and time is less than two hours away.
+                var currentSetting = StartDateDatePicker.SelectedDate.Value.Date
                     .AddHours((int)HourComboBox.SelectedItem)
                     .AddMinutes((int)MinuteComboBox.SelectedItem);
                 // Example: at 14:30 with 15:00 selected, the time jumps to 16:30. Near midnight
-                // the new hour can wrap to the early hours while the date stays today.
-                if (currentSetting.CompareTo(DateTime.Now.AddHours(2)) < 0) {
-                    HourComboBox.SelectedItem = DateTime.Now.AddHours(2).Hour;
-                    MinuteComboBox.SelectedItem = DateTime.Now.AddHours(2).Minute;
+                // the date moves to the next day together with the hour and minute.
+                var earliestTime = DateTime.Now.AddHours(2);
+                if (currentSetting.CompareTo(earliestTime) < 0) {
+                    StartDateDatePicker.SelectedDate = earliestTime.Date;
+                    HourComboBox.SelectedItem = earliestTime.Hour;
+                    MinuteComboBox.SelectedItem = earliestTime.Minute;
                 }
             }
         }
@@ -108,7 +109,7 @@ namespace ZenviVel.ZenviVelApp.Pages {
             if (appointmentFlowData.AppointmentData.StartDate == null) {
                 appointmentFlowData.AppointmentData.StartDate = DateTimeOffset.Now.AddMinutes(10);
             }
-            StartDateDatePicker.SelectedDate = appointmentFlowData.AppointmentData.StartDate.Value.LocalDateTime;
+            StartDateDatePicker.SelectedDate = appointmentFlowData.AppointmentData.StartDate.Value.LocalDateTime.Date;
             HourComboBox.SelectedValue = appointmentFlowData.AppointmentData.StartDate.Value.LocalDateTime.Hour;
             MinuteComboBox.SelectedValue = appointmentFlowData.AppointmentData.StartDate.Value.LocalDateTime.Minute;
             WeekIntervalComboBox.SelectedValue = appointmentFlowData.AppointmentData.WeeklyRepeat.WeekInterval;
