@@ -126,8 +126,9 @@ namespace ZenviVel.ZenviVelApp.Pages
             OsdModeResetButton.IsEnabled = true;
             _messageCenter.Publish(this, new EventHandlerControlMessage(EventHandlerControlMessage.EventTrigger.DisplaySettingChanged, true));
 
-            // A null or non-bool Result counts as failure, because GetValueOrDefault gives false.
-            if (!(e.Result as bool?).GetValueOrDefault())
+            // An error, or a null or non-bool Result, counts as failure, because GetValueOrDefault
+            // gives false.
+            if (e.Error != null || !(e.Result as bool?).GetValueOrDefault())
             {
                 MessageDialog dialog = new MessageDialog(false, null)
                 {
@@ -194,7 +195,7 @@ namespace ZenviVel.ZenviVelApp.Pages
             // off. This runs whatever the outcome.
             _messageCenter.Publish(this, new EventHandlerControlMessage(EventHandlerControlMessage.EventTrigger.DisplaySettingChanged, true));
 
-            if (!(e.Result as bool?).GetValueOrDefault())
+            if (e.Error != null || !(e.Result as bool?).GetValueOrDefault())
             {
                 // -1 is shown when there is no control object to read LastError from.
                 int errorCode = -1;
@@ -244,8 +245,8 @@ namespace ZenviVel.ZenviVelApp.Pages
         private void ConnectWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // ConnectMonitor's result arrives as a bool?. A null result, from a missing manager or
-            // control, is shown as disconnected.
-            if ((e.Result as bool?).GetValueOrDefault())
+            // control, or an error in DoWork, is shown as disconnected.
+            if (e.Error == null && (e.Result as bool?).GetValueOrDefault())
             {
                 ConnectionStatusTextBlock.Text = Resource.string_connected;
                 ConnectionStatusTextBlock.Foreground = (SolidColorBrush)FindResource("SuccessStokeBrush");
@@ -316,10 +317,6 @@ namespace ZenviVel.ZenviVelApp.Pages
         {
             UpdateUserModeAlias();
             int userModeCount = DisplaySupportHelper.SupportUserModeCount(_modelName);
-
-            UserMode1ComboBox.SelectedValue = _setting.UserMode1;
-            UserMode2ComboBox.SelectedValue = _setting.UserMode2;
-            UserMode3ComboBox.SelectedValue = _setting.UserMode3;
 
             Visibility renameVisibility = DisplaySupportHelper.IsSupportUserNameAlias(_modelName) ? Visibility.Visible : Visibility.Collapsed;
             RenameUserMode1Button.Visibility = renameVisibility;
@@ -401,6 +398,10 @@ namespace ZenviVel.ZenviVelApp.Pages
                     UserModeHistoryList.Add(history);
                 }
             }
+
+            UserMode1ComboBox.SelectedValue = _setting.UserMode1;
+            UserMode2ComboBox.SelectedValue = _setting.UserMode2;
+            UserMode3ComboBox.SelectedValue = _setting.UserMode3;
 
             if (!PresetModeHelper.PresetModeDictionary.ContainsKey(_setting.ModelName))
             {
@@ -560,11 +561,18 @@ namespace ZenviVel.ZenviVelApp.Pages
             _mainWindow?.ShowCalibratingFilter(true, "", true);
 
             // The connect worker starts only after the control has been initialised. Otherwise the
-            // connection text is never set.
+            // page is shown as disconnected.
             bool initialized = await _controlManager.InitialCalibrateControl(_currentDisplay, _logger, 300, false, false, "SettingPage_Loaded");
             if (initialized)
             {
                 _connectWorker.RunWorkerAsync();
+            }
+            else
+            {
+                ConnectionStatusTextBlock.Text = Resource.string_disconnected;
+                ConnectionStatusTextBlock.Foreground = (SolidColorBrush)FindResource("ErrorStokeBrush");
+                OsdModeResetButton.IsEnabled = false;
+                _mainWindow?.ShowCalibratingFilter(false, "", false);
             }
         }
 
