@@ -53,9 +53,9 @@ namespace ZenviVel.ZenviVelApp.Pages
             BackButton.IsEnabled = true;
             Mouse.OverrideCursor = Cursors.Arrow;
 
-            // A null result means DoWork threw or never set a result; then no dialog is shown and
+            // An error or a null result means DoWork threw or never set a result; then no dialog is shown and
             // the page just becomes usable again.
-            if (e.Result != null)
+            if (e.Error == null && e.Result != null)
             {
                 bool result = (bool)e.Result;
 
