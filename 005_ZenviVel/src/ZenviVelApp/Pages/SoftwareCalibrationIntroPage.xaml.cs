@@ -78,10 +78,11 @@ namespace ZenviVel.ZenviVelApp.Pages
             // connect
             bool conn = controlManager.CalibrationControl.SoftwareConnectMonitor();
 
-            // On a failed connect resources are not released here; a later Next click starts a
+            // On a failed connect resources are released here; a later Next click starts a
             // fresh initialization.
             if (!conn)
             {
+                controlManager.ReleaseResource();
                 MessageDialog dialog = new MessageDialog(false, null)
                 {
                     Title = Resource.string_error,
