@@ -163,7 +163,7 @@ namespace ZenviVel.ZenviVelApp.Pages
         {
             ICalibratorConfig? selectedConfig = CalibratorListComboBox.SelectedItem as ICalibratorConfig;
 
-            if (!controlManager.IsConnectSensor)
+            if (!controlManager.IsConnectSensor || !ReferenceEquals(calibrationData.CalibratorParameter?.Profile, ProfileListComboBox.SelectedItem))
             {
                 int result = TryConnection(selectedConfig);
                 if (result != 0)
@@ -316,6 +316,8 @@ namespace ZenviVel.ZenviVelApp.Pages
 
                 if (profile == null)
                 {
+                    // The device is disconnected again because the step failed.
+                    controlManager.CalibrationControl.DisconnectSensor();
                     return -2;
                 }
 
@@ -498,6 +500,11 @@ namespace ZenviVel.ZenviVelApp.Pages
             else
             {
                 FindProfileButton.IsEnabled = false;
+            }
+
+            while (updateProfileWorker.IsBusy)
+            {
+                System.Windows.Forms.Application.DoEvents();
             }
 
             ProfileListComboBox.SelectedIndex = 0;
