@@ -2044,7 +2044,7 @@ namespace ZenviVel.ZenviVelCore
                 if ((int)UniformityOutputStatus.UC_OUT_STATUS_SET_INST_POSITION == uniformityStatus)
                 {
                     //total measured point = (size * size)
-                    return instPos[0] * ucData.size + instPos[1] + 1;
+                    return instPos[1] * ucData.size + instPos[0] + 1;
                 }
                 else if (uniformityStatus == (int)UniformityOutputStatus.UC_OUT_STATUS_SUCCESS)
                 {
