@@ -189,14 +189,14 @@ namespace ZenviVel.ZenviVelApp.Converter
     {
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
-            if (values.Length < 2 || !(values[0] is int index) || !(values[1] is int currentStep))
+            if (values.Length < 2 || !(values[0] is int currentStep) || !(values[1] is int itemIndex))
                 return StepState.Standby;
 
-            // The index is compared with currentStep plus one; with currentStep 2, index 3 is
-            // Process, 4 and above are Done, and 0 to 2 are Standby.
-            int adjustedStep = currentStep + 1; // 因為 step 從 0 開始，所以要 +1 來對應
-            if (index > adjustedStep) return StepState.Done;
-            if (index == adjustedStep) return StepState.Process;
+            // currentStep is compared with the item index plus one; with currentStep 3, the item
+            // of index 2 is Process, 0 to 1 are Done, and 3 and above are Standby.
+            int itemStep = itemIndex + 1; // 因為 step 從 0 開始，所以要 +1 來對應
+            if (currentStep > itemStep) return StepState.Done;
+            if (currentStep == itemStep) return StepState.Process;
             return StepState.Standby;
         }
 
