@@ -10,14 +10,14 @@ namespace ZenviVel.Tests;
 /// </summary>
 public class ResourceKeysTests
 {
-    private static readonly string Src = Path.Combine(FindRoot(), "005_ZenviVel", "src");
+    private static readonly string Src = Path.Combine(FindRoot(), "ZenviVel", "src");
 
     private static string FindRoot()
     {
         var dir = new DirectoryInfo(AppContext.BaseDirectory);
-        while (dir != null && !Directory.Exists(Path.Combine(dir.FullName, "005_ZenviVel")))
+        while (dir != null && !Directory.Exists(Path.Combine(dir.FullName, "ZenviVel", "src")))
             dir = dir.Parent;
-        return dir?.FullName ?? throw new DirectoryNotFoundException("No folder above the test holds 005_ZenviVel.");
+        return dir?.FullName ?? throw new DirectoryNotFoundException("No folder above the test holds ZenviVel.");
     }
 
     private static IEnumerable<(string Path, string Text)> Sources(params string[] patterns) =>
