@@ -31,10 +31,9 @@ namespace KClmtrBase
 				bool flag = false;
 				try
 				{
-					bool flag2 = ptr != null;
-					if (flag2)
+					if (ptr != null)
 					{
-						GamutSpec* ptr2 = Module1.za(ptr, redX, redY, greenX, greenY, blueX, blueY, whiteX, whiteY, whiteBigY);
+						Module1.za(ptr, redX, redY, greenX, greenY, blueX, blueY, whiteX, whiteY, whiteBigY);
 						flag = true;
 					}
 					else
@@ -44,8 +43,7 @@ namespace KClmtrBase
 				}
 				catch
 				{
-					bool flag3 = !flag;
-					if (flag3)
+					if (!flag)
 					{
 						Module1.delete(ptr, 128U);
 					}
@@ -65,12 +63,11 @@ namespace KClmtrBase
 				bool flag = false;
 				try
 				{
-					bool flag2 = ptr != null;
-					if (flag2)
+					if (ptr != null)
 					{
 						// This copies the native spec that _gs points to into a separate 128-byte
 						// block. The caller keeps ownership of _gs.
-						GamutSpec* ptr2 = Module1.za(ptr, _gs);
+						Module1.za(ptr, _gs);
 						flag = true;
 					}
 					else
@@ -80,8 +77,7 @@ namespace KClmtrBase
 				}
 				catch
 				{
-					bool flag3 = !flag;
-					if (flag3)
+					if (!flag)
 					{
 						Module1.delete(ptr, 128U);
 					}
@@ -97,10 +93,9 @@ namespace KClmtrBase
 				bool flag = false;
 				try
 				{
-					bool flag2 = ptr != null;
-					if (flag2)
+					if (ptr != null)
 					{
-						GamutSpec* ptr2 = Module1.za(ptr);
+						Module1.za(ptr);
 						flag = true;
 					}
 					else
@@ -110,8 +105,7 @@ namespace KClmtrBase
 				}
 				catch
 				{
-					bool flag3 = !flag;
-					if (flag3)
+					if (!flag)
 					{
 						Module1.delete(ptr, 128U);
 					}
@@ -226,10 +220,9 @@ namespace KClmtrBase.KClmtrWrapper
 			bool flag = false;
 			try
 			{
-				bool flag2 = ptr != null;
-				if (flag2)
+				if (ptr != null)
 				{
-					bp* ptr2 = Module1.tg(ptr, v);
+					Module1.tg(ptr, v);
 					flag = true;
 				}
 				else
@@ -239,8 +232,7 @@ namespace KClmtrBase.KClmtrWrapper
 			}
 			catch
 			{
-				bool flag3 = !flag;
-				if (flag3)
+				if (!flag)
 				{
 					Module1.delete(ptr, 12U);
 				}
@@ -280,8 +272,7 @@ namespace KClmtrBase.KClmtrWrapper
 		private unsafe void FreeNative()
 		{
 			bp* ptr = this.matrix;
-			bool flag = ptr != null;
-			if (flag)
+			if (ptr != null)
 			{
 				// The native destructor runs before the 12 bytes are returned, because freeing
 				// first would leave the destructor working on released memory.
@@ -697,12 +688,11 @@ namespace KClmtrBase.KClmtrWrapper
 			bool flag = false;
 			try
 			{
-				bool flag2 = ptr != null;
-				if (flag2)
+				if (ptr != null)
 				{
 					// This copies the native measurement of the other wrapper. Each wrapper owns
 					// its own block, so disposing one does not affect the other.
-					Measurement* ptr2 = Module1.abw(ptr, _m.m);
+					Module1.abw(ptr, _m.m);
 					flag = true;
 				}
 				else
@@ -712,8 +702,7 @@ namespace KClmtrBase.KClmtrWrapper
 			}
 			catch
 			{
-				bool flag3 = !flag;
-				if (flag3)
+				if (!flag)
 				{
 					Module1.delete(ptr, 400U);
 				}
@@ -729,10 +718,9 @@ namespace KClmtrBase.KClmtrWrapper
 			bool flag = false;
 			try
 			{
-				bool flag2 = ptr != null;
-				if (flag2)
+				if (ptr != null)
 				{
-					Measurement* ptr2 = Module1.abw(ptr, measurement);
+					Module1.abw(ptr, measurement);
 					flag = true;
 				}
 				else
@@ -742,8 +730,7 @@ namespace KClmtrBase.KClmtrWrapper
 			}
 			catch
 			{
-				bool flag3 = !flag;
-				if (flag3)
+				if (!flag)
 				{
 					Module1.delete(ptr, 400U);
 				}
@@ -759,10 +746,9 @@ namespace KClmtrBase.KClmtrWrapper
 			bool flag = false;
 			try
 			{
-				bool flag2 = ptr != null;
-				if (flag2)
+				if (ptr != null)
 				{
-					Measurement* ptr2 = Module1.abw(ptr);
+					Module1.abw(ptr);
 					flag = true;
 				}
 				else
@@ -772,8 +758,7 @@ namespace KClmtrBase.KClmtrWrapper
 			}
 			catch
 			{
-				bool flag3 = !flag;
-				if (flag3)
+				if (!flag)
 				{
 					Module1.delete(ptr, 400U);
 				}
@@ -798,8 +783,7 @@ namespace KClmtrBase.KClmtrWrapper
 			}
 			catch
 			{
-				bool flag2 = !flag;
-				if (flag2)
+				if (!flag)
 				{
 					wMeasurement.Dispose();
 				}
@@ -871,8 +855,7 @@ namespace KClmtrBase.KClmtrWrapper
 		private unsafe void FreeNative()
 		{
 			Measurement* ptr = this.m;
-			bool flag = ptr != null;
-			if (flag)
+			if (ptr != null)
 			{
 				// The whole block is released by a single call with argument 1U, and no separate
 				// delete follows here.
@@ -1067,8 +1050,7 @@ namespace KClmtrBase.KClmtrWrapper
 				bool flag = false;
 				try
 				{
-					bool flag2 = ptr != null;
-					if (flag2)
+					if (ptr != null)
 					{
 						*(int*)ptr = *(int*)range;
 						*(int*)((byte*)ptr + 4) = *(int*)((byte*)range + 4);
@@ -1081,8 +1063,7 @@ namespace KClmtrBase.KClmtrWrapper
 				}
 				catch
 				{
-					bool flag3 = !flag;
-					if (flag3)
+					if (!flag)
 					{
 						Module1.delete(ptr, 8U);
 					}
@@ -1098,8 +1079,7 @@ namespace KClmtrBase.KClmtrWrapper
 				bool flag = false;
 				try
 				{
-					bool flag2 = ptr != null;
-					if (flag2)
+					if (ptr != null)
 					{
 						*(int*)ptr = _start;
 						*(int*)((byte*)ptr + 4) = _end;
@@ -1112,8 +1092,7 @@ namespace KClmtrBase.KClmtrWrapper
 				}
 				catch
 				{
-					bool flag3 = !flag;
-					if (flag3)
+					if (!flag)
 					{
 						Module1.delete(ptr, 8U);
 					}
@@ -1129,8 +1108,7 @@ namespace KClmtrBase.KClmtrWrapper
 				bool flag = false;
 				try
 				{
-					bool flag2 = ptr != null;
-					if (flag2)
+					if (ptr != null)
 					{
 						*(int*)ptr = 0;
 						*(int*)((byte*)ptr + 4) = 100;
@@ -1143,8 +1121,7 @@ namespace KClmtrBase.KClmtrWrapper
 				}
 				catch
 				{
-					bool flag3 = !flag;
-					if (flag3)
+					if (!flag)
 					{
 						Module1.delete(ptr, 8U);
 					}
@@ -1236,12 +1213,11 @@ namespace KClmtrBase.KClmtrWrapper
 				bool flag = false;
 				try
 				{
-					bool flag2 = ptr != null;
-					if (flag2)
+					if (ptr != null)
 					{
 						// The entry is copy-constructed from cArr, and the caller keeps ownership
 						// of cArr.
-						FlickerSetting.RangeCorrecionArray* ptr2 = Module1.si(ptr, cArr);
+						Module1.si(ptr, cArr);
 						flag = true;
 					}
 					else
@@ -1251,8 +1227,7 @@ namespace KClmtrBase.KClmtrWrapper
 				}
 				catch
 				{
-					bool flag3 = !flag;
-					if (flag3)
+					if (!flag)
 					{
 						Module1.delete(ptr, 24U);
 					}
@@ -1268,10 +1243,9 @@ namespace KClmtrBase.KClmtrWrapper
 				bool flag = false;
 				try
 				{
-					bool flag2 = ptr != null;
-					if (flag2)
+					if (ptr != null)
 					{
-						FlickerSetting.RangeCorrecionArray* ptr2 = Module1.si(ptr);
+						Module1.si(ptr);
 						flag = true;
 					}
 					else
@@ -1281,8 +1255,7 @@ namespace KClmtrBase.KClmtrWrapper
 				}
 				catch
 				{
-					bool flag3 = !flag;
-					if (flag3)
+					if (!flag)
 					{
 						Module1.delete(ptr, 24U);
 					}
@@ -1300,8 +1273,7 @@ namespace KClmtrBase.KClmtrWrapper
 			private unsafe void FreeNative()
 			{
 				FlickerSetting.RangeCorrecionArray* ptr = this.cArray;
-				bool flag = ptr != null;
-				if (flag)
+				if (ptr != null)
 				{
 					// The member at byte offset 12 has its own destructor. It must run before the
 					// 24-byte block is freed.
@@ -1376,12 +1348,11 @@ namespace KClmtrBase.KClmtrWrapper
 			bool flag = false;
 			try
 			{
-				bool flag2 = ptr != null;
-				if (flag2)
+				if (ptr != null)
 				{
 					// The 136-byte result is copied from flicker into memory this wrapper owns.
 					// The caller still has to release flicker itself.
-					Flicker* ptr2 = Module1.tc(ptr, flicker);
+					Module1.tc(ptr, flicker);
 					flag = true;
 				}
 				else
@@ -1391,8 +1362,7 @@ namespace KClmtrBase.KClmtrWrapper
 			}
 			catch
 			{
-				bool flag3 = !flag;
-				if (flag3)
+				if (!flag)
 				{
 					Module1.delete(ptr, 136U);
 				}
@@ -1408,10 +1378,9 @@ namespace KClmtrBase.KClmtrWrapper
 			bool flag = false;
 			try
 			{
-				bool flag2 = ptr != null;
-				if (flag2)
+				if (ptr != null)
 				{
-					Flicker* ptr2 = Module1.tc(ptr);
+					Module1.tc(ptr);
 					flag = true;
 				}
 				else
@@ -1421,8 +1390,7 @@ namespace KClmtrBase.KClmtrWrapper
 			}
 			catch
 			{
-				bool flag3 = !flag;
-				if (flag3)
+				if (!flag)
 				{
 					Module1.delete(ptr, 136U);
 				}
@@ -1440,8 +1408,7 @@ namespace KClmtrBase.KClmtrWrapper
 		private unsafe void FreeNative()
 		{
 			Flicker* ptr = this.f;
-			bool flag = ptr != null;
-			if (flag)
+			if (ptr != null)
 			{
 				// This calls the same destructor as Flicker.Destruct, then frees the 136 bytes.
 				// The order must stay destructor first, then delete.
