@@ -108,7 +108,7 @@ namespace PelneZa.AdvancedColorManager
             {
                 // Example: 60000/1001 gives about 59.94. A zero denominator gives 0 instead of
                 // infinity or NaN.
-                return Denominator == 0 ? 0 : (double)Numerator / (double)Denominator;
+                return Denominator == 0 ? 0 : Numerator / (double)Denominator;
             }
         }
 

@@ -149,7 +149,7 @@ namespace ZenviVel.CalibrateWindow
                                 displayFrequency = displaySetting.DisplayFrequency;
                             }
 
-                            _logger.LogInformation((string)$"Start Calibration: CalibrationData:\n{Newtonsoft.Json.JsonConvert.SerializeObject(_calibrationData, Newtonsoft.Json.Formatting.Indented)}");
+                            _logger.LogInformation($"Start Calibration: CalibrationData:\n{Newtonsoft.Json.JsonConvert.SerializeObject(_calibrationData, Newtonsoft.Json.Formatting.Indented)}");
 
                             // The uniformity pass runs first only for a user-selected uniformity
                             // target. None and the factory setting go straight to CalibratingPage.
@@ -209,28 +209,28 @@ namespace ZenviVel.CalibrateWindow
             Result = result;
             if (ContentFrame.Content is CalibratingPage)
             {
-                _logger.LogInformation((string)$"Calibration CalibrationProcessEnd: {result}");
+                _logger.LogInformation($"Calibration CalibrationProcessEnd: {result}");
                 // Both 0 and 1000 count as success here and skip the error dialog. Every other
                 // code releases resources and reports the code before the window closes.
                 if (result != 0 && result != 1000)
                 {
-                    _logger.LogError((string)$"Calibration Failed. Error Code: {result}");
+                    _logger.LogError($"Calibration Failed. Error Code: {result}");
                     _controlManager.ReleaseResource();
-                    MessageDialog dialog = new MessageDialog(false) { Title = Resource.string_error, Message = (string)$"Calibration Failed. Error Code: {result}", ButtonType = MessageBoxButton.OK, PositiveText = Resource.string_ok, Owner = this };
+                    MessageDialog dialog = new MessageDialog(false) { Title = Resource.string_error, Message = $"Calibration Failed. Error Code: {result}", ButtonType = MessageBoxButton.OK, PositiveText = Resource.string_ok, Owner = this };
                     dialog.ShowDialog();
                 }
                 Close();
             }
             else if (ContentFrame.Content is WarmupPage)
             {
-                _logger.LogInformation((string)$"Warmup CalibrationProcessEnd: {result}");
+                _logger.LogInformation($"Warmup CalibrationProcessEnd: {result}");
                 // DialogResult is set only after the error dialog is dismissed, because setting it
                 // closes a modally shown window. Callers read true only for code 0.
                 if (result != 0)
                 {
                     _controlManager.ReleaseResource();
-                    _logger.LogError((string)$"Warmup Failed. Error Code: {result}");
-                    MessageDialog dialog = new MessageDialog(false) { Title = Resource.string_error, Message = (string)$"Warmup Failed. Error Code: {result}", ButtonType = MessageBoxButton.OK, PositiveText = Resource.string_ok, Owner = this };
+                    _logger.LogError($"Warmup Failed. Error Code: {result}");
+                    MessageDialog dialog = new MessageDialog(false) { Title = Resource.string_error, Message = $"Warmup Failed. Error Code: {result}", ButtonType = MessageBoxButton.OK, PositiveText = Resource.string_ok, Owner = this };
                     dialog.ShowDialog();
                     DialogResult = false;
                 }
@@ -243,14 +243,14 @@ namespace ZenviVel.CalibrateWindow
             else if (ContentFrame.Content is UniformityCalibrationPage)
             {
                 UniformityCalibrationPage currPage = ContentFrame.Content as UniformityCalibrationPage;
-                _logger.LogInformation((string)$"Uniformity Calibration CalibrationProcessEnd: {result}");
+                _logger.LogInformation($"Uniformity Calibration CalibrationProcessEnd: {result}");
                 // Any non-zero code ends the run here. Resources are released before the error
                 // dialog opens, and DialogResult is false so the caller sees a failure.
                 if (result != 0)
                 {
                     _controlManager.ReleaseResource();
-                    _logger.LogError((string)$"Uniformity Failed. Error Code: {result}");
-                    MessageDialog dialog = new MessageDialog(false) { Title = Resource.string_error, Message = (string)$"Uniformity calibration Failed. Error Code: {result}", ButtonType = MessageBoxButton.OK, PositiveText = Resource.string_ok, Owner = this };
+                    _logger.LogError($"Uniformity Failed. Error Code: {result}");
+                    MessageDialog dialog = new MessageDialog(false) { Title = Resource.string_error, Message = $"Uniformity calibration Failed. Error Code: {result}", ButtonType = MessageBoxButton.OK, PositiveText = Resource.string_ok, Owner = this };
                     dialog.ShowDialog();
                     DialogResult = false;
                     Close();
@@ -271,14 +271,14 @@ namespace ZenviVel.CalibrateWindow
             }
             else if (ContentFrame.Content is CorrelationPage)
             {
-                _logger.LogInformation((string)$"Correlation CalibrationProcessEnd: {result}");
+                _logger.LogInformation($"Correlation CalibrationProcessEnd: {result}");
                 // Correlation closes on both outcomes. The dialog text and title are the only
                 // difference between them.
                 if (result != 0)
                 {
                     _controlManager.ReleaseResource();
-                    _logger.LogError((string)$"Correlation Failed. Error Code: {result}");
-                    MessageDialog dialog = new MessageDialog(false) { Title = Resource.string_error, Message = (string)$"Correlation Failed. Error Code: {result}", ButtonType = MessageBoxButton.OK, PositiveText = Resource.string_ok, Owner = this };
+                    _logger.LogError($"Correlation Failed. Error Code: {result}");
+                    MessageDialog dialog = new MessageDialog(false) { Title = Resource.string_error, Message = $"Correlation Failed. Error Code: {result}", ButtonType = MessageBoxButton.OK, PositiveText = Resource.string_ok, Owner = this };
                     dialog.ShowDialog();
                 }
                 else
@@ -318,9 +318,9 @@ namespace ZenviVel.CalibrateWindow
                     case 1000:
                         break;
                     default:
-                        _logger.LogError((string)$"Calibration Failed. Error Code: {result}");
+                        _logger.LogError($"Calibration Failed. Error Code: {result}");
                         _controlManager.ReleaseResource();
-                        MessageDialog dialog = new MessageDialog(false) { Title = Resource.string_error, Message = (string)$"Calibration Failed. Error Code: {result}", ButtonType = MessageBoxButton.OK, PositiveText = Resource.string_ok, Owner = this };
+                        MessageDialog dialog = new MessageDialog(false) { Title = Resource.string_error, Message = $"Calibration Failed. Error Code: {result}", ButtonType = MessageBoxButton.OK, PositiveText = Resource.string_ok, Owner = this };
                         dialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                         dialog.ShowDialog();
                         break;

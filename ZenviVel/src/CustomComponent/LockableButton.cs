@@ -14,7 +14,7 @@ namespace ZenviVel.CustomComponent
 			("IsLock",
 			typeof(Boolean),
 			typeof(LockableButton),
-			new PropertyMetadata((bool)false));
+			new PropertyMetadata(false));
 
 		public bool IsLock
 		{

@@ -17,7 +17,7 @@ namespace ZenviVel.CustomComponent
 		/// </summary>
 		public static readonly DependencyProperty PatternSizeProperty =
 			DependencyProperty.Register("PatternSize", typeof(double), typeof(PatternControl),
-				new FrameworkPropertyMetadata((double)0.1, OnCurrentPatternSizePropertyChanged, OnCoercePatternSizeProperty));
+				new FrameworkPropertyMetadata(0.1, OnCurrentPatternSizePropertyChanged, OnCoercePatternSizeProperty));
 
 		/// <summary>
 		/// This registration sets a change callback, so changing IsUniformity resizes the
@@ -25,7 +25,7 @@ namespace ZenviVel.CustomComponent
 		/// </summary>
 		public static readonly DependencyProperty IsUniformityProperty =
 			DependencyProperty.Register("IsUniformity", typeof(bool), typeof(PatternControl),
-				new FrameworkPropertyMetadata((bool)false, OnCurrentIsUniformityePropertyChanged));
+				new FrameworkPropertyMetadata(false, OnCurrentIsUniformityePropertyChanged));
 
 		public PatternControl()
 		{

@@ -25,7 +25,7 @@ namespace ZenviVel.Extensions
                         return;
                     }
                     // Such progress and contentLength much reporting Wow!
-                    Progress<long> relativeProgress = new Progress<long>(totalBytes => progress.Report((float)totalBytes / (float)contentLength.Value));
+                    Progress<long> relativeProgress = new Progress<long>(totalBytes => progress.Report(totalBytes / (float)contentLength.Value));
                     await download.CopyToAsync(destination, 81920, relativeProgress!, logger, cancellationToken);
                     progress.Report(1);
                 }

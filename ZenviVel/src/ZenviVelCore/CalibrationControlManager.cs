@@ -132,7 +132,7 @@ namespace ZenviVel.ZenviVelCore
                 {
                     return _mutexAcquiredTime.HasValue ?
                         DateTime.Now - _mutexAcquiredTime.Value :
-                        (TimeSpan?)null;
+                        null;
                 }
             }
         }

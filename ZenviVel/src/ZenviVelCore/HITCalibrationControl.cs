@@ -2327,7 +2327,7 @@ namespace ZenviVel.ZenviVelCore
             CMonitorData[] monitorData = new CMonitorData[monitors];
             uint result = EnumMonitorsData(monitorData);
             
-            for (int i = 0; i < (long)monitors; i++)
+            for (int i = 0; i < monitors; i++)
             {
                 // Both serial number and model name must match exactly, using case-sensitive
                 // ordinal comparison. The first match wins.

@@ -469,7 +469,7 @@ namespace ZenviVel.ZenviVelApp.Converter
                 return 50 + ((double)result - 40) * 5d / 6d;
             }
             else
-                return (double)result;
+                return result;
         }
     }
     [ValueConversion(typeof(double), typeof(double))]

@@ -98,7 +98,7 @@ namespace ZenviVel.ZenviVelApp.Pages
 
                 // The as-cast gives null when CurrentList is not a List<IDisplayModel>, and the
                 // foreach below would then throw.
-                var tempList = message.Message.CurrentList as List<IDisplayModel>;
+                var tempList = message.Message.CurrentList;
                 foreach (var displayData in tempList)
                 {
                     var ddcSUpport = DisplaySupportHelper.GetCalibrationSupportType(displayData.ModelName);

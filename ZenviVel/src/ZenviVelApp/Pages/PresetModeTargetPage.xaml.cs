@@ -216,7 +216,7 @@ namespace ZenviVel.ZenviVelApp.Pages
 
         private void UpdateLockStatus()
         {
-            Dispatcher.Invoke((Action)(() =>
+            Dispatcher.Invoke(() =>
             {
                 var setting = DisplayConfigSetting.GetMonitorSetting(_calibrationData.ModelName, _calibrationData.SerialNumber);
 
@@ -243,7 +243,7 @@ namespace ZenviVel.ZenviVelApp.Pages
                     this.PresetModeListBox.IsEnabled = true;
                 }
 
-            }));
+            });
         }
 
         private void AIOTEventHandler(ProArtMessage<AIOTEventMessage> message)
@@ -255,7 +255,7 @@ namespace ZenviVel.ZenviVelApp.Pages
             // in the message would throw here.
             if (!message.Message.SerialNumber.Equals(_calibrationData.SerialNumber)) return;
 
-            Dispatcher.Invoke((Action)(() =>
+            Dispatcher.Invoke(() =>
             {
                 switch (message.Message.Event)
                 {
@@ -264,7 +264,7 @@ namespace ZenviVel.ZenviVelApp.Pages
                         UpdateLockStatus();
                         break;
                 }
-            }));
+            });
         }
 
         private void Page_Loaded(object sender, RoutedEventArgs e)

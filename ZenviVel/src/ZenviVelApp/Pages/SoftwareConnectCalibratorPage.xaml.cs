@@ -174,7 +174,7 @@ namespace ZenviVel.ZenviVelApp.Pages
                         Message = Resource.string_calibrator_not_connect_content,
                         ButtonType = MessageBoxButton.OK,
                         PositiveText = Resource.string_ok,
-                        Owner = Window.GetWindow((System.Windows.DependencyObject)this)
+                        Owner = Window.GetWindow(this)
                     };
 
                     switch (result)
@@ -372,7 +372,7 @@ namespace ZenviVel.ZenviVelApp.Pages
                         Message = string.Format(Resource.string_over_spyderx, config.GetMaxLum()),
                         ButtonType = MessageBoxButton.OK,
                         PositiveText = Resource.string_ok,
-                        Owner = Window.GetWindow((System.Windows.DependencyObject)this)
+                        Owner = Window.GetWindow(this)
                     };
                     messageDialog.ShowDialog();
 
@@ -405,7 +405,7 @@ namespace ZenviVel.ZenviVelApp.Pages
                             Message = string.Format(Resource.string_preset_mode_over_spyderx, config.GetMaxLum()),
                             ButtonType = MessageBoxButton.OK,
                             PositiveText = Resource.string_ok,
-                            Owner = Window.GetWindow((System.Windows.DependencyObject)this)
+                            Owner = Window.GetWindow(this)
                         };
                         messageDialog.ShowDialog();
                         return false;
