@@ -6,7 +6,7 @@ namespace ZenviVel.Models
     public static class DeviceBindState
     {
         /// <summary>
-        /// Managed by a cloud account (the bound state 1 of DeviceBindingViewModel).
+        /// Managed by a cloud account (the bound state of DeviceBindingViewModel).
         /// </summary>
         public const int IOTActivated = 1;
         /// <summary>

@@ -92,9 +92,9 @@ namespace ZenviVel.UsbManager
                 }
                 // Check if there Child Node
                 retval = CM_Get_Child(out childNode, curNode, 0);
-                while (retval == 0 && !IsUSBDevice(childNode))
+                while (retval == CR_SUCCESS && !IsUSBDevice(childNode))
                     retval = CM_Get_Sibling(out childNode, childNode, 0);
-                if (retval == 0)
+                if (retval == CR_SUCCESS)
                 {
                     // Children that are not USB or HID are skipped as if they had no children, so
                     // their subtrees are never entered.
@@ -116,7 +116,7 @@ namespace ZenviVel.UsbManager
                     }
                     // check if there Sibling Node
                     retval = CM_Get_Sibling(out childNode, curNode, 0);
-                    if (retval == 0)
+                    if (retval == CR_SUCCESS)
                     {
                         curNode = childNode;
                         print_devinfo = true;
@@ -125,7 +125,7 @@ namespace ZenviVel.UsbManager
 
                     // Climbing uses level-- to undo the indent added on the way down.
                     retval = CM_Get_Parent(out childNode, curNode, 0);
-                    if (retval == 0)
+                    if (retval == CR_SUCCESS)
                     {
                         level--;
                         curNode = childNode;
@@ -154,7 +154,7 @@ namespace ZenviVel.UsbManager
         {
             uint sizeBackwardCompat = 0;
             int retval = CM_Get_Device_ID_Size(out sizeBackwardCompat, devNode, 0);
-            if (retval != 0)
+            if (retval != CR_SUCCESS)
             {
                 Console.WriteLine($"Can't locate devNode - {devNode}");
                 return null;
@@ -165,7 +165,7 @@ namespace ZenviVel.UsbManager
                 // not count.
                 StringBuilder sb = new StringBuilder((int)sizeBackwardCompat + 1);
                 retval = CM_Get_Device_ID(devNode, sb, sizeBackwardCompat + 1);
-                if (retval != 0)
+                if (retval != CR_SUCCESS)
                 {
                     Console.WriteLine($"Can't locate devNode - {devNode}");
                     return null;

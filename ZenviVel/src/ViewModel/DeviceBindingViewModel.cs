@@ -221,7 +221,7 @@ namespace ZenviVel.ViewModel
         /// Leaving needs BindState 1 and is never offered when the monitor was created with the
         /// massDepoly option.
         /// </summary>
-        public bool CanLeaveManagement => BindState == 1 && !massDepolyFlag;
+        public bool CanLeaveManagement => BindState == DeviceBindState.IOTActivated && !massDepolyFlag;
         public void LeaveManagement()
         {
             // Only an explicit Yes sends the leave request; No or closing the dialog sends
@@ -278,7 +278,7 @@ namespace ZenviVel.ViewModel
         /// <summary>
         /// Unlock is offered only to a bound monitor (state 1) with at least one lock set.
         /// </summary>
-        public bool CanRequestUnlock => BindState == 1 && (TaskLock || ProfileLock);
+        public bool CanRequestUnlock => BindState == DeviceBindState.IOTActivated && (TaskLock || ProfileLock);
         public void RequestUnlock()
         {
             waitingFlag = true;
