@@ -25,25 +25,25 @@ namespace KClmtrBase
 				// Raw storage of exactly 128 bytes is allocated first, and the native constructor
 				// then runs in place. The size passed to delete must match this number.
 				GamutSpec* ptr = checked((GamutSpec*)Module1.@new(128U));
-				// The flag turns true once construction has finished. The catch block frees the
+				// constructed turns true once construction has finished. The catch block frees the
 				// raw storage only when the native constructor threw, because at that point no
 				// object exists to destruct.
-				bool flag = false;
+				bool constructed = false;
 				try
 				{
 					if (ptr != null)
 					{
 						Module1.za(ptr, redX, redY, greenX, greenY, blueX, blueY, whiteX, whiteY, whiteBigY);
-						flag = true;
+						constructed = true;
 					}
 					else
 					{
-						flag = true;
+						constructed = true;
 					}
 				}
 				catch
 				{
-					if (!flag)
+					if (!constructed)
 					{
 						Module1.delete(ptr, 128U);
 					}
@@ -60,7 +60,7 @@ namespace KClmtrBase
 			public unsafe wGamutSpec(GamutSpec* _gs)
 			{
 				GamutSpec* ptr = checked((GamutSpec*)Module1.@new(128U));
-				bool flag = false;
+				bool constructed = false;
 				try
 				{
 					if (ptr != null)
@@ -68,16 +68,16 @@ namespace KClmtrBase
 						// This copies the native spec that _gs points to into a separate 128-byte
 						// block. The caller keeps ownership of _gs.
 						Module1.za(ptr, _gs);
-						flag = true;
+						constructed = true;
 					}
 					else
 					{
-						flag = true;
+						constructed = true;
 					}
 				}
 				catch
 				{
-					if (!flag)
+					if (!constructed)
 					{
 						Module1.delete(ptr, 128U);
 					}
@@ -90,22 +90,22 @@ namespace KClmtrBase
 			public unsafe wGamutSpec()
 			{
 				GamutSpec* ptr = checked((GamutSpec*)Module1.@new(128U));
-				bool flag = false;
+				bool constructed = false;
 				try
 				{
 					if (ptr != null)
 					{
 						Module1.za(ptr);
-						flag = true;
+						constructed = true;
 					}
 					else
 					{
-						flag = true;
+						constructed = true;
 					}
 				}
 				catch
 				{
-					if (!flag)
+					if (!constructed)
 					{
 						Module1.delete(ptr, 128U);
 					}
@@ -217,22 +217,22 @@ namespace KClmtrBase.KClmtrWrapper
 			// The native block is 12 bytes. It is copy-constructed from v, and v stays owned by
 			// the caller.
 			bp* ptr = checked((bp*)Module1.@new(12U));
-			bool flag = false;
+			bool constructed = false;
 			try
 			{
 				if (ptr != null)
 				{
 					Module1.tg(ptr, v);
-					flag = true;
+					constructed = true;
 				}
 				else
 				{
-					flag = true;
+					constructed = true;
 				}
 			}
 			catch
 			{
-				if (!flag)
+				if (!constructed)
 				{
 					Module1.delete(ptr, 12U);
 				}
@@ -685,7 +685,7 @@ namespace KClmtrBase.KClmtrWrapper
 			// A Measurement takes 400 bytes. The same size must be used in every delete of this
 			// block.
 			Measurement* ptr = checked((Measurement*)Module1.@new(400U));
-			bool flag = false;
+			bool constructed = false;
 			try
 			{
 				if (ptr != null)
@@ -693,16 +693,16 @@ namespace KClmtrBase.KClmtrWrapper
 					// This copies the native measurement of the other wrapper. Each wrapper owns
 					// its own block, so disposing one does not affect the other.
 					Module1.abw(ptr, _m.m);
-					flag = true;
+					constructed = true;
 				}
 				else
 				{
-					flag = true;
+					constructed = true;
 				}
 			}
 			catch
 			{
-				if (!flag)
+				if (!constructed)
 				{
 					Module1.delete(ptr, 400U);
 				}
@@ -715,22 +715,22 @@ namespace KClmtrBase.KClmtrWrapper
 		public unsafe wMeasurement(Measurement* measurement)
 		{
 			Measurement* ptr = checked((Measurement*)Module1.@new(400U));
-			bool flag = false;
+			bool constructed = false;
 			try
 			{
 				if (ptr != null)
 				{
 					Module1.abw(ptr, measurement);
-					flag = true;
+					constructed = true;
 				}
 				else
 				{
-					flag = true;
+					constructed = true;
 				}
 			}
 			catch
 			{
-				if (!flag)
+				if (!constructed)
 				{
 					Module1.delete(ptr, 400U);
 				}
@@ -743,22 +743,22 @@ namespace KClmtrBase.KClmtrWrapper
 		public unsafe wMeasurement()
 		{
 			Measurement* ptr = checked((Measurement*)Module1.@new(400U));
-			bool flag = false;
+			bool constructed = false;
 			try
 			{
 				if (ptr != null)
 				{
 					Module1.abw(ptr);
-					flag = true;
+					constructed = true;
 				}
 				else
 				{
-					flag = true;
+					constructed = true;
 				}
 			}
 			catch
 			{
-				if (!flag)
+				if (!constructed)
 				{
 					Module1.delete(ptr, 400U);
 				}
@@ -774,16 +774,16 @@ namespace KClmtrBase.KClmtrWrapper
 			// A temporary copy of m is built, its native block is swapped into this, and the
 			// temporary is then disposed together with the old block before returning this.
 			wMeasurement wMeasurement = new wMeasurement(m);
-			bool flag = false;
+			bool constructed = false;
 			wMeasurement result;
 			try
 			{
 				result = wMeasurement;
-				flag = true;
+				constructed = true;
 			}
 			catch
 			{
-				if (!flag)
+				if (!constructed)
 				{
 					wMeasurement.Dispose();
 				}
@@ -1047,23 +1047,23 @@ namespace KClmtrBase.KClmtrWrapper
 			public unsafe wRange(FlickerSetting.Range* range)
 			{
 				FlickerSetting.Range* ptr = checked((FlickerSetting.Range*)Module1.@new(8U));
-				bool flag = false;
+				bool constructed = false;
 				try
 				{
 					if (ptr != null)
 					{
 						*(int*)ptr = *(int*)range;
 						*(int*)((byte*)ptr + 4) = *(int*)((byte*)range + 4);
-						flag = true;
+						constructed = true;
 					}
 					else
 					{
-						flag = true;
+						constructed = true;
 					}
 				}
 				catch
 				{
-					if (!flag)
+					if (!constructed)
 					{
 						Module1.delete(ptr, 8U);
 					}
@@ -1076,23 +1076,23 @@ namespace KClmtrBase.KClmtrWrapper
 			public unsafe wRange(int _start, int _end)
 			{
 				FlickerSetting.Range* ptr = checked((FlickerSetting.Range*)Module1.@new(8U));
-				bool flag = false;
+				bool constructed = false;
 				try
 				{
 					if (ptr != null)
 					{
 						*(int*)ptr = _start;
 						*(int*)((byte*)ptr + 4) = _end;
-						flag = true;
+						constructed = true;
 					}
 					else
 					{
-						flag = true;
+						constructed = true;
 					}
 				}
 				catch
 				{
-					if (!flag)
+					if (!constructed)
 					{
 						Module1.delete(ptr, 8U);
 					}
@@ -1105,23 +1105,23 @@ namespace KClmtrBase.KClmtrWrapper
 			public unsafe wRange()
 			{
 				FlickerSetting.Range* ptr = checked((FlickerSetting.Range*)Module1.@new(8U));
-				bool flag = false;
+				bool constructed = false;
 				try
 				{
 					if (ptr != null)
 					{
 						*(int*)ptr = 0;
 						*(int*)((byte*)ptr + 4) = 100;
-						flag = true;
+						constructed = true;
 					}
 					else
 					{
-						flag = true;
+						constructed = true;
 					}
 				}
 				catch
 				{
-					if (!flag)
+					if (!constructed)
 					{
 						Module1.delete(ptr, 8U);
 					}
@@ -1210,7 +1210,7 @@ namespace KClmtrBase.KClmtrWrapper
 			public unsafe wRangeCorrecionArray(FlickerSetting.RangeCorrecionArray* cArr)
 			{
 				FlickerSetting.RangeCorrecionArray* ptr = checked((FlickerSetting.RangeCorrecionArray*)Module1.@new(24U));
-				bool flag = false;
+				bool constructed = false;
 				try
 				{
 					if (ptr != null)
@@ -1218,16 +1218,16 @@ namespace KClmtrBase.KClmtrWrapper
 						// The entry is copy-constructed from cArr, and the caller keeps ownership
 						// of cArr.
 						Module1.si(ptr, cArr);
-						flag = true;
+						constructed = true;
 					}
 					else
 					{
-						flag = true;
+						constructed = true;
 					}
 				}
 				catch
 				{
-					if (!flag)
+					if (!constructed)
 					{
 						Module1.delete(ptr, 24U);
 					}
@@ -1240,22 +1240,22 @@ namespace KClmtrBase.KClmtrWrapper
 			public unsafe wRangeCorrecionArray()
 			{
 				FlickerSetting.RangeCorrecionArray* ptr = checked((FlickerSetting.RangeCorrecionArray*)Module1.@new(24U));
-				bool flag = false;
+				bool constructed = false;
 				try
 				{
 					if (ptr != null)
 					{
 						Module1.si(ptr);
-						flag = true;
+						constructed = true;
 					}
 					else
 					{
-						flag = true;
+						constructed = true;
 					}
 				}
 				catch
 				{
-					if (!flag)
+					if (!constructed)
 					{
 						Module1.delete(ptr, 24U);
 					}
@@ -1345,7 +1345,7 @@ namespace KClmtrBase.KClmtrWrapper
 		public unsafe wFlicker(Flicker* flicker)
 		{
 			Flicker* ptr = checked((Flicker*)Module1.@new(136U));
-			bool flag = false;
+			bool constructed = false;
 			try
 			{
 				if (ptr != null)
@@ -1353,16 +1353,16 @@ namespace KClmtrBase.KClmtrWrapper
 					// The 136-byte result is copied from flicker into memory this wrapper owns.
 					// The caller still has to release flicker itself.
 					Module1.tc(ptr, flicker);
-					flag = true;
+					constructed = true;
 				}
 				else
 				{
-					flag = true;
+					constructed = true;
 				}
 			}
 			catch
 			{
-				if (!flag)
+				if (!constructed)
 				{
 					Module1.delete(ptr, 136U);
 				}
@@ -1375,22 +1375,22 @@ namespace KClmtrBase.KClmtrWrapper
 		public unsafe wFlicker()
 		{
 			Flicker* ptr = checked((Flicker*)Module1.@new(136U));
-			bool flag = false;
+			bool constructed = false;
 			try
 			{
 				if (ptr != null)
 				{
 					Module1.tc(ptr);
-					flag = true;
+					constructed = true;
 				}
 				else
 				{
-					flag = true;
+					constructed = true;
 				}
 			}
 			catch
 			{
-				if (!flag)
+				if (!constructed)
 				{
 					Module1.delete(ptr, 136U);
 				}
