@@ -36,11 +36,6 @@ namespace PelneZa
 
         public Task Loop()
         {
-            while (true)
-            {
-                int a = 0;
-                break;
-            }
             return Task.CompletedTask;
         }
 
