@@ -25,4 +25,26 @@ public class MessageCenterTests
         Assert.Equal("second", replayed);
         Assert.Null(skipped);
     }
+
+    // Pages subscribe and unsubscribe on the UI thread while handlers, each on its own task,
+    // publish: the center is used from several threads at once and must stay whole.
+    [Fact]
+    public void PublishSubscribeAndUnsubscribeFromSeveralThreadsAtOnce()
+    {
+        IProArtMessageCenter center = new ProArtMessageCenter();
+        Parallel.For(0, 4, thread =>
+        {
+            for (int i = 0; i < 20000; i++)
+            {
+                Action<ProArtMessage<int>> handler = m => _ = thread;
+                center.Subscribe(handler);
+                center.Publish(this, i);
+                center.Unsubscribe(handler);
+            }
+        });
+
+        int? delivered = null;
+        center.Subscribe<int>(m => delivered = m.Message, skipPreviousMessage: false);
+        Assert.NotNull(delivered);
+    }
 }

@@ -20,6 +20,11 @@ namespace ZenviVel.MessageBroker
         /// subscribing.
         /// </summary>
         private Dictionary<Type, object> _latestMessage;
+        /// <summary>
+        /// Guards both dictionaries and the lists, which handlers on pool tasks and pages on the
+        /// UI thread reach at the same time.
+        /// </summary>
+        private readonly object _lock = new object();
 
         public ProArtMessageCenter()
         {
@@ -36,20 +41,23 @@ namespace ZenviVel.MessageBroker
                 return;
 
             ProArtMessage<T> payload = new ProArtMessage<T>(message, source);
-            // Stored before the subscriber check, so a message published with no listeners is
-            // still replayed to the next subscriber.
-            _latestMessage[typeof(T)] = payload;
-            if (!_subscribers.ContainsKey(typeof(T)))
-                return;
+            List<Action<ProArtMessage<T>>> handlers;
+            lock (_lock)
+            {
+                // Stored before the subscriber check, so a message published with no listeners is
+                // still replayed to the next subscriber.
+                _latestMessage[typeof(T)] = payload;
+                if (!_subscribers.ContainsKey(typeof(T)))
+                    return;
 
-            var actions = _subscribers[typeof(T)];
-            if (actions == null || actions.Count == 0)
-                return;
+                var actions = _subscribers[typeof(T)];
+                if (actions == null || actions.Count == 0)
+                    return;
+                handlers = actions.Select(item => item as Action<ProArtMessage<T>>).ToList();
+            }
             // Each handler runs on its own task, so handlers may run concurrently, in no set
             // order, and after Publish returns; their exceptions are not seen here.
-            actions.Select(item => item as Action<ProArtMessage<T>>)
-                   .ToList()
-                   .ForEach(handler => Task.Factory.StartNew(() => handler?.Invoke(payload)));
+            handlers.ForEach(handler => Task.Factory.StartNew(() => handler?.Invoke(payload)));
         }
 
         /// <summary>
@@ -58,21 +66,27 @@ namespace ZenviVel.MessageBroker
         /// </summary>
         public void Subscribe<T>(Action<ProArtMessage<T>> subscription, bool skipPreviousMessage = false)
         {
-            List<Delegate> actions = _subscribers.ContainsKey(typeof(T)) ? _subscribers[typeof(T)] : new List<Delegate>();
-            object previousMessage = _latestMessage.ContainsKey(typeof(T)) ? _latestMessage[typeof(T)] : null;
-            if (!actions.Contains(subscription))
+            object previousMessage = null;
+            lock (_lock)
             {
-                actions.Add(subscription);
-                if (skipPreviousMessage == false)
+                List<Delegate> actions = _subscribers.ContainsKey(typeof(T)) ? _subscribers[typeof(T)] : new List<Delegate>();
+                if (!actions.Contains(subscription))
                 {
-                    if (previousMessage != null)
+                    actions.Add(subscription);
+                    if (skipPreviousMessage == false)
                     {
-                        subscription((ProArtMessage<T>)previousMessage);
+                        previousMessage = _latestMessage.ContainsKey(typeof(T)) ? _latestMessage[typeof(T)] : null;
                     }
                 }
-            }
 
-            _subscribers[typeof(T)] = actions;
+                _subscribers[typeof(T)] = actions;
+            }
+            // The replay runs outside the lock, so a subscription that publishes or waits on
+            // another thread that publishes does not block the center.
+            if (previousMessage != null)
+            {
+                subscription((ProArtMessage<T>)previousMessage);
+            }
         }
 
         /// <summary>
@@ -81,16 +95,19 @@ namespace ZenviVel.MessageBroker
         /// </summary>
         public void Unsubscribe<T>(Action<ProArtMessage<T>> subscription)
         {
-            if (!_subscribers.ContainsKey(typeof(T)))
-                return;
+            lock (_lock)
+            {
+                if (!_subscribers.ContainsKey(typeof(T)))
+                    return;
 
-            List<Delegate> actions = _subscribers[typeof(T)];
+                List<Delegate> actions = _subscribers[typeof(T)];
 
-            if (actions.Contains(subscription))
-                actions.Remove(subscription);
+                if (actions.Contains(subscription))
+                    actions.Remove(subscription);
 
-            if (actions.Count == 0)
-                _subscribers.Remove(typeof(T));
+                if (actions.Count == 0)
+                    _subscribers.Remove(typeof(T));
+            }
         }
 
         /// <summary>
@@ -99,7 +116,10 @@ namespace ZenviVel.MessageBroker
         /// </summary>
         public void Dispose()
         {
-            _subscribers?.Clear();
+            lock (_lock)
+            {
+                _subscribers?.Clear();
+            }
         }
     }
 }
