@@ -73,10 +73,8 @@ public partial class StepMarker : UserControl
         if (newTotalStep < 1) // must >=1
             return 1;
 
-        // Lowers CurrentStep before the new total is committed, so the step never points past the
-        // last marker.
-        if (stepMarker.CurrentStep >= newTotalStep) stepMarker.CurrentStep = newTotalStep - 1;
-
+        // CurrentStep is re-coerced once the new total is committed (OnTotalStepPropertyChanged),
+        // which keeps its bound value instead of replacing the binding with a local one.
         return newTotalStep;
     }
 
