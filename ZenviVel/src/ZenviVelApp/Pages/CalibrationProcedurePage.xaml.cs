@@ -27,8 +27,8 @@ namespace ZenviVel.ZenviVelApp.Pages
         }
 
         /// <summary>
-        /// The dialog filter is switched on before setup and off afterwards. If no display is
-        /// selected, it is never switched off.
+        /// The dialog filter is switched on before setup and off afterwards, also when no display
+        /// is selected.
         /// </summary>
         private async void Page_Loaded(object sender, RoutedEventArgs e)
         {
@@ -73,8 +73,8 @@ namespace ZenviVel.ZenviVelApp.Pages
                     dialog.ShowDialog();
                     (Window.GetWindow(this) as ZenviVelMainWindow).GoToHistroyPage();
                 }
-                controlManager.MessageCenter.Publish<DialogFilterMessage>(this, new DialogFilterMessage(false, null, false));
             }
+            controlManager.MessageCenter.Publish<DialogFilterMessage>(this, new DialogFilterMessage(false, null, false));
         }
 
         private void Page_Unloaded(object sender, RoutedEventArgs e)
