@@ -49,9 +49,8 @@ namespace ZenviVel.ZenviVelApp.Pages
         /// </summary>
         async void LogoutButton_Click(object sender, RoutedEventArgs e)
         {
-            // This lock is released at the end of the handler on both branches. An exception
-            // thrown by EraseTicket or the cloud cleanup would skip the release, because only the
-            // sign-in branch catches exceptions.
+            // This lock is released at the end of the handler on both branches; the sign-in and
+            // the cloud cleanup catch their exceptions, so the release is always reached.
             _messageCenter.Publish(this, new DialogFilterMessage(true, null, true));
             if (string.IsNullOrEmpty(_loginUser.CustId))
             {
@@ -114,12 +113,20 @@ namespace ZenviVel.ZenviVelApp.Pages
                     _loginUser.Ticket = string.Empty;
                     // Cloud schedules belong to the account that is signing out, so each one is
                     // removed from both the task scheduler and the local appointment store. Local
-                    // schedules stay.
-                    var cloudAppos = Appointment.AppointmentHelper.GetCloudAppointments(null);
-                    foreach (string appoId in cloudAppos.Select(cloudAppo => cloudAppo.ID))
+                    // schedules stay. The service being unreachable fails the cleanup, not the
+                    // sign-out.
+                    try
                     {
-                        await TaskSchedulerHelper.Instance.RemoveCloudAppointment(appoId);
-                        await AppointmentHelper.RemoveCloudAppointment(appoId);
+                        var cloudAppos = Appointment.AppointmentHelper.GetCloudAppointments(null);
+                        foreach (string appoId in cloudAppos.Select(cloudAppo => cloudAppo.ID))
+                        {
+                            await TaskSchedulerHelper.Instance.RemoveCloudAppointment(appoId);
+                            await AppointmentHelper.RemoveCloudAppointment(appoId);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        _logger.LogError(ex, "Remove cloud appointments failed");
                     }
                     _messageCenter.Publish(this, new AIOTEventMessage() { Event = AIOTEventMessage.AIOTEvent.UserLogout });
                 }
