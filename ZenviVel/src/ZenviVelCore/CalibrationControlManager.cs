@@ -168,6 +168,23 @@ namespace ZenviVel.ZenviVelCore
         }
 
         /// <summary>
+        /// WaitOne that counts an abandoned mutex as acquired: the exception is thrown only once
+        /// this thread owns it, so it must be kept and later released like any other.
+        /// </summary>
+        private bool WaitMutex(int waitTimeout)
+        {
+            try
+            {
+                return _mutex.WaitOne(waitTimeout);
+            }
+            catch (AbandonedMutexException ex)
+            {
+                _logger?.LogWarning(ex, "Mutex was abandoned by its previous holder and is now owned");
+                return true;
+            }
+        }
+
+        /// <summary>
         /// 獲取調用者信息（用於除錯）
         /// </summary>
         private string GetCallerInfo(int skipFrames = 2)
@@ -288,10 +305,9 @@ namespace ZenviVel.ZenviVelCore
                 }
 
                 // WaitOne blocks up to waitTimeout ms; a timeout falls through to return false
-                // with IsInitial unchanged, so a later ReleaseResource skips ReleaseMutex. An
-                // AbandonedMutexException from a holder that exited without releasing is caught
-                // below and reported as failure.
-                if (_mutex.WaitOne(waitTimeout))
+                // with IsInitial unchanged, so a later ReleaseResource skips ReleaseMutex. A mutex
+                // abandoned by a holder that exited without releasing it is taken over.
+                if (WaitMutex(waitTimeout))
                 {
                     // 記錄 Mutex 獲取資訊
                     lock (_trackingLock)
@@ -412,7 +428,7 @@ namespace ZenviVel.ZenviVelCore
                 }
             }
 
-            if (_mutex.WaitOne(waitTimeout))
+            if (WaitMutex(waitTimeout))
             {
                 // 記錄 Mutex 獲取資訊
                 lock (_trackingLock)
