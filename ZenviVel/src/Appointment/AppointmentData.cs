@@ -273,7 +273,7 @@ namespace ZenviVel.Appointment
         public DateTimeOffset GetNextDate(DateTimeOffset baseDateTime)
         {
             if (!StartDate.HasValue)
-                return DateTime.MinValue;
+                return DateTimeOffset.MinValue;
 
             DateTimeOffset baseDate = StartDate.Value;
             DateTimeOffset _date = StartDate.Value;
@@ -419,7 +419,10 @@ namespace ZenviVel.Appointment
         {
             get
             {
-                DateTimeOffset time = GetNextDate().ToOffset(new TimeSpan(UTC, 00, 00));
+                DateTimeOffset time = GetNextDate();
+                // MinValue (no next date) has no earlier time to move to at a negative offset.
+                if (time != DateTimeOffset.MinValue)
+                    time = time.ToOffset(new TimeSpan(UTC, 00, 00));
                 string utcString = UTC >= 0 ? $"+{UTC}" : $"{UTC}";
                 return time.ToString("HH:mm") + "(UTC" + utcString + ")";
             }
@@ -430,12 +433,11 @@ namespace ZenviVel.Appointment
             get
             {
                 DateTimeOffset time = GetNextDate();
-                // The UTC suffix is added only when the offset differs from this machine's;
-                // StartDate is assumed set because otherwise GetNextDate would have returned
-                // MinValue.
+                // The UTC suffix is added only when the offset differs from this machine's. It shows
+                // StartDate's offset, or MinValue's own when StartDate is not set.
                 if (time.Offset != DateTimeOffset.Now.Offset)
                 {
-                    return time.ToString("yyyy/MM/dd HH:mm") + " (UTC " + StartDate!.Value.Offset.Hours.ToString("+#;-#;0") + ")";
+                    return time.ToString("yyyy/MM/dd HH:mm") + " (UTC " + (StartDate ?? time).Offset.Hours.ToString("+#;-#;0") + ")";
                 }
                 else
                 {
