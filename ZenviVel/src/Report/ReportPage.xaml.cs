@@ -643,9 +643,12 @@ namespace ZenviVel.Report
             var deltaGL = new List<double>();
             Grid_DICOM.Visibility = Visibility.Visible;
 
+            // A step without a standard value (the first has no previous step) is left out, as in
+            // the plot below.
             foreach (var t in mCalibrationResult.DICOMVerifyData)
             {
-                deltaGL.Add(t.DLLStandard.Value);
+                if (t.DLLStandard.HasValue)
+                    deltaGL.Add(t.DLLStandard.Value);
             }
             // The axis top is 120% of the largest standard value, split into nine steps rounded to
             // 3 decimals. Ten steps then make the full height. For example, a maximum of 0.05
