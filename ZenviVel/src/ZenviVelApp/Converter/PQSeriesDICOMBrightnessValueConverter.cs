@@ -16,8 +16,8 @@ namespace ZenviVel.ZenviVelApp.Converter
 
             if ((double)value < 300)
             {
-                // Example: 150 gives 200 and 285 gives 209.
-                result = 200 + (((double)value - 150) / 15);
+                // Example: 150 gives 200 and 285 gives 290, so the scale meets 300 at 300.
+                result = 200 + (((double)value - 150) / 1.5);
             }
             else
             {
@@ -42,9 +42,9 @@ namespace ZenviVel.ZenviVelApp.Converter
 
 			if (value1 < 300)
 			{
-				// This multiplies by 15 where Convert divides by 15, so a round trip through both
+				// This multiplies by 1.5 where Convert divides by 1.5, so a round trip through both
 				// returns the starting value.
-				result = 150 + ((value1 - 200) * 15);
+				result = 150 + ((value1 - 200) * 1.5);
 			}
 			else
 			{
