@@ -864,9 +864,9 @@ namespace ZenviVel.ZenviVelCore
         /// </summary>
         public List<CalibratorProfile> GetCalibratorProfileList()
         {
-            // The StringBuilder is created with the default capacity and reused for every
-            // description; it is cleared before each native call.
-            StringBuilder pDesc = new StringBuilder();
+            // The StringBuilder is reused for every description and cleared before each native
+            // call; its capacity is the buffer the native call writes into.
+            StringBuilder pDesc = new StringBuilder(256);
             List<CalibratorProfile> profiles = new List<CalibratorProfile>();
             int texLength = 0;
             if (!IsSensorConnected)
